@@ -1,0 +1,7 @@
+namespace TelriLia.interfaces
+{
+    public interface ICloseApplication
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,13 @@
+using System.IO;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace TelriLia.interfaces
+{
+    public interface IMediaService
+    {
+        Task<Stream> GetImageStreamAsync();
+        string img();
+       
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelriLia.interfaces
+{
+    public interface INetworkConnection
+    {
+        bool IsConnected { get; }
+        void CheckNetworkConnection();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TelriLia.interfaces
+{
+    public interface IVersionCheck
+    {
+
+        string Version { get; }
+
+    }
+}

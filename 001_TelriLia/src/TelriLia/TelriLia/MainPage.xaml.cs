@@ -1,0 +1,47 @@
+using System;
+using TelriLia.Classes;
+using TelriLia.Views;
+using TelriLia.Views.Chat;
+using TelriLia.Views.Donation;
+using TelriLia.Views.Infromation;
+using TelriLia.Views.MyAccount;
+using TelriLia.Views.OnlineTraining;
+using TelriLia.Views.Paid_Tutionals.AddPID;
+using TelriLia.Views.Paid_Tutionals.PIDs;
+using TelriLia.Views.Paid_Tutionals.ViewPIDs;
+using TelriLia.Views.Scholorship;
+using TelriLia.Views.TuitionRequest;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelriLia
+{
+    public partial class MainPage : MasterDetailPage
+    {
+        public MainPage()
+        {
+            InitializeComponent();
+
+            MasterPage2.ListView.ItemSelected += OnItemSelected; 
+        }
+
+        void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            var item = e.SelectedItem as MasterPageItem;
+            if (item != null)
+            {
+                if(item.Title == "HOME")
+                {
+                    Detail = new NavigationPage((Page)Activator.CreateInstance(item.TargetType));
+                    MasterPage2.ListView.SelectedItem = null;
+                    IsPresented = false;
+                    return;
+                }
+                var page = (Page)Activator.CreateInstance(item.TargetType);
+                Detail.Navigation.PushAsync(page);
+                MasterPage2.ListView.SelectedItem = null;
+                IsPresented = false;
+            }
+        }
+    }
+}

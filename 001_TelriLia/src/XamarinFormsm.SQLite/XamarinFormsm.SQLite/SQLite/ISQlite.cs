@@ -1,0 +1,10 @@
+using SQLite;
+
+
+namespace XamarinForms.SQLite.SQLite
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

@@ -1,0 +1,35 @@
+namespace XamarinForms.SQLite.Droid.SQLite
+{
+    using global::SQLite;
+    using System;
+    using System.IO;
+    using XamarinForms.SQLite.SQLite;
+
+    /// <summary>
+    /// SQLite_Android is the android implementation of our ISQLIte.
+    /// </summary>
+    public class SQLite_Android : ISQLite
+    {
+        #region Methods
+
+        /// <summary>
+        /// The get connection method.
+        /// </summary>
+        /// <returns>
+        /// The <see cref="SQLiteConnection"/>.
+        /// </returns>
+        public SQLiteConnection GetConnection()
+        {
+            var sqliteFilename = "MySQLiteDB.db3";
+            string id = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = System.IO.Path.Combine(id, sqliteFilename);
+            
+            var conn = new SQLiteConnection(path, true);
+
+            // Return the database connection 
+            return conn;
+        }
+
+        #endregion
+    }
+}
