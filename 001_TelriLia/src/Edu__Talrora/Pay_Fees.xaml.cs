@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using Rg.Plugins.Popup.Extensions;
 
-using static TelriLia.DataAccessLayer;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using System.Net.Http;

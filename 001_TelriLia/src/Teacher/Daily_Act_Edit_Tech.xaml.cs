@@ -1,9 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Net.Http;
-using TelriLia.Classes.DATA.StudentData;
 using TelriLia.Classes.DATA.TeacherData;
-using TelriLia.Controls;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
@@ -189,7 +187,7 @@ namespace TelriLia.Teacher
 
                     dt.Clear();
 
-                    var uri = new Uri("http://203.0.113.10/School_API/api/homework?ayid=" + Ayid + "&dated=" + DATE + "&staff_id=" + bal.user_id + "");
+                    var uri = new Uri(App.Server + "/School_API/api/homework?ayid=" + Ayid + "&dated=" + DATE + "&staff_id=" + bal.user_id + "");
                     using (var client = new HttpClient())
                     {
 

@@ -57,7 +57,7 @@ namespace TelriLia.Teacher
                 if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                 {
                     dt.Clear();
-                    var Uri = new Uri("http://203.0.113.10/School_API/api/homeworkEdit?hwid="+HW_ID+"&dated="+DATE+"&staff_id="+ data.user_id+"&subjid="+SUB_ID);
+                    var Uri = new Uri(App.Server + "/School_API/api/homeworkEdit?hwid="+HW_ID+"&dated="+DATE+"&staff_id="+ data.user_id+"&subjid="+SUB_ID);
                     using (HttpClient client = new HttpClient())
                     {
                         
@@ -99,7 +99,7 @@ namespace TelriLia.Teacher
                         }
                         else
                         {
-                            Img_To_disp.Source = "http://203.0.113.10/School_portal/staff/homework/" + data.user_id + "_" + detsils.imagePath;
+                            Img_To_disp.Source = App.Server + "/School_portal/staff/homework/" + data.user_id + "_" + detsils.imagePath;
                         }
                         dt.Add(Details);
 
@@ -191,7 +191,7 @@ namespace TelriLia.Teacher
                         Main.IsVisible = false;
                         Act_Stack.IsVisible = true;
                         Act.IsRunning = true;
-                        var Uri = new Uri("http://203.0.113.10/School_API/api/homeworkEdit?staffid=" + data.user_id + "&type=delete" + "&hwid=" + HW_ID + "");
+                        var Uri = new Uri(App.Server + "/School_API/api/homeworkEdit?staffid=" + data.user_id + "&type=delete" + "&hwid=" + HW_ID + "");
                         dynamic item = new System.Dynamic.ExpandoObject();
                         var str = "";
                         str = JsonConvert.SerializeObject(item);
@@ -294,7 +294,7 @@ namespace TelriLia.Teacher
                     post.medium_name = "";
                     dynamic detsils = new System.Dynamic.ExpandoObject();
 
-                    var Uri = new Uri("http://203.0.113.10/School_API/api/homeworkEdit/");
+                    var Uri = new Uri(App.Server + "/School_API/api/homeworkEdit/");
                     var post_details = JsonConvert.SerializeObject(post);
 
                     HttpClient client = new HttpClient();

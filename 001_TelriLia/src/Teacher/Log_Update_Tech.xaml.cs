@@ -44,7 +44,7 @@ namespace TelriLia.Teacher
                 {
                     Student_login Studatas = _sqLiteConnection.Get<Student_login>(1);
 
-                    var uri = new Uri("http://203.0.113.10/School_API/api/staffLog?logid=" + Log_Id + "&staff_id=" + Studatas.user_id);
+                    var uri = new Uri(App.Server + "/School_API/api/staffLog?logid=" + Log_Id + "&staff_id=" + Studatas.user_id);
 
                     using (var client = new HttpClient())
                     {
@@ -97,7 +97,7 @@ namespace TelriLia.Teacher
 
                         Student_login Stud = _sqLiteConnection.Get<Student_login>(1);
 
-                        var uri = new Uri("http://203.0.113.10/School_API/api/staffLog/");
+                        var uri = new Uri(App.Server + "/School_API/api/staffLog/");
 
                         Log ToUpload = new Log();
                         ToUpload.ayid = "";
@@ -166,7 +166,7 @@ namespace TelriLia.Teacher
 
                     Student_login Stud = _sqLiteConnection.Get<Student_login>(1);
 
-                    var uri = new Uri("http://203.0.113.10/School_API/api/staffLog/");
+                    var uri = new Uri(App.Server + "/School_API/api/staffLog/");
 
                     Log ToUpload = new Log();
                     ToUpload.ayid = "";

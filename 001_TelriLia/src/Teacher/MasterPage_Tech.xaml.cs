@@ -76,7 +76,7 @@ namespace TelriLia.Teacher
             {
                 Title = "EVENT",
                 IconSource = "event.png",
-                TargetType = typeof(Teacher.Event)
+                TargetType = typeof(Event)
             });
             masterPageItems.Add(new MasterPageItem
             {

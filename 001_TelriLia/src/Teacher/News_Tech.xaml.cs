@@ -51,7 +51,7 @@ namespace TelriLia.Teacher
 			if (a == "Connected") { 
 
 					
-					Uri uri = new Uri("http://203.0.113.10/Quasarex_API/api/notice/" + data.user_id + "?type=News");
+					Uri uri = new Uri(App.Server + "/Quasarex_API/api/notice/" + data.user_id + "?type=News");
 
 
 					using (var client = new HttpClient())
@@ -69,7 +69,7 @@ namespace TelriLia.Teacher
 							notify.noticedate = x.noticedate;
 							if (x.noticefileurl != null && x.noticefileurl != "")
 							{
-								notify.noticefileurl = "http://203.0.113.10/Quasarex_portal" + x.noticefileurl.Substring(2);
+								notify.noticefileurl = App.Server + "/Quasarex_portal" + x.noticefileurl.Substring(2);
 							}
 							notify.noticeid = x.noticeid;
 							notify.noticelink = x.noticelink;

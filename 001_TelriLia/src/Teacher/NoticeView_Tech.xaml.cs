@@ -44,7 +44,7 @@ namespace TelriLia.Teacher
 			{
 				try
 				{
-					Uri uri = new Uri("http://203.0.113.10/Quasarex_API/api/" + API + "/" + data.user_id + "?type=" + TYPE ?? "");
+					Uri uri = new Uri(App.Server + "/Quasarex_API/api/" + API + "/" + data.user_id + "?type=" + TYPE ?? "");
 
 
 					using (var client = new HttpClient())
@@ -146,7 +146,7 @@ namespace TelriLia.Teacher
 
 						dynamic exObj = new ExpandoObject();
 
-						Uri uri = new Uri("http://203.0.113.10/Quasarex_API/api/" + API + "/");
+						Uri uri = new Uri(App.Server + "/Quasarex_API/api/" + API + "/");
 
 						var json = JsonConvert.SerializeObject(dObj);
 						var content = new StringContent(json, Encoding.UTF8, "text/json");
@@ -174,7 +174,7 @@ namespace TelriLia.Teacher
 
 							try
 							{
-								Uri uri1 = new Uri("http://203.0.113.10/Quasarex_API/api/" + API + "/" + data.user_id + "?type=" + TYPE ?? "");
+								Uri uri1 = new Uri(App.Server + "/Quasarex_API/api/" + API + "/" + data.user_id + "?type=" + TYPE ?? "");
 
 								using (var client1 = new HttpClient())
 								{

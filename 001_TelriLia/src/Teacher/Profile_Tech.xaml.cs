@@ -46,7 +46,7 @@ namespace TelriLia.Teacher
                 var connection = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
                 if(connection == "Connected")
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/Staff?staffid=" + _login.user_id);
+                    var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + _login.user_id);
 
                     using (var client = new HttpClient())
                     {

@@ -40,7 +40,7 @@ namespace TelriLia
                     var data = _sqLiteConnection.Get<Student_login>(1);
 
 
-                    Uri uri = new Uri(@"http://203.0.113.10/Quasarex_API/api/studTransaction?studid=" + data.user_id + "");
+                    Uri uri = new Uri(App.Server + @"/Quasarex_API/api/studTransaction?studid=" + data.user_id + "");
                     using (var client = new HttpClient())
                     {
                         var fees = JsonConvert.DeserializeObject<TelriLia.Classes.DATA.Fees.RootObject>(await client.GetStringAsync(uri));

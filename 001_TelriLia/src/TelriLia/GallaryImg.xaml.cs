@@ -43,7 +43,7 @@ namespace TelriLia
                     ActivityIndicator Loading_Gif = new ActivityIndicator { IsVisible = true, IsRunning = true };
                     Image thumbnail = new Image
                     {
-                        Source = "http://203.0.113.10/Quasarex_portal/staff/Event/" + ID + "/" + i + "",
+                        Source = App.Server + "/Quasarex_portal/staff/Event/" + ID + "/" + i + "",
                         WidthRequest = 100,
                         HeightRequest = 100,
                         Aspect = Aspect.AspectFit

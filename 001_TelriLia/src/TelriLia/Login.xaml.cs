@@ -30,8 +30,8 @@ namespace TelriLia
         {
             InitializeComponent();
             _sqLiteConnection = DependencyService.Get<XamarinForms.SQLite.SQLite.ISQLite>().GetConnection();
-            _sqLiteConnection.Update(new Student_login() { ID = 1, user_id = "hello" });
             create_table();
+            _sqLiteConnection.Update(new Student_login() { ID = 1, user_id = "hello" });
             dt = new ObservableCollection<LOGIN_STUDENT>();
 
         }
@@ -84,7 +84,7 @@ namespace TelriLia
                         string status = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
                         if (status == "Connected")
                         {
-                            var uri = new Uri("http://203.0.113.10/School_API/api/getLogin?username=" + id + "&password=" + pwd);
+                            var uri = new Uri(App.Server + "/School_API/api/getLogin?username=" + id + "&password=" + pwd);
                             using (var client = new HttpClient())
                             {
                                 var content = await client.GetStringAsync(uri);
@@ -129,7 +129,7 @@ namespace TelriLia
                                     else
                                     {
                                         var INS_id_with_photo = jsonObject.user_id.Substring(0, 7);
-                                        _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = jsonObject.loginType, gov_Id = jsonObject.user_name, user_id = jsonObject.user_id, password = jsonObject.user_id, user_name = jsonObject.name, form_name = Full_name, photo_path = "http://203.0.113.10/School_portal" + jsonObject.photo_path.Substring(2), INS_ID = INS_id_with_photo });
+                                        _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = jsonObject.loginType, gov_Id = jsonObject.user_name, user_id = jsonObject.user_id, password = pwd, user_name = jsonObject.name, form_name = Full_name, photo_path = App.Server + "/School_portal" + jsonObject.photo_path.Substring(2), INS_ID = INS_id_with_photo });
                                     }
                                     if (_sqLiteConnection.Get<Student_login>(1).LoginType == "1")
                                     {
@@ -177,7 +177,7 @@ namespace TelriLia
                     {
                         if (obj.photo_path == null || obj.photo_path == "")
                         {
-                            a = await client.GetByteArrayAsync("http://203.0.113.10/School_portal/dist/img/avatar04.png");
+                            a = await client.GetByteArrayAsync(App.Server + "/School_portal/dist/img/avatar04.png");
                         }
                         else
                         {
@@ -192,12 +192,12 @@ namespace TelriLia
                     string department =null;
                     string Gender = null;
                     string Dob = null;
-                    var uri = new Uri("http://203.0.113.10/School_API/api/Staff?staffid=" + id);
+                    var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + id);
                     using (var client = new HttpClient())
                     {
                         var content = await client.GetStringAsync(uri);
 
-                        TeacherData.ProfileData_Tech[] jsonObject = JsonConvert.DeserializeObject<TeacherData.ProfileData_Tech[]>(content);
+                        TelriLia.Classes.DATA.TeacherData.ProfileData_Tech[] jsonObject = JsonConvert.DeserializeObject<TelriLia.Classes.DATA.TeacherData.ProfileData_Tech[]>(content);
 
                         foreach (var jsonChild in jsonObject)
                         {
@@ -263,7 +263,7 @@ namespace TelriLia
                         string dob;
                         MonthName = getMonthName(DOB.Date.Month.ToString());
                         dob = DOB.Date.Day +"-"+ MonthName +"-"+ DOB.Date.Year;
-                        var uri = new Uri("http://203.0.113.10/School_API/api/ForgotPassword?user_name=" + username.Text.Trim() + "&dob=" + dob + "&mobile=" + mob.Text.Trim());
+                        var uri = new Uri(App.Server + "/School_API/api/ForgotPassword?user_name=" + username.Text.Trim() + "&dob=" + dob + "&mobile=" + mob.Text.Trim());
                         int flag=0;
                         try
                         {
@@ -327,7 +327,7 @@ namespace TelriLia
                     {
                         if (obj.photo_path == null || obj.photo_path == "")
                         {
-                            Image = await client.GetByteArrayAsync("http://203.0.113.10/School_portal/dist/img/avatar04.png");
+                            Image = await client.GetByteArrayAsync(App.Server + "/School_portal/dist/img/avatar04.png");
                         }
                         else
                         {
@@ -343,7 +343,7 @@ namespace TelriLia
                     string Roll = null;
                     string Gender = null;
                     string Dob = null;
-                    var uri = new Uri("http://203.0.113.10/School_API/api/student?studid=" + obj.user_id);
+                    var uri = new Uri(App.Server + "/School_API/api/student?studid=" + obj.user_id);
 
                     using (var client = new HttpClient())
                     {

@@ -44,7 +44,7 @@ namespace TelriLia
             {
                 if (net == "Connected")
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/notice/" + data.user_id + "?type=student");
+                    var uri = new Uri(App.Server + "/School_API/api/notice/" + data.user_id + "?type=student");
                     using (var client = new HttpClient())
                     {
                         Notice_Data[] noticeList = JsonConvert.DeserializeObject<Notice_Data[]>(await client.GetStringAsync(uri));
@@ -57,7 +57,7 @@ namespace TelriLia
                             u.noticedate = x.noticedate;
                             if (x.noticefileurl != null && x.noticefileurl != "")
                             {
-                                u.noticefileurl = "http://203.0.113.10/School_portal" + x.noticefileurl.Substring(2);
+                                u.noticefileurl = App.Server + "/School_portal" + x.noticefileurl.Substring(2);
                             }
                             u.noticeid = x.noticeid;
                             u.noticelink = x.noticelink;

@@ -12,6 +12,8 @@ namespace TelriLia
     {
         private sealed partial class db
         {
+            internal Pay_Fees root;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

@@ -74,7 +74,7 @@ namespace TelriLia
                         _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
                     }
                     var data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
-                    var uri = new Uri("http://203.0.113.10/School_API/api/dailyActivity?stud_id=" + data.user_id);
+                    var uri = new Uri(App.Server + "/School_API/api/dailyActivity?stud_id=" + data.user_id);
                     using (var client = new HttpClient())
                     {
                         var getInfo = await client.GetStringAsync(uri);

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace TelriLia.Classes.DATA
 {
-    public class Fees
+    namespace Fees
     {
         public class StudTransMaster
         {

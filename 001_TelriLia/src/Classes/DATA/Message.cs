@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace TelriLia.Classes.DATA
 {
-    public class Message
+    namespace Message
     {
         public class getContact_List
         {

@@ -194,7 +194,7 @@ namespace TelriLia
                             string result = null;
                             dynamic json = new System.Dynamic.ExpandoObject();
 
-                            var url = new Uri("http://203.0.113.10/Quasarex_API/api/onlinepay/saveOnlinePay/");
+                            var url = new Uri(App.Server + "/Quasarex_API/api/onlinepay/saveOnlinePay/");
 
                             var json2 = JsonConvert.SerializeObject(upClass);
 
@@ -305,7 +305,7 @@ namespace TelriLia
 							string result1 = null;
 							dynamic jsonR = new System.Dynamic.ExpandoObject();
 
-							var url1 = new Uri("http://203.0.113.10/Quasarex_API/api/onlinepay/saveFeeTran/");
+							var url1 = new Uri(App.Server + "/Quasarex_API/api/onlinepay/saveFeeTran/");
 
 							var jsonC = JsonConvert.SerializeObject(feeSmCo);
 
@@ -365,7 +365,7 @@ namespace TelriLia
 						string result = null;
 						dynamic json = new System.Dynamic.ExpandoObject();
 
-						var url = new Uri("http://203.0.113.10/Quasarex_API/api/onlinepay/saveOnlinePay/");
+						var url = new Uri(App.Server + "/Quasarex_API/api/onlinepay/saveOnlinePay/");
 
 						var json2 = JsonConvert.SerializeObject(upClass);
 

@@ -5,18 +5,14 @@ using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
-using TelriLia.Helpers;
 using System.Collections.ObjectModel;
 using TelriLia.Classes.DATA.TeacherData;
-using TelriLia.Global;
-using TelriLia.Themes;
 using Xamarin.Forms.Internals;
 using System.Net.Http;
 using XamarinForms.SQLite.SQLite;
 using SQLite;
 using XamarinFormsm.SQLite;
 using Plugin.Connectivity;
-using TelriLia.Themes.CustomUIControls;
 namespace TelriLia.Teacher
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -60,7 +56,7 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/attendance?divid=" + div1 + "&ayid=" + yr1 + "&subid=" + sub1 + "&date=" + Date);
+                    var uri = new Uri(App.Server + "/School_API/api/attendance?divid=" + div1 + "&ayid=" + yr1 + "&subid=" + sub1 + "&date=" + Date);
 
                     using (var client = new HttpClient())
                     {
@@ -241,7 +237,7 @@ namespace TelriLia.Teacher
                 }
                 la.studAttendArray = studAttendanceResultList.ToArray();
 
-                var uri = new Uri("http://203.0.113.10/School_API/api/attendance/");
+                var uri = new Uri(App.Server + "/School_API/api/attendance/");
 
                 var json = JsonConvert.SerializeObject(la);
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "text/json");

@@ -118,7 +118,7 @@ namespace TelriLia.Teacher
 
 
                     var client = new HttpClient();
-                    var uri = new Uri("http://203.0.113.10/School_API/api/homework/");
+                    var uri = new Uri(App.Server + "/School_API/api/homework/");
 
                     var json = JsonConvert.SerializeObject(post);
 
@@ -166,7 +166,7 @@ namespace TelriLia.Teacher
                     dt.Clear();
                     lv.ItemsSource = null;
                     var userDetails = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
-                    Uri uri = new Uri("http://203.0.113.10/School_API/api/homework?divid=" + DIV_ID + "&ayid=" + AYID + "&subid=" + SUB_ID + "&date=" + DATE + "");
+                    Uri uri = new Uri(App.Server + "/School_API/api/homework?divid=" + DIV_ID + "&ayid=" + AYID + "&subid=" + SUB_ID + "&date=" + DATE + "");
 
                     using (HttpClient client = new HttpClient())
                     {

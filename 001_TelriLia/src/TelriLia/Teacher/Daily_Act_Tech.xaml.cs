@@ -80,7 +80,7 @@ namespace TelriLia.Teacher
                 {
 
                     var data = _sqLiteConnection.Get<Student_login>(1);
-                    var url = new Uri("http://203.0.113.10/School_API/api/master/" + data.INS_ID + "?ddID=year");
+                    var url = new Uri(App.Server + "/School_API/api/master/" + data.INS_ID + "?ddID=year");
 
                     using (var client = new HttpClient())
                     {
@@ -130,7 +130,7 @@ namespace TelriLia.Teacher
                 try
                 {
 
-                    var url = new Uri("http://203.0.113.10/School_API/api/master/" + data.INS_ID + "?ddID=medium");
+                    var url = new Uri(App.Server + "/School_API/api/master/" + data.INS_ID + "?ddID=medium");
 
                     using (var client = new HttpClient())
                     {
@@ -164,7 +164,7 @@ namespace TelriLia.Teacher
             var state = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (state == "Connected")
             {
-                var url = new Uri("http://203.0.113.10/School_API/api/notice/" + mediumm.id + "?ddID=classStaff&staffid=" + data.user_id);
+                var url = new Uri(App.Server + "/School_API/api/notice/" + mediumm.id + "?ddID=classStaff&staffid=" + data.user_id);
                 using (var client = new HttpClient())
                 {
                     string details = await client.GetStringAsync(url);
@@ -230,7 +230,7 @@ namespace TelriLia.Teacher
                 var state = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
                 if (state == "Connected")
                 {
-                    var url = new Uri("http://203.0.113.10/School_API/api/notice/" + ins.id + "?ddID=subjStaff&staffid=" + data.user_id);
+                    var url = new Uri(App.Server + "/School_API/api/notice/" + ins.id + "?ddID=subjStaff&staffid=" + data.user_id);
                     using (var client = new HttpClient())
                     {
                         string details = await client.GetStringAsync(url);
@@ -250,7 +250,7 @@ namespace TelriLia.Teacher
                         }
                     }
 
-                    var url1 = new Uri("http://203.0.113.10/School_API/api/notice/" + ins.id + "?ddID=divStaff&staffid=" + data.user_id);
+                    var url1 = new Uri(App.Server + "/School_API/api/notice/" + ins.id + "?ddID=divStaff&staffid=" + data.user_id);
                     using (var client = new HttpClient())
                     {
                         string details = await client.GetStringAsync(url1);

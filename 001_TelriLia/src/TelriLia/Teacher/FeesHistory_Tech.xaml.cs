@@ -49,7 +49,7 @@ namespace TelriLia.Teacher
 				string connectionStatus = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
 				if (connectionStatus == "Connected")
 				{
-					var uri = new Uri("http://203.0.113.10/School_API/api/feesPayment?studid=" + STUDENT_ID + "&classid=" + CLASS_ID + "&ayid=" + AY_ID);
+					var uri = new Uri(App.Server + "/School_API/api/feesPayment?studid=" + STUDENT_ID + "&classid=" + CLASS_ID + "&ayid=" + AY_ID);
 
 					using (var client = new System.Net.Http.HttpClient())
 					{

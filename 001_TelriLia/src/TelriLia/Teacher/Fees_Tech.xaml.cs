@@ -31,7 +31,7 @@ namespace TelriLia.Teacher
 					ListView1.ItemsSource = null;
 					dt.Clear();
 					dt1.Clear();
-					var uri = new Uri(" http://203.0.113.10/School_API/api/feesPayment?studid=" + Std_id_Entry.Text);
+					var uri = new Uri(App.Server + "/School_API/api/feesPayment?studid=" + Std_id_Entry.Text);
 					using (var client = new System.Net.Http.HttpClient())
 					{
 						var response = await client.GetStringAsync(uri);

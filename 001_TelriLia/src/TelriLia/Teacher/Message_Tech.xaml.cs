@@ -257,7 +257,7 @@ namespace TelriLia.Teacher
                 int hadError = 0;
                 try
                 {
-                     var uri = new Uri("http://203.0.113.10/Portal_API/api/chatRetrieval?from_id="+sl.user_id+"&to_id="+To_ID_Global);
+                     var uri = new Uri(App.Server + "/Portal_API/api/chatRetrieval?from_id="+sl.user_id+"&to_id="+To_ID_Global);
                     using (var client = new HttpClient())
                     {
 
@@ -496,7 +496,7 @@ namespace TelriLia.Teacher
                         dynamic Data = new System.Dynamic.ExpandoObject();
 
 
-                        var uri = new Uri("http://203.0.113.10/Portal_API/api/teacherComm/");
+                        var uri = new Uri(App.Server + "/Portal_API/api/teacherComm/");
                         var data = JsonConvert.SerializeObject(obj1);
 
 
@@ -716,7 +716,7 @@ namespace TelriLia.Teacher
                         dynamic Data = new System.Dynamic.ExpandoObject();
 
 
-                        var uri = new Uri("http://203.0.113.10/Portal_API/api/teacherComm/");
+                        var uri = new Uri(App.Server + "/Portal_API/api/teacherComm/");
                         var data = JsonConvert.SerializeObject(obj1);
 
 
@@ -825,7 +825,7 @@ namespace TelriLia.Teacher
 
                             ListView1.ItemsSource = dt;
 
-                            var LastItem = ListView1.ItemsSource.Cast<object>().LastOrDefault();
+                            LastItem = ListView1.ItemsSource.Cast<object>().LastOrDefault();
 
                             ListView1.ScrollTo(LastItem, ScrollToPosition.End, false);
 
@@ -858,7 +858,7 @@ namespace TelriLia.Teacher
 
                 try
                 {
-                    var uri = new Uri("http://203.0.113.10/Portal_API/api/chatRetievalForNewMsgStaff?from_id=" + s1.user_id + "&to_id=" + sql_update_message_to_ID.TO_ID_SQL);
+                    var uri = new Uri(App.Server + "/Portal_API/api/chatRetievalForNewMsgStaff?from_id=" + s1.user_id + "&to_id=" + sql_update_message_to_ID.TO_ID_SQL);
                     using (var client = new HttpClient())
                     {
 

@@ -116,7 +116,7 @@ namespace TelriLia.Teacher
                 {
                     var get_user_id = _sqLiteConnection.Get<Student_login>(1);
                     var uri =
-                        new Uri("http://203.0.113.10/Quasarex_API/api/master/?ddID=SearchResult" +
+                        new Uri(App.Server + "/Quasarex_API/api/master/?ddID=SearchResult" +
                                 "&sid=" + STUDENT_ID.Trim() + "&did=" + get_user_id.INS_ID);
 
                     using (var client = new HttpClient())

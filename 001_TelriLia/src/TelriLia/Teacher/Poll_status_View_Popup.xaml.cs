@@ -34,7 +34,7 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/poll/pollStatus?id=" + ID);
+                    var uri = new Uri(App.Server + "/School_API/api/poll/pollStatus?id=" + ID);
                     using (var client = new HttpClient())
                     {
                         var json = await client.GetStringAsync(uri);

@@ -211,7 +211,7 @@ namespace TelriLia
                 try
                 {
                     Student_login uid = _sqLiteConnection.Get<Student_login>(1);
-                    var url2 = new Uri("http://203.0.113.10/School_API/api/attendance/getRfidAttend?studid=" + uid.user_id);
+                    var url2 = new Uri(App.Server + "/School_API/api/attendance/getRfidAttend?studid=" + uid.user_id);
 
                     using (HttpClient client1 = new HttpClient())
                     {

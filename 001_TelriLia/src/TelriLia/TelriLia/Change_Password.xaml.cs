@@ -1,5 +1,4 @@
 using TelriLia.Classes.DATA;
-using TelriLia.Classes.Sql;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
@@ -61,7 +60,7 @@ namespace TelriLia
                                 };
 
                                 ExpandoObject x = new ExpandoObject();
-                                Uri uri = new Uri("http://203.0.113.10/Quasarex_API/api/changePassword/");
+                                Uri uri = new Uri(App.Server + "/Quasarex_API/api/changePassword/");
                                 string json = JsonConvert.SerializeObject(p);
                                 var r = await new HttpClient().PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
                                 var jsonString = await r.Content.ReadAsStringAsync();

@@ -1,16 +1,5 @@
 using System;
 using TelriLia.Classes;
-using TelriLia.Views;
-using TelriLia.Views.Chat;
-using TelriLia.Views.Donation;
-using TelriLia.Views.Infromation;
-using TelriLia.Views.MyAccount;
-using TelriLia.Views.OnlineTraining;
-using TelriLia.Views.Paid_Tutionals.AddPID;
-using TelriLia.Views.Paid_Tutionals.PIDs;
-using TelriLia.Views.Paid_Tutionals.ViewPIDs;
-using TelriLia.Views.Scholorship;
-using TelriLia.Views.TuitionRequest;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

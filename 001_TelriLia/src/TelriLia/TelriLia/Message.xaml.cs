@@ -211,7 +211,7 @@ namespace TelriLia
                 await UPDATEALL_SQL();
                 try
                 {
-                    System.Uri uri = new System.Uri("http://203.0.113.10/Quasarex_API/api/chatRetrieval?from_id=" + data.user_id + "&to_id=" + To_ID_Global + "");
+                    System.Uri uri = new System.Uri(App.Server + "/Quasarex_API/api/chatRetrieval?from_id=" + data.user_id + "&to_id=" + To_ID_Global + "");
                     using (var client = new System.Net.Http.HttpClient())
                     {
                         var data_Send = await client.GetStringAsync(uri);
@@ -371,7 +371,7 @@ namespace TelriLia
                         c.stud_id = "";
                         c.to_id = To_ID_Global;
                         c.user_id = From_ID_Global;
-                        var uri = new System.Uri("http://203.0.113.10/Quasarex_API/api/teacherComm/");
+                        var uri = new System.Uri(App.Server + "/Quasarex_API/api/teacherComm/");
                         var obj = JsonConvert.SerializeObject(c);
                         var client = new System.Net.Http.HttpClient();
                         var httpResponse = await client.PostAsync(uri, new StringContent(obj, Encoding.UTF8,
@@ -548,7 +548,7 @@ namespace TelriLia
                     });
 
                     SendMsg_Text.Text = "";
-                    var uri = new System.Uri("http://203.0.113.10/Quasarex_API/api/teacherComm/");
+                    var uri = new System.Uri(App.Server + "/Quasarex_API/api/teacherComm/");
                     var obj = JsonConvert.SerializeObject(d);
                     var client = new System.Net.Http.HttpClient();
                     var httpResponse = await client.PostAsync(uri, new StringContent(obj, Encoding.UTF8,
@@ -657,7 +657,7 @@ namespace TelriLia
             {
                 try
                 {
-                    System.Uri uri = new System.Uri("http://203.0.113.10/Quasarex_API/api/chatRetrievalForNewMsg?from_id=" + data_New.user_id + "&to_id=" + data.TO_ID_SQL + "");
+                    System.Uri uri = new System.Uri(App.Server + "/Quasarex_API/api/chatRetrievalForNewMsg?from_id=" + data_New.user_id + "&to_id=" + data.TO_ID_SQL + "");
                     using (var client = new System.Net.Http.HttpClient())
                     {
                         var data_Send = await client.GetStringAsync(uri);

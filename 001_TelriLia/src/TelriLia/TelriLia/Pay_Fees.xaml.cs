@@ -4,6 +4,9 @@ namespace TelriLia
 {
     public partial class Pay_Fees : ContentPage
     {
+        private Label Main_Amt, Com_Total_lbl, Non_Com_Total_lbl;
+        private ListView Compulsory_List, Non_Compulsory_List;
+
         private void InitializeComponent()
         {
             this.Title = "Pay Now";
@@ -92,7 +95,7 @@ namespace TelriLia
             {
                 HasUnevenRows = true,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(new NonCompulsoryFeeTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(new db { root = this }.LoadDataTemplate)
             };
 
             Non_Com_Total_lbl = new Label

@@ -50,7 +50,7 @@ namespace TelriLia
                 // ReSharper disable once InvertIf
                 if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                 {
-                    var url = new Uri("http://203.0.113.10/Sample_API/api/student?studid=" +
+                    var url = new Uri(App.Server + "/Sample_API/api/student?studid=" +
                                       data.user_id);
                     using (var client = new HttpClient())
                     {

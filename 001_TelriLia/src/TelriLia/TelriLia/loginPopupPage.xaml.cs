@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TelriLia.Classes.DATA;
 using System.Collections.ObjectModel;
-using TelriLia.Classes.ViewModel;
 using TelriLia.Teacher;
 
 using System.Net.Http;
@@ -68,7 +67,7 @@ namespace TelriLia
                     }
                     else if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                     {
-                        var uri = new Uri("http://203.0.113.10/School_API/api/getLogin?username=" + id + "&password=" + pwd);
+                        var uri = new Uri(App.Server + "/School_API/api/getLogin?username=" + id + "&password=" + pwd);
                         using (HttpClient client = new HttpClient())
                         {
                             var result = await client.GetStringAsync(uri);
@@ -109,7 +108,7 @@ namespace TelriLia
                                 else
                                 {
                                     string instr = obj.user_id.Substring(0, 7);
-                                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = obj.loginType, gov_Id = obj.user_name, user_id = obj.user_id, password = pwd, user_name = obj.name, form_name = form_save, photo_path = "http://203.0.113.10/School_portal" + obj.photo_path.Substring(2), INS_ID = instr });
+                                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = obj.loginType, gov_Id = obj.user_name, user_id = obj.user_id, password = pwd, user_name = obj.name, form_name = form_save, photo_path = App.Server + "/School_portal" + obj.photo_path.Substring(2), INS_ID = instr });
                                 }
                                 if (_sqLiteConnection.Get<Student_login>(1).LoginType == "1")
                                 {
@@ -149,7 +148,7 @@ namespace TelriLia
                 {
                     if (s.photo_path == null || s.photo_path == "")
                     {
-                        bytes = await client.GetByteArrayAsync("http://203.0.113.10/School_portal/dist/img/avatar04.png");
+                        bytes = await client.GetByteArrayAsync(App.Server + "/School_portal/dist/img/avatar04.png");
                     }
                     else
                     {
@@ -164,7 +163,7 @@ namespace TelriLia
                 string department = null;
                 string Gender = null;
                 string Dob = null;
-                var uri = new Uri("http://203.0.113.10/School_API/api/Staff?staffid=" + id);
+                var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + id);
                 using (HttpClient client = new HttpClient())
                 {
                     var result = await client.GetStringAsync(uri);
@@ -223,7 +222,7 @@ namespace TelriLia
                     }
                     String mon = getMonthName(DOB.Date.Month.ToString());
                     String dob = DOB.Date.Day + "-" + mon + "-" + DOB.Date.Year;
-                    var uri = new Uri("http://203.0.113.10/School_API/api/ForgotPassword?user_name=" + username.Text.Trim() + "&dob=" + dob + "&mobile=" + mob.Text.Trim());
+                    var uri = new Uri(App.Server + "/School_API/api/ForgotPassword?user_name=" + username.Text.Trim() + "&dob=" + dob + "&mobile=" + mob.Text.Trim());
                     int err = 0;
                     try
                     {
@@ -276,7 +275,7 @@ namespace TelriLia
                 {
                     if (s.photo_path == null || s.photo_path == "")
                     {
-                        bytes = await client.GetByteArrayAsync("http://203.0.113.10/School_portal/dist/img/avatar04.png");
+                        bytes = await client.GetByteArrayAsync(App.Server + "/School_portal/dist/img/avatar04.png");
                     }
                     else
                     {
@@ -293,7 +292,7 @@ namespace TelriLia
                 string Gender = null;
                 string Dob = null;
 
-                var uri = new Uri("http://203.0.113.10/School_API/api/student?studid=" + s.user_id);
+                var uri = new Uri(App.Server + "/School_API/api/student?studid=" + s.user_id);
                 using (HttpClient client = new HttpClient())
                 {
                     var result = await client.GetStringAsync(uri);

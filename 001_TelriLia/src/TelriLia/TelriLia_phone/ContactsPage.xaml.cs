@@ -75,7 +75,7 @@ namespace TelriLia
             {
                 if (checkConnection == "Connected")
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/teacherComm?user_id=" + data.user_id);
+                    var uri = new Uri(App.Server + "/School_API/api/teacherComm?user_id=" + data.user_id);
                     using (var client = new HttpClient())
                     {
                         var getInfo = await client.GetStringAsync(uri);

@@ -446,7 +446,7 @@ namespace TelriLia
                 {
                     XamarinFormsm.SQLite.Student_login ar_1 = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
 
-                    Uri address = new Uri("http://203.0.113.10/School_API/api/Event/all?id=" + ar_1.INS_ID);
+                    Uri address = new Uri(App.Server + "/School_API/api/Event/all?id=" + ar_1.INS_ID);
 
 
                     using (HttpClient client = new HttpClient())

@@ -17,7 +17,6 @@ using Plugin.Connectivity;
 
 namespace TelriLia
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Pay_Fees : ContentPage
     {
         private readonly SQLiteConnection _sqLiteConnection;
@@ -85,7 +84,7 @@ namespace TelriLia
 
                     Student_login Data = _sqLiteConnection.Get<Student_login>(1);
 
-                    Uri fee_uri = new Uri("http://203.0.113.10/School_API/api/studTransaction?studid=" + Data.user_id);
+                    Uri fee_uri = new Uri(App.Server + "/School_API/api/studTransaction?studid=" + Data.user_id);
                     using (var client = new HttpClient())
                     {
                         var content = await client.GetStringAsync(fee_uri);
@@ -339,7 +338,7 @@ namespace TelriLia
 
                         XamarinFormsm.SQLite.Student_login Data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
 
-                        Uri mcode_uri = new Uri("http://203.0.113.10/School_API/api/onlinepay?studid=" + Data.user_id);
+                        Uri mcode_uri = new Uri(App.Server + "/School_API/api/onlinepay?studid=" + Data.user_id);
                         using (var client = new HttpClient())
                         {
                             var mcode_content = await client.GetStringAsync(mcode_uri);
@@ -390,7 +389,7 @@ namespace TelriLia
 
                             #endregion
 
-                            Uri uri_check = new Uri("http://203.0.113.10/School_API/api/onlinepay/saveOnlinePay/");
+                            Uri uri_check = new Uri(App.Server + "/School_API/api/onlinepay/saveOnlinePay/");
                             string jSON_FORM_VAL = JsonConvert.SerializeObject(stud_p_D);
                             HttpClient stClient = new HttpClient();
                             var result = await stClient.PostAsync(uri_check, new StringContent(jSON_FORM_VAL, Encoding.UTF8, "text/json"));
@@ -406,7 +405,7 @@ namespace TelriLia
                             {
                                 string log_id = responJsonText.Split('|')[1].Replace('"', ' ').Trim();
 
-                                string ev = "http://payments.school.example/online_payment/dataFromEdu.aspx?" +
+                                string ev = App.Payments + "/online_payment/dataFromEdu.aspx?" +
                                     "name=" + name + "&" +
                                     "phone=" + parent_mob + "&" +
                                     "email=" + parent_email + "&" +

@@ -82,7 +82,7 @@ namespace TelriLia.Teacher
                 try
                 {
                     dt.Clear();
-                    Uri uri = new Uri("http://203.0.113.10/School_API/api/staffLog?ayid=&dated=" + date_push + "&staff_id=" + list.user_id);
+                    Uri uri = new Uri(App.Server + "/School_API/api/staffLog?ayid=&dated=" + date_push + "&staff_id=" + list.user_id);
                     using (var client = new HttpClient())
                     {
                         var content = await client.GetStringAsync(uri);

@@ -47,7 +47,7 @@ namespace TelriLia.Teacher
                     dt.Clear();
 
                     var url =
-                        new Uri("http://203.0.113.10/School_API/api/staffNotice/" + data.user_id + "?type=self");
+                        new Uri(App.Server + "/School_API/api/staffNotice/" + data.user_id + "?type=self");
 
                     using (var client = new HttpClient())
                     {
@@ -77,7 +77,7 @@ namespace TelriLia.Teacher
                             }
                             else
                             {
-                                datData.noticefileurl = "http://203.0.113.10/School_portal" + i.noticefileurl.Substring(2);
+                                datData.noticefileurl = App.Server + "/School_portal" + i.noticefileurl.Substring(2);
 
                                 datData.imgsrcDownload = "downloads.png";
                             }

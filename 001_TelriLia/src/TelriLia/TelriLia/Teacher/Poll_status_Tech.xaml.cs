@@ -48,7 +48,7 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                var uri = new Uri("http://203.0.113.10/School_API/api/poll/grvPollData?id=" + s_user1.user_id);
+                var uri = new Uri(App.Server + "/School_API/api/poll/grvPollData?id=" + s_user1.user_id);
                     using (var client = new HttpClient())
                     {
                         var json = await client.GetStringAsync(uri);

@@ -47,7 +47,7 @@ namespace TelriLia
                 {
                     dt.Clear();
                   var  _student_data = _sqLiteConnection.Get<Student_login>(1);
-                    Uri uri = new Uri("http://203.0.113.10/School_API/api/Event/" +  _student_data.INS_ID );
+                    Uri uri = new Uri(App.Server + "/School_API/api/Event/" +  _student_data.INS_ID );
                     using (var client = new HttpClient())
                     {
                         var result = await client.GetStringAsync(uri);

@@ -45,7 +45,7 @@ namespace TelriLia
             {
                 if (status == "Connected")
                 {
-                    var ustr = new Uri("http://203.0.113.10/School_API/api/notice/" + data.user_id + "?type=News");
+                    var ustr = new Uri(App.Server + "/School_API/api/notice/" + data.user_id + "?type=News");
                     using (var client = new HttpClient())
                     {
                         var response = await client.GetStringAsync(ustr);
@@ -59,7 +59,7 @@ namespace TelriLia
                             notice.noticedate = x.noticedate;
                             if (x.noticefileurl != null && x.noticefileurl != "")
                             {
-                                notice.noticefileurl = "http://203.0.113.10/School_portal" + x.noticefileurl.Substring(2);
+                                notice.noticefileurl = App.Server + "/School_portal" + x.noticefileurl.Substring(2);
                             }
                             notice.noticeid = x.noticeid;
                             notice.noticelink = x.noticelink;

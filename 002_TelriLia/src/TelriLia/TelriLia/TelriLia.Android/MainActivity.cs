@@ -12,7 +12,6 @@ namespace TelriLia.Droid
     using Xamarin.Forms.Platform.Android;
     using Android.Net;
 
-    using Java.Util;
     using Java.IO;
     using System.Threading.Tasks;
     using SQLite;

@@ -10,16 +10,12 @@ namespace TelriLia.Droid
     using Android.Content;
     using Android.Provider;
     using Android.Graphics;
-    using Android.Runtime;
 
     using TelriLia.interfaces;
     using Xamarin.Forms;
     using Java.Lang;
-    using Javax.Security.Auth;
 
-    using Android.Content.Res;
     using Java.IO;
-    using Java.Util;
 
     public class MediaService : Java.Lang.Object,IMediaService
     {

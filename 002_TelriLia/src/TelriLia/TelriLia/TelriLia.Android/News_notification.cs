@@ -9,7 +9,6 @@ namespace TelriLia.Droid
     using Android.Util;
     using System.Threading.Tasks;
     using System.Net.Http;
-    using Plugin.CurrentActivity;
     using System.Threading;
 
     using System.Collections.ObjectModel;
@@ -21,7 +20,6 @@ namespace TelriLia.Droid
 
     using Xamarin.Forms;
 
-    using PCLStorage;
 
     using SQLite;
     using XamarinFormsm.SQLite;
@@ -130,7 +128,7 @@ namespace TelriLia.Droid
             {
                 using (var client = new HttpClient())
                 {
-                    string resu = await client.GetStringAsync("http://203.0.113.10/Quasarex_API/api/notice/" + user_id() + "?type=News");
+                    string resu = await client.GetStringAsync(App.Server + "/Quasarex_API/api/notice/" + user_id() + "?type=News");
                     var resultData = JsonConvert.DeserializeObject<LocalNotice[]>(resu);
 
                     foreach (var data in resultData)
@@ -142,7 +140,7 @@ namespace TelriLia.Droid
 
                         if (data.noticefileurl != null && data.noticefileurl != "")
                         {
-                            dynData.noticefileurl ="http://203.0.113.10/Quasarex_portal" + data.noticefileurl.Substring(2);
+                            dynData.noticefileurl =App.Server + "/Quasarex_portal" + data.noticefileurl.Substring(2);
                         }
                         dynData.noticeid = data.noticeid;
                         dynData.noticelink = data.noticelink;
@@ -281,7 +279,7 @@ namespace TelriLia.Droid
 
                                                 var ss = ntype.Substring(2);
                                                 var name = ss.Substring(ss.LastIndexOf('/') + 1);
-                                                string imgUrl = "http://203.0.113.10/Quasarex_portal" + ss;
+                                                string imgUrl = App.Server + "/Quasarex_portal" + ss;
                                                 using (var client = new HttpClient())
                                                 {
                                                     bArray = await client.GetByteArrayAsync(imgUrl);

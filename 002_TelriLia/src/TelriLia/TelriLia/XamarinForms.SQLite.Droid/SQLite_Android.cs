@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(XamarinForms.SQLite.Droid.SQLite.SQLite_Android))]
 namespace XamarinForms.SQLite.Droid.SQLite
 {
     using global::SQLite;

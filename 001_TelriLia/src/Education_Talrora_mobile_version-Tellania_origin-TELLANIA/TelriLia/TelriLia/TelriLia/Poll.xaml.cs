@@ -42,7 +42,7 @@ namespace TelriLia
                 if (netwk == "Connected")
                 {
                     dt.Clear();
-                    Uri uri = new Uri("http://203.0.113.10/School_API/api/Poll/" + data.user_id);
+                    Uri uri = new Uri(App.Server + "/School_API/api/Poll/" + data.user_id);
                     using (var client = new HttpClient())
                     {
                         var result = await client.GetStringAsync(uri);
@@ -147,7 +147,7 @@ namespace TelriLia
                         dynamic obj = new ExpandoObject();
 
                         //Setup URI
-                        Uri url = new Uri("http://203.0.113.10/School_API/api/poll/SaveAnswer/");
+                        Uri url = new Uri(App.Server + "/School_API/api/poll/SaveAnswer/");
                         var httpClient = new HttpClient();
                         //Serialize
                         string sampleObject_str = JsonConvert.SerializeObject(sampleObject);
@@ -204,7 +204,7 @@ namespace TelriLia
                     if (netwk == "Connected")
                     {
                         dt.Clear();
-                        Uri uri = new Uri("http://203.0.113.10/School_API/api/Poll/" + data.user_id);
+                        Uri uri = new Uri(App.Server + "/School_API/api/Poll/" + data.user_id);
                         using (var client = new HttpClient())
                         {
                             var result = await client.GetStringAsync(uri);

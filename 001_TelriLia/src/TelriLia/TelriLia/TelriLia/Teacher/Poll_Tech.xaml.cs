@@ -136,7 +136,7 @@ namespace TelriLia.Teacher
                         poll.other_id = "";
                     }
 
-                    var uri = new Uri("http://203.0.113.10/School_API/api/Poll/");
+                    var uri = new Uri(App.Server + "/School_API/api/Poll/");
 
                     var json = JsonConvert.SerializeObject(poll);
                     HttpClient httpClient = new HttpClient();
@@ -212,7 +212,7 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/master/" + SQL_StLogin.INS_ID + "?ddID=medium");
+                    var uri = new Uri(App.Server + "/School_API/api/master/" + SQL_StLogin.INS_ID + "?ddID=medium");
                     using (var client = new HttpClient())
                     {
                         var response = await client.GetStringAsync(uri);
@@ -254,7 +254,7 @@ namespace TelriLia.Teacher
             if (status == "Connected")
             {
 
-                var uri = new Uri("http://203.0.113.10/School_API/api/master/" + medium.id + "?ddID=class");
+                var uri = new Uri(App.Server + "/School_API/api/master/" + medium.id + "?ddID=class");
                 using (var client = new HttpClient())
                 {
                     var response = await client.GetStringAsync(uri);
@@ -289,7 +289,7 @@ namespace TelriLia.Teacher
                 var status = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
                 if (status == "Connected")
                 {
-                    var uri = new Uri("http://203.0.113.10/School_API/api/master/" + SIC.id + "?ddID=subject");
+                    var uri = new Uri(App.Server + "/School_API/api/master/" + SIC.id + "?ddID=subject");
                     using (var client = new HttpClient())
                     {
                         var response = await client.GetStringAsync(uri);
@@ -307,7 +307,7 @@ namespace TelriLia.Teacher
                             await DisplayAlert("Notification", "No Data", "OK");
                         }
                     }
-                    uri = new Uri("http://203.0.113.10/School_API/api/master/" + SIC.id + "?ddID=division");
+                    uri = new Uri(App.Server + "/School_API/api/master/" + SIC.id + "?ddID=division");
                     using (var client = new HttpClient())
                     {
                         var response = await client.GetStringAsync(uri);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace TelriLia.Classes.DATA
 {
-    public class RFID_Attendance
+    namespace RFID_Attendance
     {
         public class Attendance
         {

@@ -1,6 +1,6 @@
 namespace TelriLia.Classes.DATA.TeacherData
 {
-	public class Attendance {
+	namespace Attendance {
 
 		public class YEAR
 

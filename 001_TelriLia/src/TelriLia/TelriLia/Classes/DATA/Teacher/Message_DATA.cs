@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace TelriLia.Classes.DATA.TeacherData
 {
-    public class Message
+    namespace Message
     {
         
         public class getContact_List_ChatHistory

@@ -1,6 +1,6 @@
 namespace TelriLia.Classes.DATA.TeacherData
 {
-    public class Notice
+    namespace Notice
     {
 
 		public class Medium

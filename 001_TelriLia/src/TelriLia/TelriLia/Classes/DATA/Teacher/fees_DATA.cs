@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace TelriLia.Classes.DATA.TeacherData
 {
-	public class fees
+	namespace fees
 	{
 
 		public class GetFees

@@ -31,7 +31,7 @@ namespace TelriLia.Teacher
 				try
 				{
 					var xxx = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
-					var uri = new Uri("http://203.0.113.10/School_API/api/master/" + xxx.INS_ID + "?ddID=year");
+					var uri = new Uri(App.Server + "/School_API/api/master/" + xxx.INS_ID + "?ddID=year");
 					using (var client = new HttpClient())
 					{
 						dt_year = JsonConvert.DeserializeObject<ObservableCollection<YEAR>>(await client.GetStringAsync(uri));
@@ -180,7 +180,7 @@ namespace TelriLia.Teacher
 						log_id = ""
 					};
 
-					var logUri = new Uri("http://203.0.113.10/School_API/api/staffLog/");
+					var logUri = new Uri(App.Server + "/School_API/api/staffLog/");
 					var jsonData = JsonConvert.SerializeObject(request);
 
 					var message = await new HttpClient().PostAsync(logUri, new StringContent(jsonData, Encoding.UTF8, "text/json"));

@@ -1,0 +1,43 @@
+using System.Threading.Tasks;
+
+[assembly: Xamarin.Forms.Dependency(typeof(TelriLia.Droid.SaveAndLoad))]
+namespace TelriLia.Droid
+{
+    using System;
+    using System.IO;
+
+    using Android.Content;
+
+    using TelriLia.interfaces;
+    using Xamarin.Forms;
+
+    public class SaveAndLoad : ISaveAndLoad
+    {
+        public string View(string filename)
+        {
+            Java.IO.File filepath = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/QUASAREX/Doc");
+            Java.IO.File file = new Java.IO.File(filepath, filename);
+            if (!file.Exists())
+            {
+                return "Not exist";
+            }
+
+            Forms.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.FromFile(file)));
+            return file.AbsolutePath;
+        }
+
+        public async Task SaveAndView(String filename, MemoryStream stream)
+        {
+            //save to local file and open it
+            Java.IO.File filepath = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/QUASAREX/Doc");
+            if (!filepath.Exists())
+            {
+                filepath.Mkdirs();
+            }
+            Java.IO.File file = new Java.IO.File(filepath, filename);
+            System.IO.File.WriteAllBytes(file.AbsolutePath, stream.ToArray());
+
+            Forms.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.FromFile(file)));
+        }
+    }
+}

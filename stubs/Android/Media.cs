@@ -1,0 +1,10 @@
+// Stand-in for Mono.Android's Android.Media: the default ringtone's Uri, as 002_TelriLia calls it.
+namespace Android.Media
+{
+    public enum RingtoneType { Ringtone = 1 }
+
+    public static class RingtoneManager
+    {
+        public static Android.Net.Uri GetDefaultUri(RingtoneType type) => new Android.Net.Uri("content://settings/system/ringtone");
+    }
+}
