@@ -65,7 +65,7 @@ namespace Phone
                     sb.AppendLine(pad + Name(t) + "time: " + t.Time); break;
                 case Calendar c:
                     sb.AppendLine(pad + Name(c) + "calendar [<] " + c.TitleLabel.Text + " [>]" + (c.SpecialDates == null ? "" : " " + string.Join(" ", c.SpecialDates.Select(s => s.Date.Day + ":" + s.BackgroundColor)))); return;
-                case Image i when i.StyleId != null || tap != "":
+                case Image i when i.Source != null || i.StyleId != null:
                     sb.AppendLine(pad + tap + Name(i) + "image: " + i.Source); break;
                 case ActivityIndicator a when a.IsRunning:
                     sb.AppendLine(pad + Name(a) + "(busy)"); break;

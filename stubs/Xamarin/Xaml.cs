@@ -66,7 +66,7 @@ namespace Xamarin.Forms.Xaml
                     return typeName == "String" ? typeof(string) : typeName == "Int32" ? typeof(int) : typeName == "Double" ? typeof(double) : typeName == "Boolean" ? typeof(bool) : null;
                 string clr = ns.StartsWith("clr-namespace:") ? ns.Substring(14).Split(';')[0] : "Xamarin.Forms";
                 var found = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
-                    .Select(a => a.GetType(clr + "." + typeName)).FirstOrDefault(t => t != null);
+                    .Select(a => a.GetType(clr + "." + typeName) ?? a.GetType(clr + "." + typeName + "`1")).FirstOrDefault(t => t != null);
                 return found ?? throw new InvalidOperationException("XAML type not found: " + clr + "." + typeName);
             }
 
@@ -75,10 +75,7 @@ namespace Xamarin.Forms.Xaml
                 var type = Resolve(e.Name, e);
                 if (type == typeof(string) || type.IsPrimitive) return Converter.To(e.Value.Trim(), type);
                 var typeArgs = (string)e.Attribute(X + "TypeArguments");
-                if (type == null && typeArgs == null) throw new InvalidOperationException("XAML type not found: " + e.Name);
-                if (typeArgs != null && !type.IsGenericType)
-                    type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(type.FullName + "`1")).First(t => t != null)
-                        .MakeGenericType(Resolve(Parse(typeArgs, e), e));
+                if (typeArgs != null) type = type.MakeGenericType(Resolve(Parse(typeArgs, e), e));
                 if (type.IsEnum) return Converter.To(e.Value.Trim(), type);
                 var argsElement = e.Element(X + "Arguments");
                 object obj;
