@@ -42,14 +42,13 @@ namespace Android.Content
 
         public Intent() { }
         public Intent(Context packageContext, System.Type type) { Component = type; }
-        public Intent(string action) { Action = action; }
-        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Intent(string action) { }
+        public Intent(string action, Android.Net.Uri uri) { Data = uri; }
 
-        public string Action { get; set; }
         public string Type { get; private set; }
         public Android.Net.Uri Data { get; private set; }
 
-        public Intent SetAction(string action) { Action = action; return this; }
+        public Intent SetAction(string action) { return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent PutExtra(string name, string[] value) { extras[name] = value; return this; }
         public Intent AddFlags(ActivityFlags flags) { this.flags |= flags; return this; }

@@ -7,7 +7,6 @@
 //   Launch(type)          the activity is made and gets OnCreate(null), then OnResume()
 //   Context.StartService  (the app) after the current callback: the service's one instance is made and
 //                         gets OnCreate the first time, then OnStartCommand every time
-//   Services              the running services
 //   Notifications         posted notifications (Id, Title, Text, Picture), oldest first; Notify with an id
 //                         already posted replaces that one, as Android does
 //   Request               the Intent an activity gave StartActivityForResult (the file chooser) while it waits
@@ -19,7 +18,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 using Android.Content;
 using Xamarin.Forms;
@@ -62,8 +60,6 @@ namespace Android.App
             }
             service.OnStartCommand(intent, 0, ++startId);
         });
-
-        public static Service[] Services { get { lock (gate) return running.Values.ToArray(); } }
 
         internal static void Post(int id, Android.App.Notification notification)
         {

@@ -17,23 +17,21 @@ namespace Xamarin.Forms
         public static BindableProperty Named(string name) => new BindableProperty { PropertyName = name };
     }
 
-    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+    public enum BindingMode { Default, TwoWay }
 
     public class Binding
     {
         public string Path { get; set; }
         public BindingMode Mode { get; set; }
-        public string StringFormat { get; set; }
         public Binding() { }
-        public Binding(string path, BindingMode mode = BindingMode.Default) { Path = path; Mode = mode; }
+        public Binding(string path) { Path = path; }
     }
 
-    public class BindableObject : INotifyPropertyChanged
+    public class BindableObject
     {
         object bindingContext;
         bool contextSet;
         internal readonly Dictionary<string, Binding> bindings = new Dictionary<string, Binding>();
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public object BindingContext
         {
@@ -43,20 +41,22 @@ namespace Xamarin.Forms
 
         internal void Inherit(object context) { if (!contextSet) SetContext(context); }
 
+        public event EventHandler BindingContextChanged;
+
         void SetContext(object value)
         {
+            bool changed = !ReferenceEquals(bindingContext, value);
             if (bindingContext is INotifyPropertyChanged old) old.PropertyChanged -= SourceChanged;
             bindingContext = value;
             if (value is INotifyPropertyChanged now) now.PropertyChanged += SourceChanged;
             ApplyBindings();
-            OnBindingContextChanged();
+            if (changed) BindingContextChanged?.Invoke(this, EventArgs.Empty);
             foreach (var child in LogicalChildren()) child.Inherit(value);
         }
 
         void SourceChanged(object sender, PropertyChangedEventArgs e) => ApplyBindings();
 
         internal virtual IEnumerable<BindableObject> LogicalChildren() { yield break; }
-        protected virtual void OnBindingContextChanged() { }
 
         public void SetBinding(BindableProperty property, string path) => SetBinding(property, new Binding(path));
         public void SetBinding(BindableProperty property, Binding binding)
@@ -64,9 +64,6 @@ namespace Xamarin.Forms
             bindings[property.PropertyName] = binding;
             ApplyBindings();
         }
-
-        public void SetValue(BindableProperty property, object value) => SetProperty(property.PropertyName, value);
-        public object GetValue(BindableProperty property) => GetType().GetProperty(property.PropertyName)?.GetValue(this);
 
         internal static object Walk(object source, string path)
         {
@@ -85,7 +82,6 @@ namespace Xamarin.Forms
             {
                 if (bindingContext == null) continue;
                 var value = Walk(bindingContext, b.Value.Path);
-                if (b.Value.StringFormat != null && value != null) value = string.Format(b.Value.StringFormat, value);
                 SetProperty(b.Key, value);
             }
         }
@@ -99,7 +95,6 @@ namespace Xamarin.Forms
 
         protected virtual void OnPropertyChanged(string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             // two-way bindings write the control's value back to its row
             if (propertyName != null && bindingContext != null && bindings.TryGetValue(propertyName, out var b) && b.Mode == BindingMode.TwoWay)
             {
@@ -114,8 +109,6 @@ namespace Xamarin.Forms
     {
         public Element Parent { get; set; }
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
-        internal string XName;
         internal Dictionary<string, object> NameScope;
 
         public object FindByName(string name)
@@ -151,7 +144,6 @@ namespace Xamarin.Forms
         public double Scale { get; set; } = 1;
         public double TranslationX { get; set; }
         public double TranslationY { get; set; }
-        public double Rotation { get; set; }
         public double AnchorX { get; set; } = 0.5;
         public double AnchorY { get; set; } = 0.5;
         public double X { get; private set; }
@@ -160,44 +152,31 @@ namespace Xamarin.Forms
         public double Height { get; private set; } = -1;
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
         public Style Style { get; set; }
-        public bool IsFocused { get; private set; }
         INavigation navigation;
         /// <summary>A view navigates with the page that holds it.</summary>
         public INavigation Navigation { get => navigation ?? (Parent as VisualElement)?.Navigation ?? new NavigationProxy(this); internal set => navigation = value; }
         public event EventHandler<FocusEventArgs> Focused;
         public event EventHandler<FocusEventArgs> Unfocused;
-        public event EventHandler SizeChanged;
 
-        public bool Focus() { IsFocused = true; Focused?.Invoke(this, new FocusEventArgs(this, true)); return true; }
-        public void Unfocus() { IsFocused = false; Unfocused?.Invoke(this, new FocusEventArgs(this, false)); }
+        public bool Focus() { Focused?.Invoke(this, new FocusEventArgs()); return true; }
 
         /// <summary>The platform lays the element out at a size (pages at the phone's screen size).</summary>
         public void Layout(double width, double height)
         {
             Width = width; Height = height;
             OnSizeAllocated(width, height);
-            SizeChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void OnSizeAllocated(double width, double height) { }
 
         public Task<bool> ScaleTo(double scale, uint length = 250, Easing easing = null) { Scale = scale; return Task.FromResult(true); }
-        public Task<bool> FadeTo(double opacity, uint length = 250, Easing easing = null) { Opacity = opacity; return Task.FromResult(true); }
-        public Task<bool> TranslateTo(double x, double y, uint length = 250, Easing easing = null) { TranslationX = x; TranslationY = y; return Task.FromResult(true); }
-        public Task<bool> RotateTo(double rotation, uint length = 250, Easing easing = null) { Rotation = rotation; return Task.FromResult(true); }
     }
 
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement element, bool isFocused) { VisualElement = element; IsFocused = isFocused; }
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
-    }
+    public class FocusEventArgs : EventArgs { }
 
     public class Easing
     {
-        public static readonly Easing Linear = new Easing(), BounceOut = new Easing(), BounceIn = new Easing(),
-            SpringIn = new Easing(), SpringOut = new Easing(), SinIn = new Easing(), SinOut = new Easing(), CubicIn = new Easing(), CubicOut = new Easing();
+        public static readonly Easing BounceOut = new Easing(), BounceIn = new Easing(), SpringIn = new Easing(), SinIn = new Easing();
     }
 
     public class View : VisualElement
@@ -218,17 +197,8 @@ namespace Xamarin.Forms
 
     public class TapGestureRecognizer : GestureRecognizer
     {
-        public int NumberOfTapsRequired { get; set; } = 1;
         public event EventHandler Tapped;
-        public System.Windows.Input.ICommand Command { get; set; }
-        public object CommandParameter { get; set; }
-        public void SendTapped(View sender) { Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter)); Command?.Execute(CommandParameter); }
-    }
-
-    public class TappedEventArgs : EventArgs
-    {
-        public TappedEventArgs(object parameter) { Parameter = parameter; }
-        public object Parameter { get; }
+        public void SendTapped(View sender) { Tapped?.Invoke(sender, EventArgs.Empty); }
     }
 
     public class PinchGestureRecognizer : GestureRecognizer { public event EventHandler<PinchGestureUpdatedEventArgs> PinchUpdated; }
@@ -245,5 +215,5 @@ namespace Xamarin.Forms
         public double TotalY { get; }
         public GestureStatus StatusType { get; }
     }
-    public enum GestureStatus { Started, Running, Completed, Canceled }
+    public enum GestureStatus { Started, Running, Completed }
 }

@@ -22,8 +22,6 @@ namespace Xamarin.Forms
         public static readonly List<Page> Modals = new List<Page>();
         public static readonly List<Page> Popups = new List<Page>();
         public static readonly List<Alert> Alerts = new List<Alert>();
-        /// <summary>The phone's browser: loads a WebView's source and raises its navigation events.</summary>
-        public static Action<WebView> Browse;
         /// <summary>Links and files the app opens outside itself.</summary>
         public static readonly List<string> Opened = new List<string>();
         static List<Page> shown = new List<Page>();
@@ -50,7 +48,6 @@ namespace Xamarin.Forms
                     case NavigationPage n: Walk(n.CurrentPage); break;
                     case MasterDetailPage m: Walk(m.Master); Walk(m.Detail); break;
                     case TabbedPage t: Walk(t.CurrentPage); break;
-                    case CarouselPage c: Walk(c.CurrentPage); break;
                 }
             }
             Walk(Modals.LastOrDefault() ?? Application.Current?.MainPage);
@@ -89,19 +86,14 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum TargetPlatform { Other, iOS, Android, WinPhone, Windows }
+    public enum TargetPlatform { Android }
 
     public static class Device
     {
         internal static int Generation;
-        public const string iOS = "iOS", Android = "Android", UWP = "UWP";
-        public static string RuntimePlatform => Android;
         public static TargetPlatform OS => TargetPlatform.Android;
         public static T OnPlatform<T>(T iOS, T Android, T WinPhone) => Android;
-        public static void BeginInvokeOnMainThread(Action action) => MainLoop.Current.Post(action);
-        public static void OpenUri(Uri uri) => Host.Opened.Add(uri.ToString());
         public static double GetNamedSize(NamedSize size, Type targetElementType) => size == NamedSize.Large ? 22 : size == NamedSize.Medium ? 18 : size == NamedSize.Small ? 14 : 12;
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
 
         /// <summary>Runs callback on the main loop every interval while it returns true.</summary>
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
@@ -123,32 +115,27 @@ namespace Xamarin.Forms
         public Type Implementor { get; }
     }
 
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
-
     public static class DependencyService
     {
         static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
 
-        public static T Get<T>(DependencyFetchTarget target = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
-            if (target == DependencyFetchTarget.GlobalInstance && instances.TryGetValue(typeof(T), out var found)) return (T)found;
+            if (instances.TryGetValue(typeof(T), out var found)) return (T)found;
             var type = AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(a => a.GetCustomAttributes<DependencyAttribute>())
                 .Select(d => d.Implementor).FirstOrDefault(t => typeof(T).IsAssignableFrom(t));
             if (type == null) return null;
             var instance = (T)Activator.CreateInstance(type);
-            if (target == DependencyFetchTarget.GlobalInstance) instances[typeof(T)] = instance;
+            instances[typeof(T)] = instance;
             return instance;
         }
 
-        public static void Register<T>() where T : class => instances.Remove(typeof(T));
         internal static void Reset() => instances.Clear();
     }
 
     public class Style
     {
-        public Style() { }
-        public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
     }
@@ -165,18 +152,7 @@ namespace Xamarin.Forms
     {
         public T iOS { get; set; }
         public T Android { get; set; }
-        public T WinPhone { get; set; }
         public static implicit operator T(OnPlatform<T> onPlatform) => onPlatform.Android;
-    }
-
-    public class Command : System.Windows.Input.ICommand
-    {
-        readonly Action<object> execute;
-        public Command(Action execute) { this.execute = _ => execute(); }
-        public Command(Action<object> execute) { this.execute = execute; }
-        public event EventHandler CanExecuteChanged;
-        public bool CanExecute(object parameter) => true;
-        public void Execute(object parameter) => execute(parameter);
     }
 }
 

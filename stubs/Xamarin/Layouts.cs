@@ -3,15 +3,13 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
     public struct Color
     {
         public double R, G, B, A;
-        public bool IsDefault;
-        public Color(double r, double g, double b, double a = 1) { R = r; G = g; B = b; A = a; IsDefault = false; }
+        public Color(double r, double g, double b, double a = 1) { R = r; G = g; B = b; A = a; }
         public static Color FromHex(string hex)
         {
             hex = hex.TrimStart('#');
@@ -22,13 +20,10 @@ namespace Xamarin.Forms
         }
         public static Color FromRgb(int r, int g, int b) => new Color(r / 255.0, g / 255.0, b / 255.0);
         public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
-        public static readonly Color Default = new Color { IsDefault = true, A = -1 };
         public static readonly Color Transparent = new Color(1, 1, 1, 0);
-        public static readonly Color White = new Color(1, 1, 1), Black = new Color(0, 0, 0), Red = new Color(1, 0, 0),
-            Green = new Color(0, 0.5, 0), Blue = new Color(0, 0, 1), Gray = new Color(0.5, 0.5, 0.5), Yellow = new Color(1, 1, 0),
-            Orange = new Color(1, 0.65, 0), LightGray = new Color(0.83, 0.83, 0.83), DarkGray = new Color(0.66, 0.66, 0.66),
-            Purple = new Color(0.5, 0, 0.5), LightGreen = new Color(0.56, 0.93, 0.56), Accent = new Color(0.2, 0.4, 0.8);
-        public override string ToString() => IsDefault ? "Default" : $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
+        public static readonly Color White = new Color(1, 1, 1), Black = new Color(0, 0, 0),
+            Blue = new Color(0, 0, 1), Gray = new Color(0.5, 0.5, 0.5), Accent = new Color(0.2, 0.4, 0.8);
+        public override string ToString() => $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
         public static bool operator ==(Color a, Color b) => a.R == b.R && a.G == b.G && a.B == b.B && a.A == b.A;
         public static bool operator !=(Color a, Color b) => !(a == b);
         public override bool Equals(object o) => o is Color c && c == this;
@@ -50,17 +45,7 @@ namespace Xamarin.Forms
         public Point(double x, double y) { X = x; Y = y; }
     }
 
-    public struct Size
-    {
-        public double Width, Height;
-        public Size(double w, double h) { Width = w; Height = h; }
-    }
-
-    public struct Rectangle
-    {
-        public double X, Y, Width, Height;
-        public Rectangle(double x, double y, double w, double h) { X = x; Y = y; Width = w; Height = h; }
-    }
+    public struct Size { }
 
     public enum LayoutAlignment { Start, Center, End, Fill }
 
@@ -81,7 +66,6 @@ namespace Xamarin.Forms
         public double Value; public GridUnitType GridUnitType;
         public GridLength(double value, GridUnitType type = GridUnitType.Absolute) { Value = value; GridUnitType = type; }
         public static readonly GridLength Auto = new GridLength(1, GridUnitType.Auto), Star = new GridLength(1, GridUnitType.Star);
-        public static implicit operator GridLength(double v) => new GridLength(v);
     }
 
     public class RowDefinition { public GridLength Height { get; set; } = GridLength.Star; }
@@ -109,7 +93,6 @@ namespace Xamarin.Forms
     public abstract class Layout : View
     {
         public Thickness Padding { get; set; }
-        public bool IsClippedToBounds { get; set; }
         public abstract IEnumerable<View> Views { get; }
         internal override IEnumerable<BindableObject> LogicalChildren() => base.LogicalChildren().Concat(Views);
     }
@@ -127,20 +110,13 @@ namespace Xamarin.Forms
         public double Spacing { get; set; } = 6;
     }
 
-    public class AbsoluteLayout : Layout<View>
-    {
-        public static void SetLayoutBounds(BindableObject view, Rectangle bounds) { }
-        public static void SetLayoutFlags(BindableObject view, AbsoluteLayoutFlags flags) { }
-    }
-
-    [Flags] public enum AbsoluteLayoutFlags { None = 0, All = -1, PositionProportional = 12, SizeProportional = 3 }
+    public class AbsoluteLayout : Layout<View> { }
 
     public class Grid : Layout<View>
     {
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<BindableObject, int[]> cells = new System.Runtime.CompilerServices.ConditionalWeakTable<BindableObject, int[]>();
-        public static readonly BindableProperty RowProperty = BindableProperty.Named("Row"), ColumnProperty = BindableProperty.Named("Column"),
-            RowSpanProperty = BindableProperty.Named("RowSpan"), ColumnSpanProperty = BindableProperty.Named("ColumnSpan"),
-            RowSpacingProperty = BindableProperty.Named(nameof(RowSpacing)), ColumnSpacingProperty = BindableProperty.Named(nameof(ColumnSpacing));
+        public static readonly BindableProperty RowProperty = BindableProperty.Named("Row"),
+            RowSpacingProperty = BindableProperty.Named(nameof(RowSpacing));
         public RowDefinitionCollection RowDefinitions { get; set; } = new RowDefinitionCollection();
         public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new ColumnDefinitionCollection();
         public double RowSpacing { get; set; } = 6;
@@ -150,8 +126,6 @@ namespace Xamarin.Forms
         public static void SetColumn(BindableObject b, int v) => Cell(b)[1] = v;
         public static void SetRowSpan(BindableObject b, int v) => Cell(b)[2] = v;
         public static void SetColumnSpan(BindableObject b, int v) => Cell(b)[3] = v;
-        public static int GetRow(BindableObject b) => Cell(b)[0];
-        public static int GetColumn(BindableObject b) => Cell(b)[1];
     }
 
     public class ContentView : Layout
@@ -165,19 +139,15 @@ namespace Xamarin.Forms
     {
         public bool HasShadow { get; set; }
         public Color OutlineColor { get; set; }
-        public Color BorderColor { get; set; }
-        public float CornerRadius { get; set; }
     }
 
     public class ScrollView : ContentView
     {
         public ScrollOrientation Orientation { get; set; }
-        public Task ScrollToAsync(double x, double y, bool animated) => Task.CompletedTask;
-        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => Task.CompletedTask;
     }
 
-    public enum ScrollOrientation { Vertical, Horizontal, Both }
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
+    public enum ScrollOrientation { Vertical }
+    public enum ScrollToPosition { End }
 }
 
 namespace Xamarin.Forms

@@ -2,7 +2,6 @@
 // (the phone's network switch), Plugin.FilePicker (answered by the phone), ImageCircle and XamForms.Controls.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -12,16 +11,12 @@ namespace Rg.Plugins.Popup.Pages
     {
         public Animations.ScaleAnimation Animation { get; set; }
         public bool CloseWhenBackgroundIsClicked { get; set; } = true;
-        public bool HasSystemPadding { get; set; } = true;
-        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
-        protected virtual void OnAppearingAnimationEnd() { }
-        protected virtual void OnDisappearingAnimationBegin() { }
     }
 }
 
 namespace Rg.Plugins.Popup.Enums
 {
-    public enum MoveAnimationOptions { Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center, Bottom }
 }
 
 namespace Rg.Plugins.Popup.Animations
@@ -33,10 +28,7 @@ namespace Rg.Plugins.Popup.Animations
         public double ScaleIn { get; set; }
         public double ScaleOut { get; set; }
         public uint DurationIn { get; set; }
-        public uint DurationOut { get; set; }
         public Easing EasingIn { get; set; }
-        public Easing EasingOut { get; set; }
-        public bool HasBackgroundAnimation { get; set; }
     }
 }
 
@@ -46,7 +38,6 @@ namespace Rg.Plugins.Popup.Services
 
     public interface IPopupNavigation
     {
-        IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
         Task PopAllAsync(bool animate = true);
@@ -57,15 +48,10 @@ namespace Rg.Plugins.Popup.Services
     public class PopupNavigation : IPopupNavigation
     {
         public static IPopupNavigation Instance { get; } = new PopupNavigation();
-        public IReadOnlyList<PopupPage> PopupStack => Host.Popups.OfType<PopupPage>().ToList();
         public Task PushAsync(PopupPage page, bool animate = true) { Host.Popups.Add(page); Host.Changed(); return Task.CompletedTask; }
         public Task PopAsync(bool animate = true) { if (Host.Popups.Count > 0) Host.Popups.RemoveAt(Host.Popups.Count - 1); Host.Changed(); return Task.CompletedTask; }
         public Task PopAllAsync(bool animate = true) { Host.Popups.Clear(); Host.Changed(); return Task.CompletedTask; }
         public Task RemovePageAsync(PopupPage page, bool animate = true) { if (Host.Popups.Remove(page)) Host.Changed(); return Task.CompletedTask; }
-        public static Task PushAsync(PopupPage page, bool animate = true, bool _ = true) => Instance.PushAsync(page, animate);
-        public static Task PopAsync(bool animate = true, bool _ = true) => Instance.PopAsync(animate);
-        public static Task PopAllAsync(bool animate = true, bool _ = true) => Instance.PopAllAsync(animate);
-        public static Task RemovePageAsync(PopupPage page, bool animate = true, bool _ = true) => Instance.RemovePageAsync(page, animate);
     }
 }
 
@@ -83,15 +69,10 @@ namespace Rg.Plugins.Popup.Extensions
     }
 }
 
-namespace Plugin.Connectivity.Abstractions
-{
-    public interface IConnectivity { bool IsConnected { get; } }
-}
-
 namespace Plugin.Connectivity
 {
     /// <summary>The phone's network switch (`net on|off`).</summary>
-    public class CrossConnectivity : Abstractions.IConnectivity
+    public class CrossConnectivity
     {
         public static CrossConnectivity Current { get; } = new CrossConnectivity();
         public bool IsConnected { get; set; } = true;
@@ -102,13 +83,10 @@ namespace Plugin.FilePicker.Abstractions
 {
     public class FileData
     {
-        public FileData(string filePath, string fileName, byte[] dataArray) { FilePath = filePath; FileName = fileName; DataArray = dataArray; }
-        public string FilePath { get; }
+        public FileData(string fileName, byte[] dataArray) { FileName = fileName; DataArray = dataArray; }
         public string FileName { get; }
         public byte[] DataArray { get; }
     }
-
-    public interface IFilePicker { Task<FileData> PickFile(); }
 }
 
 namespace Plugin.FilePicker
@@ -116,7 +94,7 @@ namespace Plugin.FilePicker
     using Plugin.FilePicker.Abstractions;
 
     /// <summary>The file chooser: the phone answers it with a path (`file PATH`), or cancels with null.</summary>
-    public class CrossFilePicker : IFilePicker
+    public class CrossFilePicker
     {
         public static CrossFilePicker Current { get; } = new CrossFilePicker();
         public TaskCompletionSource<string> Pending { get; private set; }
@@ -128,19 +106,14 @@ namespace Plugin.FilePicker
             var path = await Pending.Task;
             MainLoop.Current.Waiting--;
             Pending = null;
-            return path == null ? null : new FileData(path, System.IO.Path.GetFileName(path), System.IO.File.ReadAllBytes(path));
+            return path == null ? null : new FileData(System.IO.Path.GetFileName(path), System.IO.File.ReadAllBytes(path));
         }
     }
 }
 
 namespace ImageCircle.Forms.Plugin.Abstractions
 {
-    public class CircleImage : Image
-    {
-        public Color BorderColor { get; set; }
-        public int BorderThickness { get; set; }
-        public Color FillColor { get; set; }
-    }
+    public class CircleImage : Image { }
 }
 
 namespace XamForms.Controls
@@ -151,12 +124,10 @@ namespace XamForms.Controls
         public DateTime Date { get; set; }
         public Color TextColor { get; set; }
         public Color BackgroundColor { get; set; }
-        public Color BorderColor { get; set; }
-        public int BorderWidth { get; set; }
         public bool Selectable { get; set; }
     }
 
-    public class DateTimeEventArgs : EventArgs { public DateTime DateTime { get; set; } }
+    public class DateTimeEventArgs : EventArgs { }
 
     /// <summary>A month calendar: its title reads the shown month ("MMM yyyy"), the arrows change it,
     /// a clicked date becomes SelectedDate; special dates are the colours the app gives to days.</summary>
@@ -166,8 +137,8 @@ namespace XamForms.Controls
         public Calendar()
         {
             TitleLabel = new Label(); TitleLeftArrow = new Button { Text = "<" }; TitleRightArrow = new Button { Text = ">" };
-            TitleLeftArrow.Clicked += (s, e) => { StartDate = StartDate.AddMonths(-1); LeftArrowClicked?.Invoke(this, new DateTimeEventArgs { DateTime = StartDate }); };
-            TitleRightArrow.Clicked += (s, e) => { StartDate = StartDate.AddMonths(1); RightArrowClicked?.Invoke(this, new DateTimeEventArgs { DateTime = StartDate }); };
+            TitleLeftArrow.Clicked += (s, e) => { StartDate = StartDate.AddMonths(-1); LeftArrowClicked?.Invoke(this, new DateTimeEventArgs()); };
+            TitleRightArrow.Clicked += (s, e) => { StartDate = StartDate.AddMonths(1); RightArrowClicked?.Invoke(this, new DateTimeEventArgs()); };
             Content = new StackLayout { Children = { TitleLeftArrow, TitleLabel, TitleRightArrow } };
             StartDate = startDate;
         }
@@ -193,7 +164,7 @@ namespace XamForms.Controls
         public void SendDateClicked(DateTime date)
         {
             SelectedDate = date;
-            DateClicked?.Invoke(this, new DateTimeEventArgs { DateTime = date });
+            DateClicked?.Invoke(this, new DateTimeEventArgs());
         }
     }
 }

@@ -11,20 +11,18 @@ using System.Xml.Linq;
 
 namespace Xamarin.Forms.Xaml
 {
-    public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly | AttributeTargets.Module)]
     public class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationAttribute(XamlCompilationOptions options) { XamlCompilationOptions = options; }
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+        public XamlCompilationAttribute(XamlCompilationOptions options) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class XamlFilePathAttribute : Attribute
     {
-        public XamlFilePathAttribute(string filePath = "") { FilePath = filePath; }
-        public string FilePath { get; }
+        public XamlFilePathAttribute(string filePath) { }
     }
 
     public static class Extensions
@@ -117,7 +115,7 @@ namespace Xamarin.Forms.Xaml
                     {
                         if (a.Name.LocalName == "Name" && obj is Element named && scope != null)
                         {
-                            scope.NameScope[a.Value] = obj; named.XName = a.Value; named.StyleId = a.Value;
+                            scope.NameScope[a.Value] = obj; named.StyleId = a.Value;
                         }
                         continue;
                     }
@@ -206,7 +204,6 @@ namespace Xamarin.Forms.Xaml
                             if (kv.Length == 1) binding.Path = kv[0].Trim();
                             else if (kv[0].Trim() == "Path") binding.Path = kv[1].Trim();
                             else if (kv[0].Trim() == "Mode") binding.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), kv[1].Trim());
-                            else if (kv[0].Trim() == "StringFormat") binding.StringFormat = kv[1].Trim().Trim('\'');
                         }
                         if (obj is BindableObject b) b.SetBinding(BindableProperty.Named(name), binding);
                         return;
@@ -251,7 +248,7 @@ namespace Xamarin.Forms.Xaml
             if (!(value is string s)) return type.IsPrimitive || type == typeof(decimal) ? System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture) : To(value.ToString(), type);
             s = s.Trim();
             if (type.IsEnum) return Enum.Parse(type, s.Replace(" ", ""), true);
-            if (type == typeof(double) && Enum.TryParse<NamedSize>(s, out var named)) return Device.GetNamedSize(named, (Type)null);
+            if (type == typeof(double) && Enum.GetNames(typeof(NamedSize)).Contains(s) && Enum.TryParse<NamedSize>(s, out var named)) return Device.GetNamedSize(named, (Type)null);
             if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
             if (type == typeof(DateTime)) return DateTime.Parse(s, CultureInfo.InvariantCulture);
             if (type == typeof(TimeSpan)) return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
@@ -263,7 +260,6 @@ namespace Xamarin.Forms.Xaml
                 var n = Numbers();
                 return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
             }
-            if (type == typeof(Rectangle)) { var n = Numbers(); return new Rectangle(n[0], n[1], n[2], n[3]); }
             if (type == typeof(GridLength))
             {
                 if (s == "Auto") return GridLength.Auto;
