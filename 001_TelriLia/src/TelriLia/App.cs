@@ -20,14 +20,7 @@ namespace TelriLia
         {
             _sqLiteConnection = DependencyService.Get<ISQLite>().GetConnection();
 
-            String after = "Student_login";
-            if (!_sqLiteConnection.GetTableInfo(after).Any())
-            {
-                _sqLiteConnection.CreateTable<Student_login>();
-                _sqLiteConnection.Insert(new Student_login() { user_id = "hello" });
-            }
-
-            Student_login obj = _sqLiteConnection.Find<Student_login>(1);
+            Student_login obj = _sqLiteConnection.GetTableInfo("Student_login").Any() ? _sqLiteConnection.Find<Student_login>(1) : null;
             if (obj == null || obj.user_id == "hello")
             {
                 var GoToLoginPage = new NavigationPage(new Login());
