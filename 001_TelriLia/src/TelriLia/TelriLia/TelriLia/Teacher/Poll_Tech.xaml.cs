@@ -175,7 +175,7 @@ namespace TelriLia.Teacher
                     Act.IsVisible = false;
                     ActLbl.IsVisible = false;
                     await DisplayAlert("Notification", "No Internet", "OK");
-                    Application.Current.MainPage = new MainPage();
+                    Application.Current.MainPage = new MainPage_Tech();
                 }
             }
             catch (Exception E)
