@@ -2,9 +2,9 @@
 // answer (Poll/{user_id}, "No Data" when none), an answer (POST poll/SaveAnswer/), a teacher's polls
 // (poll/grvPollData?id=) and a poll's counts (poll/pollStatus?id=).
 //
-// Who a poll is for (poll_access): "Other" - the students whose medium, class, division or subject names
-// include every name in other_id ("div,subject" or one name); an access naming "All" or "Student" - every
-// student; any other (staff) - no student. The counts: per option, the answers given; the share is of all
+// Who a poll is for: the app posts poll_access "Other" with other_id the names picked ("div,subject" or one
+// name, or none): the students whose medium, class, division or subject names include every name in other_id
+// (every student when it names none). The counts: per option, the answers given; the share is of all
 // answers given; total_in_Poll is the number of students the poll is for.
 public static class Polls
 {
@@ -71,15 +71,9 @@ public static class Polls
 
     public static bool Reaches(Db db, Poll p, Student s)
     {
-        var access = p.access.ToLower();
-        if (access.Contains("other"))
-        {
-            var c = db.ClassOf(s);
-            var names = new[] { db.MediumOf(s).name, c.name, db.Div(s.div_id).name }
-                .Concat(db.subjects.Where(x => x.class_id == c.id).Select(x => x.name)).Select(n => n.ToLower()).ToList();
-            var wanted = Ask.Ids(p.other_id);
-            return wanted.Count > 0 && wanted.All(w => names.Contains(w.ToLower()));
-        }
-        return access.Contains("all") || access.Contains("student");
+        var c = db.ClassOf(s);
+        var names = new[] { db.MediumOf(s).name, c.name, db.Div(s.div_id).name }
+            .Concat(db.subjects.Where(x => x.class_id == c.id).Select(x => x.name)).ToList();
+        return Ask.Ids(p.other_id).All(w => names.Contains(w));
     }
 }
