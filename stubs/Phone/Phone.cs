@@ -97,10 +97,10 @@ namespace Phone
             return "not tappable: " + target;
         }
 
-        string Pick(string rest)
+        string Pick(string rest, Element within = null)
         {
             var (name, value) = Split(rest);
-            switch (global::Phone.Screen.Find(name))
+            switch (global::Phone.Screen.Find(name, within))
             {
                 case Picker p:
                     int index = p.Items.IndexOf(value);
@@ -122,7 +122,7 @@ namespace Phone
             if (!(global::Phone.Screen.Find(p[0]) is ListView list)) return "no list " + p[0];
             int n = int.Parse(p[1]) - 1;
             if (n < 0 || n >= list.Cells.Count) return "no row " + p[1];
-            if (p.Length == 3) return Tap(p[2], list.Cells[n]);
+            if (p.Length == 3) return p[2].StartsWith("pick ") ? Pick(p[2].Substring(5), list.Cells[n]) : Tap(p[2], list.Cells[n]);
             return Run(() => list.SendRowTapped(n));
         }
 

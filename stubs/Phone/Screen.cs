@@ -124,7 +124,8 @@ namespace Phone
                 foreach (var e in All(root))
                 {
                     if (!byText && e.StyleId == key) return e;
-                    if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key)) return e;
+                    if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key || e is Image i && i.Source?.ToString() == key
+                        || e is Picker p && p.Title == key)) return e;
                 }
             if (byText)
                 foreach (var tabs in Host.VisiblePages().OfType<TabbedPage>())
