@@ -14,8 +14,6 @@ public static class Polls
 
         api.Post("Poll", (r, b) =>
         {
-            if (b.S("dmlType") == "delete")
-                return db.polls.RemoveAll(p => p.poll_id == b.S("poll_id") && p.user_id == b.S("user_id")) > 0 ? Ask.Success : Ask.Error;
             if (b.S("dmlType") != "save" || db.StaffMember(b.S("user_id")) == null || b.S("poll_question") == "" || b.S("poll_options") == ""
                 || b.S("poll_access") == "")
                 return Ask.Error;
