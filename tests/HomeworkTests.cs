@@ -66,5 +66,41 @@ namespace TelriLia.Tests
             Assert.Contains("1. " + Shown(Yesterday), Do("tap \"Daily Activity\""));
             Assert.Contains(line, Do("item ListView1 1"));
         }
+
+        [Fact]
+        public void HomeworkIsGroupedByDateNewestFirst()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Fill("Science", Yesterday, "Draw a leaf");
+            Save();
+            Fill("Mathematics", Today, "Table of 7");
+            Save();
+            Do("tap down", "tap \"Logout\"", "answer OK");
+            SignIn("TLA0001S002", "ravi123");
+            var dates = Do("tap \"Daily Activity\"");
+            Assert.Contains("list: 2 rows", dates);
+            Assert.True(dates.IndexOf(Shown(Today)) < dates.IndexOf(Shown(Yesterday)));
+            var day = Do("item ListView1 2");
+            Assert.Contains("list: 2 rows", day[day.IndexOf("DailyActivity_View")..]);
+            Assert.Contains("Mathematics | Sunita Ramesh Sharma | Fractions revision", day);
+            Assert.Contains("Science | Sunita Ramesh Sharma | Practice | Draw a leaf", day);
+        }
+
+        [Fact]
+        public void EachStudentGetsTheirOwnNote()
+        {
+            SignIn("TLA0001T01", "teach123");
+            var rows = Fill("Mathematics", Yesterday, "Exercise 4.2");
+            Assert.Contains("1. 1 | Asha Mohan Rao | entry: Revise lesson 3 as well", rows);
+            Assert.Contains("2. 2 | Ravi Suresh Kumar | entry: \n", rows.Replace("\r", ""));
+            Do("item lv 2 type Finish the chart");
+            Save();
+            Do("tap down", "tap \"Logout\"", "answer OK");
+            SignIn("TLA0001S002", "ravi123");
+            var day = Do("tap \"Daily Activity\"", "item ListView1 1");
+            Assert.Contains("1. Mathematics | Sunita Ramesh Sharma | Practice | Exercise 4.2 | Finish the chart", day);
+            Assert.DoesNotContain("2. Mathematics", day);
+            Assert.DoesNotContain("Revise lesson 3", day);
+        }
     }
 }

@@ -41,13 +41,13 @@ public static class Homeworks
             var date = Db.ParseDate(b.S("homework_date"));
             if (b.S("type") != "save" || db.StaffMember(b.S("staffid")) == null || db.Div(b.S("div_id")) == null || db.Subj(b.S("subjid")) == null || date == null)
                 return Ask.Error;
-            var h = new Homework
-            {
-                id = db.NewId(), staff_id = b.S("staffid"), ayid = b.S("ayid") != "" ? b.S("ayid") : db.year.id, div_id = b.S("div_id"),
-                subj_id = b.S("subjid"), date = date.Value.Date, homework = b.S("homework"), dailyActivity = b.S("dailyActivity"),
-            };
+            // A division's subject has one homework a day: posting again for it replaces it (the page shows its notes).
+            var h = db.homework.FirstOrDefault(x => x.div_id == b.S("div_id") && x.subj_id == b.S("subjid") && x.date == date.Value.Date);
+            if (h == null) db.homework.Add(h = new Homework { id = db.NewId(), staff_id = b.S("staffid"), div_id = b.S("div_id"), subj_id = b.S("subjid"), date = date.Value.Date });
+            h.ayid = b.S("ayid") != "" ? b.S("ayid") : db.year.id;
+            h.homework = b.S("homework");
+            h.dailyActivity = b.S("dailyActivity");
             Fill(db, h, b);
-            db.homework.Add(h);
             return Ask.Success;
         });
 
