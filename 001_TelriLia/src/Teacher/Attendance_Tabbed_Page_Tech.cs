@@ -7,6 +7,7 @@ namespace TelriLia.Teacher
         public Attendance_Tabbed_Page_Tech()
         {
             Title = "ATTENDANCE";
+            Children.Add(new Lecture_Tech());
             Children.Add(new Attendance_view_Tech());
             Children.Add(new Attendance_Log_Tech());
         }

@@ -210,9 +210,9 @@ namespace TelriLia.Teacher
                 la.logid = "";
                 la.remark = "";
                 la.userid = data.user_id;
-                la.dailyActivity = "";
+                la.dailyActivity = DAILY_ACT;
                 la.lectid = LEC_ID;
-                la.homework = "";
+                la.homework = HW;
 
                 int count = dt1.Count;
                 List<studAttendanceDetail> studAttendanceResultList = new List<studAttendanceDetail>();
