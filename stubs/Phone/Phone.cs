@@ -21,6 +21,7 @@ namespace Phone
             Host.Reset();
             Loop.Reset();
             CrossConnectivity.Current.IsConnected = true;
+            WebView.Browser = Browser.Load;
             Loop.Post(() => Droid.Boot());
             Loop.RunUntilIdle();
             Loop.Post(() => Droid.Launch());

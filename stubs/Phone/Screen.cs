@@ -19,6 +19,7 @@ namespace Phone
             var sb = new StringBuilder();
             foreach (var page in Host.VisiblePages())
             {
+                NameFields(page);
                 switch (page)
                 {
                     case Rg.Plugins.Popup.Pages.PopupPage popup:
@@ -41,6 +42,13 @@ namespace Phone
         }
 
         static string Name(Element e) => e.StyleId != null ? e.StyleId + " " : "";
+
+        /// <summary>Views a page builds in code are known by the fields that hold them, as x:Name names XAML's.</summary>
+        static void NameFields(Page page)
+        {
+            foreach (var f in page.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                if (f.GetValue(page) is Element e && e.StyleId == null) e.StyleId = f.Name;
+        }
 
         static void View(StringBuilder sb, Element e, int depth)
         {
@@ -96,6 +104,7 @@ namespace Phone
                 case Picker p: yield return Name(p) + "picker: " + (p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "") + " {" + string.Join("|", p.Items) + "}"; yield break;
                 case Image i when i.StyleId != null || i.GestureRecognizers.Count > 0: yield return (i.GestureRecognizers.Count > 0 ? "*" : "") + Name(i) + "image: " + i.Source; yield break;
                 case Layout layout: foreach (var child in layout.Views) foreach (var s in Texts(child)) yield return s; yield break;
+                case ListView list: foreach (var cell in list.Cells) foreach (var s in Texts(cell)) yield return s; yield break;
             }
         }
 
@@ -121,11 +130,14 @@ namespace Phone
             string key = target.Trim('"');
             IEnumerable<Element> roots = within != null ? new[] { within } : Host.VisiblePages().OfType<ContentPage>().Reverse();
             foreach (var root in roots)
+            {
+                if (root is Page page) NameFields(page);
                 foreach (var e in All(root))
                 {
                     if (!byText && e.StyleId == key) return e;
-                    if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key)) return e;
+                    if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key || e is Image i && i.Source?.ToString() == key)) return e;
                 }
+            }
             if (byText)
                 foreach (var tabs in Host.VisiblePages().OfType<TabbedPage>())
                     foreach (var child in tabs.Children) if (child.Title == key) return child;

@@ -145,15 +145,22 @@ namespace Xamarin.Forms
 
     public class WebNavigationEventArgs : EventArgs
     {
+        public WebNavigationEventArgs(string url) { Url = url; }
         public string Url { get; }
     }
-    public class WebNavigatedEventArgs : WebNavigationEventArgs { }
+    public class WebNavigatingEventArgs : WebNavigationEventArgs { public WebNavigatingEventArgs(string url) : base(url) { } }
+    public class WebNavigatedEventArgs : WebNavigationEventArgs { public WebNavigatedEventArgs(string url) : base(url) { } }
 
     public class WebView : View
     {
+        /// <summary>The platform's browser: loads the source that is set.</summary>
+        public static Action<WebView> Browser;
         WebViewSource source;
-        public WebViewSource Source { get => source; set { source = value; OnPropertyChanged(nameof(Source)); } }
+        public WebViewSource Source { get => source; set { source = value; OnPropertyChanged(nameof(Source)); Browser?.Invoke(this); } }
+        public event EventHandler<WebNavigatingEventArgs> Navigating;
         public event EventHandler<WebNavigatedEventArgs> Navigated;
+        public void SendNavigating(string url) => Navigating?.Invoke(this, new WebNavigatingEventArgs(url));
+        public void SendNavigated(string url) => Navigated?.Invoke(this, new WebNavigatedEventArgs(url));
         public bool CanGoBack { get; internal set; }
         public bool CanGoForward { get; internal set; }
         public void GoBack() { }

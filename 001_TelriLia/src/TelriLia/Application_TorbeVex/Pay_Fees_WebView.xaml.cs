@@ -111,9 +111,6 @@ namespace TelriLia
 
 				if (success)
 				{
-					// Success Response
-					if (uriArrays.Contains("order_status=Success"))
-					{
 						string[] uriSucessArrays = null;
 						for (int i = 0; i < uriArrays.Length; i++)
 						{
@@ -164,6 +161,9 @@ namespace TelriLia
 								res_Email = uriSucessArrays[1];
 							}
 						}
+					// Success Response
+					if (uriArrays.Contains("order_status=Success"))
+					{
 
 						web_view.IsVisible = false;
 

@@ -419,6 +419,8 @@ namespace TelriLia
                                     "orderid=" + log_id + "&" +
                                     "studid=" + Data.user_id;
 
+                                feeMasterNonComp_TOSend.Clear();
+                                feeMasterComp_TOSend.Clear();
                                 int count_non_Comp = feeMasterNonComp.Count;
                                 for (int aa = 0; aa < count_non_Comp; aa++)
                                 {
