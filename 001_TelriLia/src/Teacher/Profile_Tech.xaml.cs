@@ -55,6 +55,7 @@ namespace TelriLia.Teacher
                         ProfileData_Tech[] res = JsonConvert.DeserializeObject<ProfileData_Tech[]>(text);
 
 
+                        dt1.Clear();
                         foreach (ProfileData_Tech d in res)
                         {
                             UserName.Text = d.fname + " " + d.mname + " " + d.lname;
