@@ -13,14 +13,14 @@ namespace Phone
 
         public static void Load(WebView view)
         {
-            if (!(view.Source is UrlWebViewSource source) || !Uri.TryCreate(source.Url, UriKind.Absolute, out var url)) return;
+            if (!(view.Source is UrlWebViewSource source) || !Uri.TryCreate(source.Url, UriKind.Absolute, out var url) || !url.Scheme.StartsWith("http")) return;
             MainLoop.Current.Post(async () =>
             {
                 for (int hops = 0; hops < 10; hops++)
                 {
                     view.SendNavigating(url.AbsoluteUri);
                     HttpResponseMessage answer;
-                    try { answer = await Http.GetAsync(url); } catch (HttpRequestException) { break; }
+                    try { answer = await Http.GetAsync(url); } catch (Exception) { break; }
                     if ((int)answer.StatusCode / 100 != 3 || answer.Headers.Location == null) break;
                     url = new Uri(url, answer.Headers.Location);
                 }
