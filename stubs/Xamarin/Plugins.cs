@@ -163,6 +163,7 @@ namespace XamForms.Controls
         /// <summary>The platform's tap on a day of the shown month.</summary>
         public void SendDateClicked(DateTime date)
         {
+            if (SpecialDates?.Exists(s => s.Date.Date == date.Date && !s.Selectable) == true) return;
             SelectedDate = date;
             DateClicked?.Invoke(this, new DateTimeEventArgs());
         }

@@ -84,6 +84,7 @@ namespace TelriLia
                             category.Text = x.category;
                             blood.Text = x.studbloodgrp;
 
+                            dt1.Clear();
                             foreach (var c in x.studAcademicArray)
                             {
                                 dt1.Add(c);
@@ -349,9 +350,9 @@ namespace TelriLia
                                 category.Text = de.category;
                                 blood.Text = de.studbloodgrp;
 
-                                var l = _sqLiteConnection.Table<StudentAcademicDetailsql>().ToList();
+                                var l = _sqLiteConnection.Table<StudentAcademicDetailsql>().Where(c => c.user_id == data.user_id).ToList();
                                 ListView1.ItemsSource = l;
-                                var r3 = l.Last();
+                                var r3 = l.First();
                                 RollNo.Text = "Roll No : " + r3.roll_no;
                                 Last_Ay.Text = r3.academic;
                                 medium.Text = r3.medium_name;
