@@ -21,9 +21,7 @@ namespace TelriLia
 			ev = new ObservableCollection<Sql_Event>();
 			try
 			{
-				int t1 = _sqLiteConnection.Table<Sql_Event>().ToList().Count();
-				for (int s1 = 1; s1 <= t1; s1++) {
-					var e = _sqLiteConnection.Get<Sql_Event>(s1);
+				foreach (var e in _sqLiteConnection.Table<Sql_Event>().ToList()) {
 					String adDt = Convert.ToDateTime (dt).Day + "-" + Convert.ToDateTime (dt).Month + "-" + Convert.ToDateTime (dt).Year;
 					String end = Convert.ToDateTime (e.eventEndDateTime).Day + "-" + Convert.ToDateTime (e.eventEndDateTime).Month + "-" + Convert.ToDateTime (e.eventEndDateTime).Year;
 					String str = Convert.ToDateTime (e.eventStrDateTime).Day + "-" + Convert.ToDateTime (e.eventStrDateTime).Month + "-" + Convert.ToDateTime (e.eventStrDateTime).Year;
@@ -44,8 +42,6 @@ namespace TelriLia
 				}
 				if (ev.Count != 0) {
 					ListView1.ItemsSource = ev;
-				} else {
-					Navigation.RemovePopupPageAsync (this);
 				}
 			} 
 			catch (Exception) 

@@ -45,7 +45,9 @@ namespace TelriLia
         {
             var date = Cal.SelectedDate;
             string vv = date.Value.Day + "-" + getMonthName(date.Value.Month.ToString()) + "-" + date.Value.Year;
-            await Navigation.PushPopupAsync(new Event_show_popup(vv));
+            var popup = new Event_show_popup(vv);
+            if (popup.ev.Count != 0)
+                await Navigation.PushPopupAsync(popup);
         }
 
         
