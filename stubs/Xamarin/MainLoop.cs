@@ -13,9 +13,26 @@ namespace Xamarin.Forms
         readonly Queue<(SendOrPostCallback, object)> queue = new Queue<(SendOrPostCallback, object)>();
         readonly object gate = new object();
         readonly AutoResetEvent signal = new AutoResetEvent(false);
-        int running;
+        int running, requests;
         /// <summary>Questions put to the user (alerts, choosers) that an async handler waits on.</summary>
         public int Waiting;
+
+        MainLoop() => DiagnosticListener.AllListeners.Subscribe(new Watch(this));
+
+        /// <summary>Counts the HTTP requests on the wire, whose answers the app still awaits.</summary>
+        sealed class Watch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            readonly MainLoop loop;
+            public Watch(MainLoop loop) => this.loop = loop;
+            public void OnNext(DiagnosticListener l) { if (l.Name == "HttpHandlerDiagnosticListener") l.Subscribe(this); }
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key.EndsWith("HttpRequestOut.Start")) Interlocked.Increment(ref loop.requests);
+                else if (e.Key.EndsWith("HttpRequestOut.Stop")) { Interlocked.Decrement(ref loop.requests); loop.signal.Set(); }
+            }
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
+        }
 
         public override void Post(SendOrPostCallback d, object state)
         {
@@ -55,7 +72,7 @@ namespace Xamarin.Forms
             while (watch.Elapsed.TotalSeconds < maxSeconds)
             {
                 if (RunOne()) { quiet.Restart(); continue; }
-                if (Volatile.Read(ref running) > Waiting) quiet.Restart();
+                if (Volatile.Read(ref running) > Waiting || Volatile.Read(ref requests) > 0) quiet.Restart();
                 if (quiet.ElapsedMilliseconds >= quietMs) return;
                 signal.WaitOne(10);
             }
