@@ -85,7 +85,8 @@ namespace Android.App
     public class NotificationManager : Java.Lang.Object
     {
         public static NotificationManager FromContext(Context context) => new NotificationManager();
-        public void Notify(int id, Notification notification) => Platform.Post(id, notification);
+        public void Notify(int id, Notification notification) => Platform.Post(null, id, notification);
+        public void Notify(string tag, int id, Notification notification) => Platform.Post(tag, id, notification);
     }
 
     [AttributeUsage(AttributeTargets.Class)]

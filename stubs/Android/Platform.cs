@@ -7,17 +7,19 @@
 //   Launch(type)          the activity is made and gets OnCreate(null), then OnResume()
 //   Context.StartService  (the app) after the current callback: the service's one instance is made and
 //                         gets OnCreate the first time, then OnStartCommand every time
-//   Notifications         posted notifications (Id, Title, Text, Picture), oldest first; Notify with an id
-//                         already posted replaces that one, as Android does
+//   Notifications         posted notifications (Id, Title, Text, Picture), oldest first; Notify with a tag and
+//                         id already posted replaces that one, as Android does
 //   Request               the Intent an activity gave StartActivityForResult (the file chooser) while it waits
 //   Answer(path)          the waiting activity gets OnActivityResult(its code, Ok, Intent whose Data is the
 //                         file Uri of path); null path: Canceled. False when nothing waits.
-//   Reset()               the phone switched off: no service running, no notification, nothing waiting
+//   Reset()               the phone switched off: no service running (their timers stop), no notification,
+//                         nothing waiting
 // Files and links the app opens (Context.StartActivity with ACTION_VIEW) go to Xamarin.Forms.Host.Opened.
 // The shared storage (Android.OS.Environment.ExternalStorageDirectory) is the folder sdcard in the home folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Xml.Linq;
 using Android.Content;
 using Xamarin.Forms;
@@ -29,7 +31,7 @@ namespace Android.App
         public class Notification
         {
             public int Id;
-            public string Title, Text;
+            public string Tag, Title, Text;
             public bool Picture;
         }
 
@@ -61,12 +63,12 @@ namespace Android.App
             service.OnStartCommand(intent, 0, ++startId);
         });
 
-        internal static void Post(int id, Android.App.Notification notification)
+        internal static void Post(string tag, int id, Android.App.Notification notification)
         {
             lock (gate)
             {
-                posted.RemoveAll(n => n.Id == id);
-                posted.Add(new Notification { Id = id, Title = notification.Title, Text = notification.Text, Picture = notification.Picture != null });
+                posted.RemoveAll(n => n.Id == id && n.Tag == tag);
+                posted.Add(new Notification { Id = id, Tag = tag, Title = notification.Title, Text = notification.Text, Picture = notification.Picture != null });
             }
         }
 
@@ -103,6 +105,9 @@ namespace Android.App
         {
             lock (gate)
             {
+                foreach (var service in running.Values) // the app's process ends: its services' timers stop with it
+                    foreach (var field in service.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                        (field.GetValue(service) as System.Threading.Timer)?.Dispose();
                 running.Clear(); posted.Clear();
                 asking = null; Request = null; startId = 0;
             }

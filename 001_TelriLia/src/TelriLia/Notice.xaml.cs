@@ -172,7 +172,7 @@ namespace TelriLia
                             Notice_Data u = new Notice_Data
                             {
                                 datetime = x.datetime,
-                                noticeby = "Notice by :- " + x.noticeby,
+                                noticeby = x.noticeby,
                                 noticedate = x.noticedate,
                                 noticefileurl = x.noticefileurl,
                                 noticeid = x.noticeid,
@@ -184,7 +184,7 @@ namespace TelriLia
                                 noticetype = x.noticetype,
                                 year = x.year
                             };
-                            if (x.noticefileurl == "")
+                            if (string.IsNullOrEmpty(x.noticefileurl))
                             {
                                 u.imgsrcDownload = "";
                             }
@@ -333,6 +333,15 @@ namespace TelriLia
             }
         }
 
+        private async void ListView1_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            Notice_Data item = (Notice_Data)e.SelectedItem;
+            ListView1.SelectedItem = null;
+            if (item != null && new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(System.IO.Path.GetExtension(item.noticefileurl ?? "").ToLower()))
+            {
+                await Navigation.PushPopupAsync(new Notice_ImgShow(item.noticeid, _sqLiteConnection.Table<Student_Notice>().ToList().First(x => x.noticeid == item.noticeid).imgbyte));
+            }
+        }
 
     }
 }

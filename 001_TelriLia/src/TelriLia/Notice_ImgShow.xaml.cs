@@ -45,7 +45,7 @@ namespace TelriLia
                         Student_Notice dt1 = dt.ElementAt(0);
                         string Path1 = dt1.noticefileurl.Substring(2);
                         string ImgName1 = Path1.Substring(Path1.LastIndexOf('/') + 1);
-                        var uri1 = App.Server + "/School_portal" + Path1;
+                        var uri1 = dt1.noticefileurl;
                         using (var client = new HttpClient())
                         {
                             var byt = await client.GetByteArrayAsync(uri1);

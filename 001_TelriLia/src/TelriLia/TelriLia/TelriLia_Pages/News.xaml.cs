@@ -171,7 +171,7 @@ namespace TelriLia
                                 var itos = new Notice_Data();
                                 {
                                     itos.datetime = savedData.datetime;
-                                    itos.noticeby = "Notice by :- " + savedData.noticeby;
+                                    itos.noticeby = savedData.noticeby;
                                     itos.noticedate = savedData.noticedate;
                                     itos.noticefileurl = savedData.noticefileurl;
                                     itos.noticeid = savedData.noticeid;
@@ -182,7 +182,7 @@ namespace TelriLia
                                     itos.noticetovalue = savedData.noticetovalue;
                                     itos.noticetype = savedData.noticetype;
                                     itos.year = savedData.year;
-                                    if (savedData.noticefileurl == "")
+                                    if (string.IsNullOrEmpty(savedData.noticefileurl))
                                         itos.imgsrcDownload = "";
                                     else
                                         itos.imgsrcDownload = "downloads.png";

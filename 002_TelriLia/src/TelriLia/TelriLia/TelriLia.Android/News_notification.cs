@@ -279,7 +279,7 @@ namespace TelriLia.Droid
 
                                                 var ss = ntype.Substring(2);
                                                 var name = ss.Substring(ss.LastIndexOf('/') + 1);
-                                                string imgUrl = App.Server + "/Quasarex_portal" + ss;
+                                                string imgUrl = ntype;
                                                 using (var client = new HttpClient())
                                                 {
                                                     bArray = await client.GetByteArrayAsync(imgUrl);
@@ -325,7 +325,7 @@ namespace TelriLia.Droid
 
                                         NotificationManager notificationManager =(NotificationManager)NotificationManager.FromContext(this);
                                        
-                                         notificationManager.Notify(inc, notificationBuilder.Build());
+                                         notificationManager.Notify("News", inc, notificationBuilder.Build());
                                 }
                             } }
                             

@@ -280,7 +280,7 @@ namespace TelriLia.Droid
 
                                                 var ss = ntype.Substring(2);
                                                 var name = ss.Substring(ss.LastIndexOf('/') + 1);
-                                                string imgUrl = App.Server + "/Quasarex_portal" + ss;
+                                                string imgUrl = ntype;
                                                 using (var client = new HttpClient())
                                                 {
                                                     bArray = await client.GetByteArrayAsync(imgUrl);
