@@ -114,7 +114,7 @@ namespace Phone
             foreach (var child in children) foreach (var x in All(child)) yield return x;
         }
 
-        /// <summary>What a touch on NAME (or an image's file) or "TEXT" hits: popups first, then the page, then the menu.</summary>
+        /// <summary>What a touch on NAME (an image also by its file, * the first tappable one) or "TEXT" hits: popups first, then the page, then the menu.</summary>
         public static Element Find(string target, Element within = null)
         {
             bool byText = target.StartsWith("\"");
@@ -123,7 +123,7 @@ namespace Phone
             foreach (var root in roots)
                 foreach (var e in All(root))
                 {
-                    if (!byText && (e.StyleId == key || e is Image i && i.Source?.ToString() == key)) return e;
+                    if (!byText && (e.StyleId == key || e is Image i && (i.Source?.ToString() == key || key == "*" && i.GestureRecognizers.Count > 0))) return e;
                     if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key)) return e;
                 }
             if (byText)

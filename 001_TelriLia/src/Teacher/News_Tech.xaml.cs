@@ -194,7 +194,7 @@ namespace TelriLia.Teacher
 								var a_data = _sqLiteConnection.Get<Student_News>(id);
 								var im = new Notice_Data();
 								im.datetime = a_data.datetime;
-								im.noticeby = "Notice by :- " + a_data.noticeby;
+								im.noticeby = a_data.noticeby;
 								im.noticedate = a_data.noticedate;
 								im.noticefileurl = a_data.noticefileurl;
 								im.noticeid = a_data.noticeid;
@@ -205,7 +205,7 @@ namespace TelriLia.Teacher
 								im.noticetovalue = a_data.noticetovalue;
 								im.noticetype = a_data.noticetype;
 								im.year = a_data.year;
-								if (a_data.noticefileurl == "")
+								if (string.IsNullOrEmpty(a_data.noticefileurl))
 								{
 									im.imgsrcDownload = "";
 								}

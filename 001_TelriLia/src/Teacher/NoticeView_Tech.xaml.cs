@@ -161,7 +161,7 @@ namespace TelriLia.Teacher
 							Act.IsVisible = false;
 							ActLbl.IsVisible = false;
 							await DisplayAlert("Notification", "Error while Uploading Please Try Again", "OK");
-							Navigation.RemovePage(this);
+							await Navigation.RemovePopupPageAsync(this);
 						}
 						else
 						{

@@ -9,6 +9,7 @@ namespace TelriLia.Teacher
             Title = "NOTICE";
             Children.Add(new News_Tech());
             Children.Add(new Notice_to_me_Tech());
+            Children.Add(new Notice_Send_Tech());
         }
     }
 }

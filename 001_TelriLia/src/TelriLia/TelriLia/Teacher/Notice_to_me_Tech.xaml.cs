@@ -200,7 +200,7 @@ namespace TelriLia.Teacher
                             var task = new Notice_Data();
 
                             task.datetime = dt11.datetime;
-                            task.noticeby = "Notice by :- " + dt11.noticeby;
+                            task.noticeby = dt11.noticeby;
                             task.noticedate = dt11.noticedate;
                             task.noticefileurl = dt11.noticefileurl;
                             task.noticeid = dt11.noticeid;
@@ -212,7 +212,7 @@ namespace TelriLia.Teacher
                             task.noticetype = dt11.noticetype;
                             task.year = dt11.year;
 
-                            if (dt11.noticefileurl == "")
+                            if (string.IsNullOrEmpty(dt11.noticefileurl))
                             {
                                 task.imgsrcDownload = "";
                             }

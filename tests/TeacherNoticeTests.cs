@@ -1,0 +1,113 @@
+using Xunit;
+
+namespace TelriLia.Tests
+{
+    /// <summary>Issue 11: the teacher's news, notices to them, sent notices, choosing students and the notice form.</summary>
+    public class TeacherNoticeTests : PhoneTest
+    {
+        string Notices() => Do("item listView 4");
+
+        void Send(string title, params string[] recipients)
+        {
+            Do(recipients);
+            Do("type Title_Entry " + title, "type Text_Editor About " + title, "tap \"Send\"");
+            Assert.Contains("Notice Sent Successfully", Phone.Screen());
+            Do("answer OK");
+        }
+
+        string AddAccount(string user, string password) =>
+            Do("tap down", "tap \"Add Account\"", "type UserName " + user, "type Pwd " + password, "tap Login_btn");
+
+        string NoticesOf(string user, string password)
+        {
+            AddAccount(user, password);
+            return Do("tap \"Notice\"");
+        }
+
+        [Fact]
+        public void NewsAreShownKeptForOfflineAndTheirFileAndLinkOpen()
+        {
+            SignIn("TLA0001T01", "teach123");
+            var news = Notices();
+            Assert.Contains("tabs: [News] | Notice | Send", news);
+            Assert.Contains("1. School wins the state quiz | --> Our team won the state level quiz. | ", news);
+            Assert.Contains("sdcard/QUASAREX/Doc/quiz.png", Do("item ListView1 1 downloads.png"));
+            Assert.Contains("web: https://www.example.org/library", Do("item ListView1 2 link.png"));
+            var offline = Do("back", "net off", "item listView 4");
+            Assert.Contains("1. New library wing | --> The new library wing opens next week. | ", offline);
+            Assert.Contains("| *image:  | *image: link.png | Notice by :- Principal", offline);
+        }
+
+        [Fact]
+        public void NoticesToMeAreShownKeptForOfflineAndTheirFileOpens()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Notices();
+            var mine = Do("tap \"Notice\"");
+            Assert.Contains("1. Staff meeting | --> Staff meeting in the main hall at 3 pm. | ", mine);
+            Assert.Contains("2. Exam duty roster", mine);
+            Assert.Contains("sdcard/QUASAREX/Doc/roster.pdf", Do("item ListView1 2 downloads.png"));
+            var offline = Do("net off", "item listView 4", "tap \"Notice\"");
+            Assert.Contains("1. Staff meeting | --> Staff meeting in the main hall at 3 pm. | ", offline);
+            Assert.Contains("| *image:  | *image:  | Notice by :- Principal", offline);
+            Assert.DoesNotContain("Notice by :- Notice by", offline);
+        }
+
+        [Fact]
+        public void SentNoticesAreListedAndDeleted()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Notices();
+            var sent = Do("tap \"Send\"", "tap \"Sent Notices\"");
+            Assert.Contains("1. Picnic Circular | The class picnic form is attached. Return it signed. | ", sent);
+            Assert.Contains("2. Science Olympiad | Registrations for the Science Olympiad are open. | 07-", sent);
+            Assert.Contains("Do You Want To Delete ?", Do("item ListView1 1 \"Delete\""));
+            Assert.Contains("Deleted Successfully", Do("answer OK"));
+            sent = Do("answer OK");
+            Assert.Contains("list: 1 rows", sent);
+            Assert.DoesNotContain("Picnic", sent);
+            Assert.DoesNotContain("Picnic", NoticesOf("TLA0001S001", "asha123"));
+        }
+
+        [Fact]
+        public void PickedStudentsGetTheNoticeOnTheirNoticePageAndANotification()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Notices();
+            var picked = Do("tap \"Send\"", "type Search_Entry ra", "tap \"Pick Students\"", "item lv 1 *", "item lv 2 *", "item lv 1 *");
+            Assert.Contains("1. Asha Mohan Rao | TLA0001S001 | *image: \n", picked);
+            Assert.Contains("2. Ravi Suresh Kumar | TLA0001S002 | *image: done_tick.png", picked);
+            Do("tap \"Submit\"", "type Link_Entry https://www.example.org/sports");
+            Send("Sports day");
+            Assert.Contains("1. Sports day | About Sports day | ", Do("tap \"Sent Notices\""));
+            Assert.Contains("| Ravi Suresh Kumar | [Delete]", Phone.Screen());
+            AddAccount("TLA0001S002", "ravi123");
+            Relaunch();
+            Assert.Contains("notification: Sports day: --> About Sports day", Do("wait 2"));
+            var notices = Do("tap \"Notice\"");
+            Assert.Contains("1. Sports day | --> About Sports day | ", notices);
+            Assert.Contains("web: https://www.example.org/sports", Do("item ListView1 1 link.png"));
+        }
+
+        [Fact]
+        public void ANoticeReachesThePickedStudentsElseTheDivisionElseTheClass()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Notices();
+            Do("tap \"Send\"");
+            Send("Class news", "pick Medium_Pick English", "pick Class_Pick V");
+            Send("Division news", "pick Div_Pick V-A");
+            Send("Picked news", "type Search_Entry Ravi", "tap \"Pick Students\"", "item lv 1 *", "tap \"Submit\"");
+            var kiran = NoticesOf("TLA0001S004", "kiran123");
+            Assert.Contains("Class news", kiran);
+            Assert.DoesNotContain("Division news", kiran);
+            Assert.DoesNotContain("Picked news", kiran);
+            var asha = NoticesOf("TLA0001S001", "asha123");
+            Assert.Contains("Division news", asha);
+            Assert.DoesNotContain("Picked news", asha);
+            var ravi = NoticesOf("TLA0001S002", "ravi123");
+            Assert.Contains("Picked news", ravi);
+            Assert.DoesNotContain("Class news", NoticesOf("TLA0001S003", "meera123"));
+        }
+    }
+}
