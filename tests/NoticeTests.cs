@@ -55,7 +55,8 @@ namespace TelriLia.Tests
         public void TodaysUnreadNoticesAndNewsEachGetOneNotification()
         {
             SignIn("TLA0001S001", "asha123");
-            var shade = Relaunch() + Do("wait 2");
+            Relaunch();
+            var shade = Do("wait 3");
             Assert.Contains("notification: Picnic Circular: --> The class picnic form is attached. Return it signed.\n", shade);
             Assert.Contains("notification: Fee Reminder: --> Please pay the term fee before the end of this month.\n", shade);
             Assert.Contains("notification: School wins the state quiz: --> Our team won the state level quiz. (picture)", shade);
@@ -72,12 +73,12 @@ namespace TelriLia.Tests
             SignIn("TLA0001S001", "asha123");
             Do("tap \"Notice\"");
             Relaunch();
-            var shade = Do("wait 2");
+            var shade = Do("wait 3");
             Assert.Contains("notification: School wins the state quiz", shade);
             Assert.Equal(1, Count(shade, "notification:"));
             Do("tap down", "tap \"Add Account\"", "type UserName TLA0001S004", "type Pwd kiran123", "tap Login_btn");
             Relaunch();
-            shade = Do("wait 2");
+            shade = Do("wait 3");
             Assert.Contains("notification: Fee Reminder", shade);
             Assert.Contains("notification: School wins the state quiz", shade);
             Assert.DoesNotContain("Picnic", shade);

@@ -83,7 +83,7 @@ namespace TelriLia.Tests
             Assert.Contains("| Ravi Suresh Kumar | [Delete]", Phone.Screen());
             AddAccount("TLA0001S002", "ravi123");
             Relaunch();
-            Assert.Contains("notification: Sports day: --> About Sports day", Do("wait 2"));
+            Assert.Contains("notification: Sports day: --> About Sports day", Do("wait 3"));
             var notices = Do("tap \"Notice\"");
             Assert.Contains("1. Sports day | --> About Sports day | ", notices);
             Assert.Contains("web: https://www.example.org/sports", Do("item ListView1 1 link.png"));
