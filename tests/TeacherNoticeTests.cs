@@ -29,7 +29,7 @@ namespace TelriLia.Tests
         {
             SignIn("TLA0001T01", "teach123");
             var news = Notices();
-            Assert.Contains("tabs: [News] | Notice | Send", news);
+            Assert.Contains("tabs: [News] | Notice | New Notice", news);
             Assert.Contains("1. School wins the state quiz | --> Our team won the state level quiz. | ", news);
             Assert.Contains("sdcard/QUASAREX/Doc/quiz.png", Do("item ListView1 1 downloads.png"));
             Assert.Contains("web: https://www.example.org/library", Do("item ListView1 2 link.png"));
@@ -58,7 +58,7 @@ namespace TelriLia.Tests
         {
             SignIn("TLA0001T01", "teach123");
             Notices();
-            var sent = Do("tap \"Send\"", "tap \"Sent Notices\"");
+            var sent = Do("tap \"New Notice\"", "tap \"Sent Notices\"");
             Assert.Contains("1. Picnic Circular | The class picnic form is attached. Return it signed. | ", sent);
             Assert.Contains("2. Science Olympiad | Registrations for the Science Olympiad are open. | 07-", sent);
             Assert.Contains("Do You Want To Delete ?", Do("item ListView1 1 \"Delete\""));
@@ -74,7 +74,7 @@ namespace TelriLia.Tests
         {
             SignIn("TLA0001T01", "teach123");
             Notices();
-            var picked = Do("tap \"Send\"", "type Search_Entry ra", "tap \"Pick Students\"", "item lv 1 *", "item lv 2 *", "item lv 1 *");
+            var picked = Do("tap \"New Notice\"", "type Search_Entry ra", "tap \"Pick Students\"", "item lv 1 *", "item lv 2 *", "item lv 1 *");
             Assert.Contains("1. Asha Mohan Rao | TLA0001S001 | *image: \n", picked);
             Assert.Contains("2. Ravi Suresh Kumar | TLA0001S002 | *image: done_tick.png", picked);
             Do("tap \"Submit\"", "type Link_Entry https://www.example.org/sports");
@@ -94,7 +94,7 @@ namespace TelriLia.Tests
         {
             SignIn("TLA0001T01", "teach123");
             Notices();
-            Do("tap \"Send\"");
+            Do("tap \"New Notice\"");
             Send("Class news", "pick Medium_Pick English", "pick Class_Pick V");
             Send("Division news", "pick Div_Pick V-A");
             Send("Picked news", "type Search_Entry Ravi", "tap \"Pick Students\"", "item lv 1 *", "tap \"Submit\"");
