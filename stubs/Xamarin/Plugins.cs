@@ -71,11 +71,17 @@ namespace Rg.Plugins.Popup.Extensions
 
 namespace Plugin.Connectivity
 {
-    /// <summary>The phone's network switch (`net on|off`).</summary>
+    /// <summary>The phone's network switch (`net on|off`): off, the app's requests do not get out.</summary>
     public class CrossConnectivity
     {
         public static CrossConnectivity Current { get; } = new CrossConnectivity();
-        public bool IsConnected { get; set; } = true;
+        static readonly System.Net.IWebProxy Network = System.Net.Http.HttpClient.DefaultProxy;
+        bool connected = true;
+        public bool IsConnected
+        {
+            get => connected;
+            set { connected = value; System.Net.Http.HttpClient.DefaultProxy = value ? Network : new System.Net.WebProxy("http://localhost:1"); }
+        }
     }
 }
 

@@ -70,7 +70,7 @@ namespace TelriLia.Teacher
                             getContact_List_ChatHistory one_by_one_data = dt.ElementAt(i);
                             try
                             {
-                                var id_check = dt2.Where(x => x.user_id.ToLower().Contains(one_by_one_data.user_id.ToLower())).ToList().Count;
+                                var id_check = dt2.Where(x => x.user_id.ToLower().Equals(one_by_one_data.user_id.ToLower())).ToList().Count;
                                 if (id_check == 0)
                                 {
                                     dt2.Add(one_by_one_data);

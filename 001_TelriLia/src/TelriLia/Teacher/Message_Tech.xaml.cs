@@ -313,7 +313,7 @@ namespace TelriLia.Teacher
 
 
 
-                    var r = dt.OrderBy(item => item.send_date);
+                    var r = dt.OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
 
 
                     var d6 = _sqLiteConnection.Table<CHAT_HISTORY_SQL>().ToList();
@@ -488,7 +488,7 @@ namespace TelriLia.Teacher
                             text = old.text,
                             send_date = old.send_date,
                             stud_id = "",
-                            to_id = To_ID_Global,
+                            to_id = old.to_id,
                             user_id = From_ID_Global
 
                         };
@@ -867,7 +867,7 @@ namespace TelriLia.Teacher
 
 
                         var res_Post = JsonConvert.DeserializeObject<getContact_List_ChatHistory[]>(result);
-                        var r = res_Post.OrderBy(itm => itm.send_date);
+                        var r = res_Post.OrderBy(itm => Convert.ToDateTime(itm.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         foreach (var c in r)
                         {
                             getContact_List_ChatHistory obj = new getContact_List_ChatHistory();

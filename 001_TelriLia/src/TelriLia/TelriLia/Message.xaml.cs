@@ -252,7 +252,7 @@ namespace TelriLia
                             }
                             dt.Add(c);
                         }
-                        var items_in_Order = dt.OrderBy(item => item.send_date);
+                        var items_in_Order = dt.OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         var allItems_New = _sqLiteConnection.Table<CHAT_HISTORY_SQL>().ToList();
                         foreach (var d in items_in_Order)
                         {
@@ -369,7 +369,7 @@ namespace TelriLia
                         c.text = data_sql.text;
                         c.send_date = data_sql.send_date;
                         c.stud_id = "";
-                        c.to_id = To_ID_Global;
+                        c.to_id = data_sql.to_id;
                         c.user_id = From_ID_Global;
                         var uri = new System.Uri(App.Server + "/Quasarex_API/api/teacherComm/");
                         var obj = JsonConvert.SerializeObject(c);
@@ -663,7 +663,7 @@ namespace TelriLia
                         var data_Send = await client.GetStringAsync(uri);
                         var items_in_Order =
                             JsonConvert.DeserializeObject<Chat_Histroy[]>(data_Send)
-                                .OrderBy(item => item.send_date);
+                                .OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         foreach (var item in items_in_Order)
                         {
                             Chat_Histroy c = new Chat_Histroy();

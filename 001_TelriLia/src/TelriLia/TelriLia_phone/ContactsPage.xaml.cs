@@ -86,7 +86,7 @@ namespace TelriLia
                             var data2 = dt.ElementAt(i);
                             try
                             {
-                                if (dt2.Where(x => x.staff_id.ToLower().Contains(data2.staff_id.ToLower())).ToList().Count == 0)
+                                if (dt2.Where(x => x.staff_id.ToLower().Equals(data2.staff_id.ToLower())).ToList().Count == 0)
                                 {
                                     dt2.Add(data2);
                                 }

@@ -1,0 +1,102 @@
+using System.Text;
+using System.Text.Json;
+using Xunit;
+
+namespace TelriLia.Tests
+{
+    /// <summary>Issue 7: chat between students and teachers.</summary>
+    public class ChatTests : PhoneTest
+    {
+        /// <summary>The other side's phone sends a message (send_date in the app's own form).</summary>
+        static void Send(string from, string to, string text, string date = "")
+        {
+            var body = JsonSerializer.Serialize(new { user_id = from, to_id = to, text, send_date = date });
+            using var client = new HttpClient();
+            var answer = client.PostAsync(Environment.GetEnvironmentVariable("TELRILIA_SERVER") + "/Portal_API/api/teacherComm/",
+                new StringContent(body, Encoding.UTF8, "text/json")).Result;
+            Assert.Equal("\"success\"", answer.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void StudentSeesTheirTeachersOpensOneWithItsHistoryAndSends()
+        {
+            SignIn("TLA0001S001", "asha123");
+            var contacts = Do("tap \"Contacts\"");
+            Assert.Contains("ListView1 list: 2 rows", contacts);
+            Assert.Contains("1. Sunita Ramesh Sharma", contacts);
+            Assert.Contains("2. Prakash Venkat Iyer", contacts);
+            var talk = Do("item ListView1 1");
+            Assert.Contains("1. Good evening ma'am, is the maths test on Monday? | 18:05", talk);
+            Assert.Contains("2. Yes, chapters 3 and 4.", talk);
+            Assert.Contains("3. Thank you ma'am.", Do("type SendMsg_Text Thank you ma'am.", "tap Send_Img"));
+            Relaunch();
+            Assert.Contains("3. Thank you ma'am.", Do("net off", "tap \"Contacts\"", "item ListView1 1"));
+        }
+
+        [Fact]
+        public void TeacherSeesWhoWroteWithTheLastMessageAndReplies()
+        {
+            SignIn("TLA0001T01", "teach123");
+            var contacts = Do("tap \"Contacts\"");
+            Assert.Contains("1. Asha Mohan Rao | Yes, chapters 3 and 4.", contacts);
+            Assert.Contains("2. Lakshmi Menon | The lab keys are with me.", contacts);
+            Assert.Contains("3. Prakash Venkat Iyer | Can you take my class on Friday?", contacts);
+            Assert.Contains("1. Good evening ma'am, is the maths test on Monday?", Do("item ListView1 1"));
+            Assert.Contains("3. Bring your geometry box.", Do("type SendMsg_Text Bring your geometry box.", "tap Send_Img"));
+            Assert.Contains("1. Asha Mohan Rao | Bring your geometry box.", Do("back", "back", "tap \"Contacts\""));
+        }
+
+        [Fact]
+        public void StudentSeesTheTeachersNewMessageWhileTheConversationIsOpen()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Contacts\"", "item ListView1 1");
+            Send("TLA0001T01", "TLA0001S001", "Also revise chapter 2.");
+            Assert.Contains("3. Also revise chapter 2.", Do("wait 6"));
+        }
+
+        [Fact]
+        public void TeacherSeesTheStudentsNewMessageWhileTheConversationIsOpen()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Contacts\"", "item ListView1 1");
+            Send("TLA0001S001", "TLA0001T01", "Okay ma'am.");
+            Assert.Contains("3. Okay ma'am.", Do("wait 6"));
+        }
+
+        [Fact]
+        public void MessageSentOfflineGoesToItsOwnTeacherWhenAnotherConversationOpensOnline()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Contacts\"", "item ListView1 1", "net off");
+            Assert.Contains("3. I was absent today.", Do("type SendMsg_Text I was absent today.", "tap Send_Img"));
+            Do("back", "net on", "item ListView1 2");
+            Do("back", "back", "tap down", "tap \"Add Account\"", "type UserName TLA0001T01", "type Pwd teach123", "tap Login_btn");
+            Assert.Contains("1. Asha Mohan Rao | I was absent today.", Do("tap \"Contacts\""));
+        }
+
+        [Fact]
+        public void ServerMessagesAreOrderedByDateNotByTheirText()
+        {
+            Send("TLA0001T01", "TLA0001S002", "Holiday homework is on the portal.", "2025-Jan-31 10:00:00");
+            Send("TLA0001T01", "TLA0001S002", "School reopens on Monday.", "2025-Feb-1 9:00:00");
+            SignIn("TLA0001S002", "ravi123");
+            var talk = Do("tap \"Contacts\"", "item ListView1 1");
+            Assert.Contains("1. Holiday homework is on the portal.", talk);
+            Assert.Contains("2. School reopens on Monday.", talk);
+        }
+
+        [Fact]
+        public void NewMessagesJoinTheKeptHistoryInDateOrder()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Contacts\"", "item ListView1 1");
+            Relaunch();
+            Send("TLA0001T01", "TLA0001S001", "Test marks are out.", "2025-Jan-31 10:00:00");
+            Send("TLA0001T01", "TLA0001S001", "Well done, Asha.", "2025-Feb-1 9:00:00");
+            var talk = Do("tap \"Contacts\"", "item ListView1 1", "wait 6");
+            Assert.Contains("3. Test marks are out.", talk);
+            Assert.Contains("4. Well done, Asha.", talk);
+        }
+    }
+}
