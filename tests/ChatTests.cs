@@ -65,6 +65,15 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void AConversationOpenedAgainStillSeesNewMessages()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Contacts\"", "item ListView1 1", "back", "wait 3", "item ListView1 1");
+            Send("TLA0001T01", "TLA0001S001", "Also revise chapter 2.");
+            Assert.Contains("3. Also revise chapter 2.", Do("wait 6"));
+        }
+
+        [Fact]
         public void MessageSentOfflineGoesToItsOwnTeacherWhenAnotherConversationOpensOnline()
         {
             SignIn("TLA0001S001", "asha123");

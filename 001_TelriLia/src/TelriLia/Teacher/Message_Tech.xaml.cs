@@ -448,6 +448,7 @@ namespace TelriLia.Teacher
                 TO_ID_SQL = ""
             };
             _sqLiteConnection.Update(sql_update_message_to_ID);
+            To_ID_Global = "";
 
             return false;
 
@@ -850,6 +851,7 @@ namespace TelriLia.Teacher
         {
             Message_To_ID sql_update_message_to_ID = _sqLiteConnection.Get<Message_To_ID>(1);
             Student_login s1 = _sqLiteConnection.Get<Student_login>(1);
+            if (sql_update_message_to_ID.TO_ID_SQL != To_ID_Global) return;
 
             var current = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (current == "Connected")

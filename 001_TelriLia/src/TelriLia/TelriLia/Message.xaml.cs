@@ -335,6 +335,7 @@ namespace TelriLia
                 ID = 1,
                 TO_ID_SQL = ""
             });
+            To_ID_Global = "";
             return false;
         }
 
@@ -652,6 +653,7 @@ namespace TelriLia
         {
             var data = _sqLiteConnection.Get<Message_To_ID>(1);
             var data_New = _sqLiteConnection.Get<Student_login>(1);
+            if (data.TO_ID_SQL != To_ID_Global) return;
             String connection = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (connection == "Connected")
             {
