@@ -34,6 +34,18 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void AFirstConversationAsksForTheFirstMessageAndTheTeacherGetsIt()
+        {
+            SignIn("TLA0001S002", "ravi123");
+            Assert.Contains("ListView1 list: 0 rows -                Send Your First Message", Do("tap \"Contacts\"", "item ListView1 1"));
+            var talk = Do("type SendMsg_Text Good morning ma'am.", "tap Send_Img");
+            Assert.DoesNotContain("Send Your First Message", talk);
+            Assert.Contains("1. Good morning ma'am.", talk);
+            Do("back", "back", "tap down", "tap \"Add Account\"", "type UserName TLA0001T01", "type Pwd teach123", "tap Login_btn");
+            Assert.Contains("1. Ravi Suresh Kumar | Good morning ma'am.", Do("tap \"Contacts\""));
+        }
+
+        [Fact]
         public void TeacherSeesWhoWroteWithTheLastMessageAndReplies()
         {
             SignIn("TLA0001T01", "teach123");

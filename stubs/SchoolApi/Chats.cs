@@ -1,6 +1,6 @@
 // Stands in for the school server's chat between students and teachers: a student's teachers (teacherComm?user_id=),
 // the people a user talks with, each with the last message (chatRetrieval?user_id=), a conversation
-// (chatRetrieval?from_id=&to_id=), the other side's messages not seen yet (chatRetrievalForNewMsg,
+// (chatRetrieval?from_id=&to_id=, "No Data" before the first message), the other side's messages not seen yet (chatRetrievalForNewMsg,
 // chatRetievalForNewMsgStaff: the names as the app spells them), and a message sent (POST teacherComm/).
 // Reading a conversation marks the other side's messages seen.
 
@@ -49,7 +49,7 @@ public static class Chats
             var talk = db.chat.Where(c => c.from == from && c.to == to || c.from == to && c.to == from).OrderBy(c => c.date).ToList();
             var rows = talk.Select(c => Out(db, c, c.from, "")).ToList();
             foreach (var c in talk.Where(c => c.to == from)) c.seen = true;
-            return rows;
+            return rows.Count == 0 ? Ask.NoData : rows;
         });
 
         api.Get("chatRetrievalForNewMsg", r => New(db, r));

@@ -641,7 +641,7 @@ namespace TelriLia.Teacher
 
                         var ct = DateTime.Now;
                         string m1 = getMonthName(ct.Month.ToString());
-                        obj1.send_date = ct.Year + "-" + m1 + "-" + ct.Day + " " + ct.Hour + ":" + ct.Minute + ":" + ct.Second + ":" + ct.Millisecond;
+                        obj1.send_date = ct.Year + "-" + m1 + "-" + ct.Day.ToString("00") + " " + ct.Hour.ToString("00") + ":" + ct.Minute.ToString("00") + ":" + ct.Second + ":" + ct.Millisecond;
 
                         obj1.stud_id = "";
                         obj1.to_id = To_ID_Global;

@@ -492,7 +492,7 @@ namespace TelriLia
                     d.text = SendMsg_Text.Text;
                     DateTime c1 = DateTime.Now;
                     var a = getMonthName(c1.Month.ToString());
-                    d.send_date = c1.Year + "-" + a + "-" + c1.Day + " " + c1.Hour + ":" + c1.Minute + ":" + c1.Second + ":" + c1.Millisecond;
+                    d.send_date = c1.Year + "-" + a + "-" + c1.Day.ToString("00") + " " + c1.Hour.ToString("00") + ":" + c1.Minute.ToString("00") + ":" + c1.Second + ":" + c1.Millisecond;
                     d.stud_id = "";
                     d.to_id = To_ID_Global;
                     d.user_id = From_ID_Global;
