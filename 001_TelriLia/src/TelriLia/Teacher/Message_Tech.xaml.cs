@@ -313,7 +313,7 @@ namespace TelriLia.Teacher
 
 
 
-                    var r = dt.OrderBy(item => item.send_date);
+                    var r = dt.OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
 
 
                     var d6 = _sqLiteConnection.Table<CHAT_HISTORY_SQL>().ToList();
@@ -448,6 +448,7 @@ namespace TelriLia.Teacher
                 TO_ID_SQL = ""
             };
             _sqLiteConnection.Update(sql_update_message_to_ID);
+            To_ID_Global = "";
 
             return false;
 
@@ -488,7 +489,7 @@ namespace TelriLia.Teacher
                             text = old.text,
                             send_date = old.send_date,
                             stud_id = "",
-                            to_id = To_ID_Global,
+                            to_id = old.to_id,
                             user_id = From_ID_Global
 
                         };
@@ -640,7 +641,7 @@ namespace TelriLia.Teacher
 
                         var ct = DateTime.Now;
                         string m1 = getMonthName(ct.Month.ToString());
-                        obj1.send_date = ct.Year + "-" + m1 + "-" + ct.Day + " " + ct.Hour + ":" + ct.Minute + ":" + ct.Second + ":" + ct.Millisecond;
+                        obj1.send_date = ct.Year + "-" + m1 + "-" + ct.Day.ToString("00") + " " + ct.Hour.ToString("00") + ":" + ct.Minute.ToString("00") + ":" + ct.Second + ":" + ct.Millisecond;
 
                         obj1.stud_id = "";
                         obj1.to_id = To_ID_Global;
@@ -850,6 +851,7 @@ namespace TelriLia.Teacher
         {
             Message_To_ID sql_update_message_to_ID = _sqLiteConnection.Get<Message_To_ID>(1);
             Student_login s1 = _sqLiteConnection.Get<Student_login>(1);
+            if (sql_update_message_to_ID.TO_ID_SQL != To_ID_Global) return;
 
             var current = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (current == "Connected")
@@ -867,7 +869,7 @@ namespace TelriLia.Teacher
 
 
                         var res_Post = JsonConvert.DeserializeObject<getContact_List_ChatHistory[]>(result);
-                        var r = res_Post.OrderBy(itm => itm.send_date);
+                        var r = res_Post.OrderBy(itm => Convert.ToDateTime(itm.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         foreach (var c in r)
                         {
                             getContact_List_ChatHistory obj = new getContact_List_ChatHistory();

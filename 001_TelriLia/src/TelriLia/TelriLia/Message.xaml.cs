@@ -252,7 +252,7 @@ namespace TelriLia
                             }
                             dt.Add(c);
                         }
-                        var items_in_Order = dt.OrderBy(item => item.send_date);
+                        var items_in_Order = dt.OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         var allItems_New = _sqLiteConnection.Table<CHAT_HISTORY_SQL>().ToList();
                         foreach (var d in items_in_Order)
                         {
@@ -335,6 +335,7 @@ namespace TelriLia
                 ID = 1,
                 TO_ID_SQL = ""
             });
+            To_ID_Global = "";
             return false;
         }
 
@@ -369,7 +370,7 @@ namespace TelriLia
                         c.text = data_sql.text;
                         c.send_date = data_sql.send_date;
                         c.stud_id = "";
-                        c.to_id = To_ID_Global;
+                        c.to_id = data_sql.to_id;
                         c.user_id = From_ID_Global;
                         var uri = new System.Uri(App.Server + "/Quasarex_API/api/teacherComm/");
                         var obj = JsonConvert.SerializeObject(c);
@@ -491,7 +492,7 @@ namespace TelriLia
                     d.text = SendMsg_Text.Text;
                     DateTime c1 = DateTime.Now;
                     var a = getMonthName(c1.Month.ToString());
-                    d.send_date = c1.Year + "-" + a + "-" + c1.Day + " " + c1.Hour + ":" + c1.Minute + ":" + c1.Second + ":" + c1.Millisecond;
+                    d.send_date = c1.Year + "-" + a + "-" + c1.Day.ToString("00") + " " + c1.Hour.ToString("00") + ":" + c1.Minute.ToString("00") + ":" + c1.Second + ":" + c1.Millisecond;
                     d.stud_id = "";
                     d.to_id = To_ID_Global;
                     d.user_id = From_ID_Global;
@@ -652,6 +653,7 @@ namespace TelriLia
         {
             var data = _sqLiteConnection.Get<Message_To_ID>(1);
             var data_New = _sqLiteConnection.Get<Student_login>(1);
+            if (data.TO_ID_SQL != To_ID_Global) return;
             String connection = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (connection == "Connected")
             {
@@ -663,7 +665,7 @@ namespace TelriLia
                         var data_Send = await client.GetStringAsync(uri);
                         var items_in_Order =
                             JsonConvert.DeserializeObject<Chat_Histroy[]>(data_Send)
-                                .OrderBy(item => item.send_date);
+                                .OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         foreach (var item in items_in_Order)
                         {
                             Chat_Histroy c = new Chat_Histroy();
