@@ -16,7 +16,7 @@ namespace TelriLia.Tests
             Assert.Contains("div_tx \"V-A\"", home);
             Assert.Contains("rn_tx \"1\"", home);
             Assert.Contains("slider1.jpg", home);
-            Assert.DoesNotContain("slider1.jpg", Do("wait 3"));
+            Assert.DoesNotContain("slider1.jpg", Do("wait 5"));
         }
 
         [Fact]

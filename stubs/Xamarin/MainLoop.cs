@@ -72,7 +72,7 @@ namespace Xamarin.Forms
             while (watch.Elapsed.TotalSeconds < maxSeconds)
             {
                 if (RunOne()) { quiet.Restart(); continue; }
-                if (Volatile.Read(ref running) > Waiting || Volatile.Read(ref requests) > 0) quiet.Restart();
+                if (Volatile.Read(ref running) > Waiting || Volatile.Read(ref requests) > 0 || ThreadPool.PendingWorkItemCount > 0) quiet.Restart();
                 if (quiet.ElapsedMilliseconds >= quietMs) return;
                 signal.WaitOne(10);
             }
