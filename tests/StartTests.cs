@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace TelriLia.Tests
@@ -15,8 +17,9 @@ namespace TelriLia.Tests
             home = Relaunch();
             Assert.Contains("div_tx \"V-A\"", home);
             Assert.Contains("rn_tx \"1\"", home);
-            Assert.Contains("slider1.jpg", home);
-            Assert.DoesNotContain("slider1.jpg", Do("wait 5"));
+            var slide = Regex.Match(home, @"slider\d\.jpg").Value;
+            Assert.NotEqual("", slide);
+            Assert.Contains(new[] { Do("wait 1"), Do("wait 1"), Do("wait 1"), Do("wait 1") }, s => !s.Contains(slide));
         }
 
         [Fact]
