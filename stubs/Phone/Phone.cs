@@ -121,10 +121,10 @@ namespace Phone
         {
             var p = rest.Split(new[] { ' ' }, 3);
             if (!(global::Phone.Screen.Find(p[0]) is ListView list)) return "no list " + p[0];
-            if (p.Length == 3 && p[2].StartsWith("type ") && global::Phone.Screen.All(list.Cells.ElementAtOrDefault(int.Parse(p[1]) - 1)).OfType<InputView>().FirstOrDefault() is InputView field)
-                return Run(() => { field.Text = p[2].Substring(5); field.SendCompleted(); });
             int n = int.Parse(p[1]) - 1;
             if (n < 0 || n >= list.Cells.Count) return "no row " + p[1];
+            if (p.Length == 3 && p[2].StartsWith("type ") && global::Phone.Screen.All(list.Cells[n]).OfType<InputView>().FirstOrDefault() is InputView field)
+                return Run(() => { field.Text = p[2].Substring(5); field.SendCompleted(); });
             if (p.Length == 3) return p[2].StartsWith("pick ") ? Pick(p[2].Substring(5), list.Cells[n]) : Tap(p[2], list.Cells[n]);
             return Run(() => list.SendRowTapped(n));
         }

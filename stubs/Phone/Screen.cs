@@ -134,9 +134,9 @@ namespace Phone
                 if (root is Page page) NameFields(page);
                 foreach (var e in All(root))
                 {
-                    if (!byText && (e.StyleId == key || e is Image i && (i.Source?.ToString() == key || key == "*" && i.GestureRecognizers.Count > 0))) return e;
-                    if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key || e is Image m && m.Source?.ToString() == key
-                        || e is Picker p && p.Title == key)) return e;
+                    if (e is Image i && (i.Source?.ToString() == key || !byText && key == "*" && i.GestureRecognizers.Count > 0)) return e;
+                    if (!byText && e.StyleId == key) return e;
+                    if (byText && (e is Label l && l.Text == key || e is Button b && b.Text == key || e is Picker p && p.Title == key)) return e;
                 }
             }
             if (byText)
