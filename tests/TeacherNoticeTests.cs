@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace TelriLia.Tests
@@ -14,6 +16,9 @@ namespace TelriLia.Tests
             Assert.Contains("Notice Sent Successfully", Phone.Screen());
             Do("answer OK");
         }
+
+        /// <summary>The number of the row that starts with the text: a notice sent now is placed among today's by the hour.</summary>
+        static string Row(string screen, string text) => Regex.Match(screen, @"(\d+)\. " + Regex.Escape(text)).Groups[1].Value;
 
         string AddAccount(string user, string password) =>
             Do("tap down", "tap \"Add Account\"", "type UserName " + user, "type Pwd " + password, "tap Login_btn");
@@ -60,7 +65,8 @@ namespace TelriLia.Tests
             Notices();
             var sent = Do("tap \"New Notice\"", "tap \"Sent Notices\"");
             Assert.Contains("1. Picnic Circular | The class picnic form is attached. Return it signed. | ", sent);
-            Assert.Contains("2. Science Olympiad | Registrations for the Science Olympiad are open. | 07-", sent);
+            Assert.Contains("2. Science Olympiad | Registrations for the Science Olympiad are open. | " +
+                DateTime.Today.AddDays(-3).ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + " 10:00:00 | V", sent);
             Assert.Contains("Do You Want To Delete ?", Do("item ListView1 1 \"Delete\""));
             Assert.Contains("Deleted Successfully", Do("answer OK"));
             sent = Do("answer OK");
@@ -79,14 +85,13 @@ namespace TelriLia.Tests
             Assert.Contains("2. Ravi Suresh Kumar | TLA0001S002 | *image: done_tick.png", picked);
             Do("tap \"Submit\"", "type Link_Entry https://www.example.org/sports");
             Send("Sports day");
-            Assert.Contains("1. Sports day | About Sports day | ", Do("tap \"Sent Notices\""));
-            Assert.Contains("| Ravi Suresh Kumar | [Delete]", Phone.Screen());
+            Assert.Matches(@"\d+\. Sports day \| About Sports day \| [^\n]* \| Ravi Suresh Kumar \| \[Delete\]", Do("tap \"Sent Notices\""));
             AddAccount("TLA0001S002", "ravi123");
             Relaunch();
             Assert.Contains("notification: Sports day: --> About Sports day", Do("wait 3"));
             var notices = Do("tap \"Notice\"");
-            Assert.Contains("1. Sports day | --> About Sports day | ", notices);
-            Assert.Contains("web: https://www.example.org/sports", Do("item ListView1 1 link.png"));
+            Assert.Contains(". Sports day | --> About Sports day | ", notices);
+            Assert.Contains("web: https://www.example.org/sports", Do("item ListView1 " + Row(notices, "Sports day") + " link.png"));
         }
 
         [Fact]
