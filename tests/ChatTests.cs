@@ -100,11 +100,13 @@ namespace TelriLia.Tests
         public void ServerMessagesAreOrderedByDateNotByTheirText()
         {
             Send("TLA0001T01", "TLA0001S002", "Holiday homework is on the portal.", "2025-Jan-31 10:00:00");
-            Send("TLA0001T01", "TLA0001S002", "School reopens on Monday.", "2025-Feb-1 9:00:00");
+            Send("TLA0001T01", "TLA0001S002", "School reopens on Monday.", "2025-Feb-1 9:00:5:80");
+            Send("TLA0001T01", "TLA0001S002", "Bring the atlas.", "2025-Feb-1 9:00:5:160");
             SignIn("TLA0001S002", "ravi123");
             var talk = Do("tap \"Contacts\"", "item ListView1 1");
             Assert.Contains("1. Holiday homework is on the portal.", talk);
             Assert.Contains("2. School reopens on Monday.", talk);
+            Assert.Contains("3. Bring the atlas.", talk);
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.Net.Http;
 using Xunit;
 
 namespace TelriLia.Tests
@@ -39,7 +38,7 @@ namespace TelriLia.Tests
         [Fact]
         public void PaymentTheGatewayAnswersPaidIsRecordedAndShownPaid()
         {
-            new HttpClient().PostAsync(System.Environment.GetEnvironmentVariable("TELRILIA_PAYMENTS") + "/gateway/mode?paid=true", null).Wait();
+            Gateway.Pays = true;
             Fees("TLA0001S001", "asha123");
             Do("tap \"Pay Now\"", "item Non_Compulsory_List 2 \"add_sign.png\"");
             Assert.Contains("alert: Notification: Transaction Done Successfully", Do("tap \"Pay Now\""));

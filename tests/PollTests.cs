@@ -60,6 +60,15 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void APollToAllReachesEveryStudent()
+        {
+            SignIn("TLA0001T02", "teach456");
+            Do("tap \"Poll\"", "pick Pick All", "type Poll_que Sports on Saturday?", "type op1 Yes", "type op2 No", "tap save_poll", "answer OK");
+            SignInAgain("TLA0001S003", "meera123");
+            Assert.Contains("TO : All | Sports on Saturday? | picker:  {Yes|No}", Do("tap \"Poll\""));
+        }
+
+        [Fact]
         public void TeacherWithNoNetworkGoesBackToTheTeacherHome()
         {
             SignIn("TLA0001T01", "teach123");

@@ -59,7 +59,7 @@ namespace TelriLia.Tests
             var next = Do("tap \"Close\"", "tap \">\"", "tap \">\"");
             Assert.Contains(Title(Month.AddMonths(1)), next);
             Assert.Equal("0 0 0", Counts(next));
-            Assert.Contains("ListView1 list: 0 rows", Do(Pick(Month.AddMonths(1))));
+            Assert.DoesNotContain("popup selDATE", Do(Pick(Month.AddMonths(1))));
         }
 
         [Fact]
@@ -76,6 +76,17 @@ namespace TelriLia.Tests
             var last = Do(turn == "screen" ? "tap \"<\"" : "screen");
             Assert.Equal(DateTime.DaysInMonth(Month.AddMonths(-1).Year, Month.AddMonths(-1).Month), Counts(last).Split(' ').Sum(int.Parse));
             Assert.Equal(Holiday, Colour(last, Month.AddMonths(-1).AddDays(13)));
+        }
+
+        [Fact]
+        public void AMonthOfTheSchoolYearBeforeLastMonthIsMarkedByItsRecords()
+        {
+            var month = Month.AddMonths(-2);
+            var yearStart = new DateTime(Today.Month >= 6 ? Today.Year : Today.Year - 1, 6, 1); // the school year starts in June
+            SignIn("TLA0001S001", "asha123");
+            var screen = Do("item listView 2", "tap \"<\"", "tap \"<\"");
+            Assert.Contains(Title(month), screen);
+            Assert.Equal(month >= yearStart, Marked(screen, Present) > 0);
         }
 
         [Fact]

@@ -114,5 +114,15 @@ namespace TelriLia.Tests
             Assert.Contains("Picked news", ravi);
             Assert.DoesNotContain("Class news", NoticesOf("TLA0001S003", "meera123"));
         }
+
+        [Fact]
+        public void AnotherClassPickedDropsTheDivisionOfTheClassBefore()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Notices();
+            Do("tap \"New Notice\"");
+            Send("Class news", "pick Medium_Pick English", "pick Class_Pick VI", "pick Div_Pick VI-A", "pick Class_Pick V");
+            Assert.Contains("Class news", NoticesOf("TLA0001S004", "kiran123"));
+        }
     }
 }

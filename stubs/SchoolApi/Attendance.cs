@@ -8,14 +8,14 @@ public static class Attendance
     {
         var db = api.Db;
 
-        // From the first of last month to today (Db.Present).
+        // From the academic year's start to today (Db.Present).
         api.Get("attendance/getRfidAttend", r =>
         {
             var s = db.Student(r.Q("studid"));
             if (s == null) return Ask.Error;
             var today = DateTime.Today;
             var days = new List<DateTime>();
-            for (var d = new DateTime(today.Year, today.Month, 1).AddMonths(-1); d <= today; d = d.AddDays(1))
+            for (var d = db.yearStart; d <= today; d = d.AddDays(1))
                 if (db.Present(s, d)) days.Add(d);
             return new
             {

@@ -2,6 +2,7 @@
 // memory, its dates laid out around today, and everything the app posts kept here for what it reads next.
 using System.Globalization;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 public class Named { public string id, name; }
 public class SchoolClass { public string id, name, medium_id; }
@@ -103,7 +104,6 @@ public class Db
     public List<Chat> chat = new();
     public List<StaffLog> staff_logs = new();
     public Dictionary<string, byte[]> files = new(StringComparer.OrdinalIgnoreCase);
-    public bool gatewayPays;
     int lastId = 1000;
 
     public static Db Load(string path)
@@ -184,14 +184,19 @@ public class Db
 
     static readonly string[] Forms =
     {
-        "d-MMM-yyyy", "d-MMM-yyyy H:m:s", "d-MMM-yyyy H:m", "yyyy-MMM-d", "yyyy-MMM-d H:m:s", "yyyy-MMM-d H:m:s:f",
-        "yyyy-MMM-d H:m:s:ff", "yyyy-MMM-d H:m:s:fff", "yyyy-M-d", "yyyy-M-d H:m:s", "yyyy-M-d H:m",
+        "d-MMM-yyyy", "d-MMM-yyyy H:m:s", "d-MMM-yyyy H:m", "yyyy-MMM-d", "yyyy-MMM-d H:m:s",
+        "yyyy-M-d", "yyyy-M-d H:m:s", "yyyy-M-d H:m",
     };
+
+    // A message's time as the app writes it: H:m:s: and the whole number of milliseconds, unpadded (80 ms is ":80").
+    static readonly Regex Milliseconds = new(@"^(.* \d+:\d+:\d+):(\d+)$");
 
     public static DateTime? ParseDate(string s)
     {
         if (string.IsNullOrWhiteSpace(s)) return null;
         s = s.Trim();
+        var ms = Milliseconds.Match(s);
+        if (ms.Success && ParseDate(ms.Groups[1].Value) is DateTime t) return t.AddMilliseconds(int.Parse(ms.Groups[2].Value));
         if (DateTime.TryParseExact(s, Forms, Inv, DateTimeStyles.AllowWhiteSpaces, out var d)) return d;
         if (DateTime.TryParse(s, Inv, DateTimeStyles.AllowWhiteSpaces, out d)) return d;
         return null;

@@ -1,24 +1,21 @@
 // Stands in for the online payment gateway (online_payment/dataFromEdu.aspx), a billing service: it sends the
 // browser back to its return address (online_payment/ccavResponseHandler.aspx) with the order's status, and
-// that status is "Failure" for every payment. Only a test's own call, POST /gateway/mode?paid=true, makes it
-// answer "Success" (POST /gateway/mode?paid=false turns that off again).
+// that status is "Failure" for every payment. No request can change that: only a test's own code, hosting this
+// server in its process, sets Pays to make it answer "Success"; each start of the server answers unpaid again.
 public static class Gateway
 {
+    public static bool Pays;
+
     public static void Map(WebApplication app, Db db)
     {
         int tracking = 310000;
-
-        app.MapPost("/gateway/mode", (HttpRequest r) =>
-        {
-            lock (db) db.gatewayPays = r.Q("paid").ToLower() == "true";
-            return Results.Text(db.gatewayPays ? "paid" : "unpaid");
-        });
+        Pays = false;
 
         app.MapGet("/online_payment/dataFromEdu.aspx", (HttpRequest r) =>
         {
             bool paid;
             int id;
-            lock (db) { paid = db.gatewayPays; id = ++tracking; }
+            lock (db) { paid = Pays; id = ++tracking; }
             var now = DateTime.Now;
             var back = r.Scheme + "://" + r.Host + "/online_payment/ccavResponseHandler.aspx" +
                 "?order_id=" + Uri.EscapeDataString(r.Q("orderid")) +

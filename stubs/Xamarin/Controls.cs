@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -110,7 +111,7 @@ namespace Xamarin.Forms
         IList itemsSource;
         public string Title { get; set; }
         public Color TextColor { get; set; }
-        public IList<string> Items { get; } = new List<string>();
+        public IList<string> Items { get; }
         public IList ItemsSource { get => itemsSource; set { itemsSource = value; Items.Clear(); if (value != null) foreach (var i in value) Items.Add(i?.ToString()); } }
         public int SelectedIndex
         {
@@ -118,6 +119,14 @@ namespace Xamarin.Forms
             set { if (selectedIndex == value) return; selectedIndex = value; OnPropertyChanged(nameof(SelectedIndex)); SelectedIndexChanged?.Invoke(this, EventArgs.Empty); }
         }
         public event EventHandler SelectedIndexChanged;
+
+        /// <summary>As in Forms, a change of the items keeps the selection within them (cleared, none is selected).</summary>
+        public Picker()
+        {
+            var items = new ObservableCollection<string>();
+            items.CollectionChanged += (s, e) => SelectedIndex = Math.Clamp(SelectedIndex, -1, items.Count - 1);
+            Items = items;
+        }
     }
 
     public class DatePicker : View

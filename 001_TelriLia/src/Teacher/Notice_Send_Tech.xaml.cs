@@ -79,6 +79,10 @@ namespace TelriLia.Teacher
 
         private async void Class_Pick_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (Class_Pick.SelectedIndex == -1)
+            {
+                return;
+            }
             var data = _sqLiteConnection.Get<Student_login>(1);
             var url = new Uri(App.Server + "/School_API/api/notice/" + dt_class.ElementAt(Class_Pick.SelectedIndex).id + "?ddID=divStaff&staffid=" + data.user_id);
             try

@@ -49,7 +49,9 @@ namespace TelriLia
         {
             DateTime? d1 = Cal.SelectedDate;
             string cur_date2 = d1.Value.Year + "-" + d1.Value.Month + "-" + d1.Value.Day;
-            await Navigation.PushPopupAsync(new selDATE(cur_date2));
+            var popup = new selDATE(cur_date2);
+            if (popup.month.Count != 0)
+                await Navigation.PushPopupAsync(popup);
         }
 
         public async Task data()

@@ -54,10 +54,6 @@ using XamarinFormsm.SQLite; namespace TelriLia {[XamlCompilation(XamlCompilation
                     }
                     ListView1.ItemsSource = month;
                 }
-                else
-                {
-                    Navigation.RemovePopupPageAsync(this, true);
-                }
 
 
             }
