@@ -10,6 +10,9 @@ namespace TelriLia.Tests
     public abstract class PhoneTest : IDisposable
     {
         static readonly string Url;
+
+        /// <summary>The school year's first day as the school server lays the year out: 1 June.</summary>
+        protected static readonly DateTime YearStart = new DateTime(DateTime.Today.Month >= 6 ? DateTime.Today.Year : DateTime.Today.Year - 1, 6, 1);
         protected readonly Phone.Phone Phone = new Phone.Phone();
         readonly Microsoft.AspNetCore.Builder.WebApplication server;
         readonly string home = Path.Combine(Path.GetTempPath(), "telrilia-" + Guid.NewGuid().ToString("N"));

@@ -82,11 +82,10 @@ namespace TelriLia.Tests
         public void AMonthOfTheSchoolYearBeforeLastMonthIsMarkedByItsRecords()
         {
             var month = Month.AddMonths(-2);
-            var yearStart = new DateTime(Today.Month >= 6 ? Today.Year : Today.Year - 1, 6, 1); // the school year starts in June
             SignIn("TLA0001S001", "asha123");
             var screen = Do("item listView 2", "tap \"<\"", "tap \"<\"");
             Assert.Contains(Title(month), screen);
-            Assert.Equal(month >= yearStart, Marked(screen, Present) > 0);
+            Assert.Equal(month >= YearStart, Marked(screen, Present) > 0);
         }
 
         [Fact]

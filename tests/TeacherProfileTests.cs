@@ -25,8 +25,7 @@ namespace TelriLia.Tests
             SignIn("TLA0001T01", "teach123");
             var years = Do("tap \"Fees\"", "type Std_id_Entry TLA0001S003", "tap \"Get\"");
             Assert.Contains("Full_Name \"Meera Anil Nair\"", years);
-            var start = DateTime.Today.Month >= 6 ? DateTime.Today.Year : DateTime.Today.Year - 1; // the school year starts in June
-            Assert.Contains("1. " + start + "-" + (start + 1) + " | VI | [View]", years);
+            Assert.Contains("1. " + YearStart.Year + "-" + (YearStart.Year + 1) + " | VI | [View]", years);
             var history = Do("item ListView1 1 \"View\"");
             Assert.Contains("(FeesHistory_Tech)", history);
             Assert.Contains("| 16000 | Cheque | R-0002 | Paid\n", history);
