@@ -49,6 +49,9 @@ namespace TelriLia.Tests
             return Phone.Screen();
         }
 
+        /// <summary>Stops the school server: the app's requests then fail, as when the server is down.</summary>
+        protected void ServerDown() => server.StopAsync().GetAwaiter().GetResult();
+
         protected string SignIn(string user, string password) =>
             Do("type UserName " + user, "type Pwd " + password, "tap \"Sign In\"");
 
