@@ -41,6 +41,25 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void TeacherChoosingAMediumWhileTheServerIsDownIsToldNoData()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Daily Activity\"");
+            ServerDown();
+            Assert.Contains("alert: Notification: No Data [OK]", Do("pick Medium_Pick English"));
+        }
+
+        [Fact]
+        public void TeacherChoosingAClassWhileTheServerIsDownIsToldNoDataAndTheLoadingCloses()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Daily Activity\"", "pick Medium_Pick English");
+            ServerDown();
+            Assert.Contains("alert: Notification: No Data [OK]", Do("pick Class_Pick V"));
+            Assert.DoesNotContain("LoadingPopupPage", Do("answer OK", "answer OK"));
+        }
+
+        [Fact]
         public void TeacherEditsHomeworkThenDeletesIt()
         {
             SignIn("TLA0001T01", "teach123");
@@ -65,6 +84,19 @@ namespace TelriLia.Tests
             Do("back", "back", "back", "net off");
             Assert.Contains("1. " + Shown(Yesterday), Do("tap \"Daily Activity\""));
             Assert.Contains(line, Do("item ListView1 1"));
+        }
+
+        [Fact]
+        public void StudentKeepsTheirHomeworkOfflineWhenTheServerIsDown()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Assert.Contains("1. " + Shown(Yesterday), Do("tap \"Daily Activity\""));
+            Do("back");
+            ServerDown();
+            Assert.Contains("alert: Notification: No Data !!! [OK]", Do("tap \"Daily Activity\""));
+            Do("answer OK", "net off");
+            Assert.Contains("1. " + Shown(Yesterday), Do("tap \"Daily Activity\""));
+            Assert.Contains("Mathematics | Sunita Ramesh Sharma | Fractions revision", Do("item ListView1 1"));
         }
 
         [Fact]

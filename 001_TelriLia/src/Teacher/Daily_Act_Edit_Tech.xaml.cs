@@ -39,7 +39,7 @@ namespace TelriLia.Teacher
 
 
 
-            if (e == null)
+            if (e.SelectedItem == null)
             {
 
                 return;
@@ -254,6 +254,8 @@ namespace TelriLia.Teacher
                 catch (Exception ex)
                 {
                     ex.ToString();
+                    Logind_Stack.IsVisible = false;
+                    ListView1.IsRefreshing = false;
 
                     response = 1;
                 }

@@ -195,7 +195,7 @@ namespace TelriLia.Teacher
                         dynamic item = new System.Dynamic.ExpandoObject();
                         var str = "";
                         str = JsonConvert.SerializeObject(item);
-                        HttpClient client = new HttpClient();
+                        using HttpClient client = new HttpClient();
                         var response = await client.PostAsync(Uri, new StringContent(str, Encoding.UTF8, "application/json"));
                         var Result_Check = await response.Content.ReadAsStringAsync();                     
                         if (Result_Check == "\"success\"")
@@ -297,12 +297,12 @@ namespace TelriLia.Teacher
                     var Uri = new Uri(App.Server + "/School_API/api/homeworkEdit/");
                     var post_details = JsonConvert.SerializeObject(post);
 
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     var response1 = await client.PostAsync(Uri, new StringContent(post_details, Encoding.UTF8, "text/json"));
                      result_post = await response1.Content.ReadAsStringAsync();
 
 
-                    if (result_post == "\"error\"" || result_post == "\"An error has occurred\"")
+                    if (!response1.IsSuccessStatusCode || result_post == "\"error\"" || result_post == "\"An error has occurred\"")
                     {
                         await DisplayAlert("Notification", "Error while Updating Please Try Again", "OK");
                         Act_Stack.IsVisible = false;

@@ -29,7 +29,7 @@ namespace TelriLia
         }
         private void ListView1_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            if (e == null)
+            if (e.SelectedItem == null)
             {
                 return;
             }
@@ -53,32 +53,32 @@ namespace TelriLia
                 {
                     dt.Clear();
                     dt1.Clear();
-                    var tableInfoAssignment = "DailActivity_Sql";
-                    if (_sqLiteConnection.GetTableInfo(tableInfoAssignment).Any())
-                    {
-                        _sqLiteConnection.DropTable<XamarinFormsm.SQLite.DailActivity_Sql>();
-                    }
-                    var tableInfoAssignment1 = "Daily_Act_date_Sql";
-                    if (_sqLiteConnection.GetTableInfo(tableInfoAssignment1).Any())
-                    {
-                        _sqLiteConnection.DropTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
-                    }
-                    var tableInfoAssignment2 = "DailActivity_Sql";
-                    if (!_sqLiteConnection.GetTableInfo(tableInfoAssignment2).Any())
-                    {
-                        _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.DailActivity_Sql>();
-                    }
-                    var tableInfoAssignment3 = "Daily_Act_date_Sql";
-                    if (!_sqLiteConnection.GetTableInfo(tableInfoAssignment3).Any())
-                    {
-                        _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
-                    }
                     var data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
                     var uri = new Uri(App.Server + "/School_API/api/dailyActivity?stud_id=" + data.user_id);
                     using (var client = new HttpClient())
                     {
                         var getInfo = await client.GetStringAsync(uri);
                         var newobject = Newtonsoft.Json.JsonConvert.DeserializeObject<DailyActivitydata>(getInfo);
+                        var tableInfoAssignment = "DailActivity_Sql";
+                        if (_sqLiteConnection.GetTableInfo(tableInfoAssignment).Any())
+                        {
+                            _sqLiteConnection.DropTable<XamarinFormsm.SQLite.DailActivity_Sql>();
+                        }
+                        var tableInfoAssignment1 = "Daily_Act_date_Sql";
+                        if (_sqLiteConnection.GetTableInfo(tableInfoAssignment1).Any())
+                        {
+                            _sqLiteConnection.DropTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
+                        }
+                        var tableInfoAssignment2 = "DailActivity_Sql";
+                        if (!_sqLiteConnection.GetTableInfo(tableInfoAssignment2).Any())
+                        {
+                            _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.DailActivity_Sql>();
+                        }
+                        var tableInfoAssignment3 = "Daily_Act_date_Sql";
+                        if (!_sqLiteConnection.GetTableInfo(tableInfoAssignment3).Any())
+                        {
+                            _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
+                        }
                         if (newobject.date.Count == 0)
                         {
                             Act.IsRunning = false;
@@ -86,6 +86,7 @@ namespace TelriLia
                             ActLbl.IsVisible = false;
                             await DisplayAlert("Notification", "No Data !!!", "OK");
                             Navigation.RemovePage(this);
+                            return;
                         }
                         DailyActivitydata lv = new DailyActivitydata();
                         lv.date = newobject.date;

@@ -117,7 +117,7 @@ namespace TelriLia.Teacher
                     post.medium_name = "";
 
 
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     var uri = new Uri(App.Server + "/School_API/api/homework/");
 
                     var json = JsonConvert.SerializeObject(post);
@@ -126,7 +126,7 @@ namespace TelriLia.Teacher
                     var response = await client.PostAsync(uri, st);
                     data = await response.Content.ReadAsStringAsync();
 
-                    if (data == "\"error\"" || data == "\"An error has occurred\"")
+                    if (!response.IsSuccessStatusCode || data == "\"error\"" || data == "\"An error has occurred\"")
                     {
                         await this.DisplayAlert("Notification", "Error while Updating Please Try Again", "OK");
                         Act_Stack.IsVisible = false;

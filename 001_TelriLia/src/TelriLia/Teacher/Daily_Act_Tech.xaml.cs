@@ -54,6 +54,7 @@ namespace TelriLia.Teacher
                 var ind = Year_Pick.SelectedIndex;
                 string ind_val = dt_year.ElementAt(ind).id;
 
+                if (_sqLiteConnection.Find<Teacher_Daily_Ayid>(1) == null)
                 _sqLiteConnection.Insert(new Teacher_Daily_Ayid()
                 {
                     Ayid_sql = "hello"
@@ -167,9 +168,9 @@ namespace TelriLia.Teacher
                 var url = new Uri(App.Server + "/School_API/api/notice/" + mediumm.id + "?ddID=classStaff&staffid=" + data.user_id);
                 using (var client = new HttpClient())
                 {
-                    string details = await client.GetStringAsync(url);
                     try
                     {
+                        string details = await client.GetStringAsync(url);
                         dt_class = JsonConvert.DeserializeObject<ObservableCollection<class_SubCourse>>(details);
                         Class_Pick.Items.Clear();
                         foreach (class_SubCourse yrr in dt_class)
@@ -233,9 +234,9 @@ namespace TelriLia.Teacher
                     var url = new Uri(App.Server + "/School_API/api/notice/" + ins.id + "?ddID=subjStaff&staffid=" + data.user_id);
                     using (var client = new HttpClient())
                     {
-                        string details = await client.GetStringAsync(url);
                         try
                         {
+                            string details = await client.GetStringAsync(url);
                             dt_Subj = JsonConvert.DeserializeObject<ObservableCollection<subject>>(details);
                             Subjects_Pick.Items.Clear();
                             foreach (subject yrr in dt_Subj)
@@ -253,9 +254,9 @@ namespace TelriLia.Teacher
                     var url1 = new Uri(App.Server + "/School_API/api/notice/" + ins.id + "?ddID=divStaff&staffid=" + data.user_id);
                     using (var client = new HttpClient())
                     {
-                        string details = await client.GetStringAsync(url1);
                         try
                         {
+                            string details = await client.GetStringAsync(url1);
                             dt_div = JsonConvert.DeserializeObject<ObservableCollection<Div>>(details);
                             Div_Pick.Items.Clear();
                             foreach (Div yrr in dt_div)
