@@ -63,6 +63,15 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void AttendanceShownAgainKeepsEachHolidayOnceAlsoWithTheNetworkOff()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("item listView 2", "item listView 3", "back");
+            Assert.Contains("-- popup selDATE --\n    ListView1 list: 1 rows", Do(Pick(Month.AddDays(1))));
+            Assert.Contains("-- popup selDATE --\n    ListView1 list: 1 rows", Do("tap \"Close\"", "net off", "item listView 2", "answer OK", Pick(Month.AddDays(1))));
+        }
+
+        [Fact]
         public void ADayIsPresentByItsRfidRecordAbsentWithoutOneAndEveryPastDayIsMarked()
         {
             // Ravi (TLA0001S002) was away today, 2 and 9 days ago; Asha was at school on those days.

@@ -84,7 +84,7 @@ namespace TelriLia.Teacher
                             ListView1.ItemsSource = dt1;
                         }
 
-                        staffAcademicDetail lastConcat = dt1.Last();
+                        staffAcademicDetail lastConcat = dt1.LastOrDefault() ?? new staffAcademicDetail();
                         designation.Text = lastConcat.designation;
                         dept.Text = lastConcat.department;
                         desig.Text = lastConcat.designation;

@@ -229,6 +229,7 @@ namespace TelriLia
                         {
                             var items = JsonConvert.DeserializeObject<RootObject>(result1);
 
+                                GetData.Clear(); sql_student_attendance.Clear(); sql_holiday.Clear();
                                 GetData.Add(items);
 
                                 foreach (var item in GetData)

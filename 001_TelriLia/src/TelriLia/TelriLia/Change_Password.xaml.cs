@@ -62,7 +62,8 @@ namespace TelriLia
                                 ExpandoObject x = new ExpandoObject();
                                 Uri uri = new Uri(App.Server + "/Quasarex_API/api/changePassword/");
                                 string json = JsonConvert.SerializeObject(p);
-                                var r = await new HttpClient().PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
+                                using var client = new HttpClient();
+                                var r = await client.PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
                                 var jsonString = await r.Content.ReadAsStringAsync();
 
                                 if (jsonString == "\"success\"")

@@ -270,9 +270,9 @@ namespace TelriLia
                             ListView1.ItemsSource = dt1;
                         }
                         // ReSharper disable once UnusedVariable
-                        var r4 = dt1.Last();
+                        var r4 = dt1.LastOrDefault();
 
-                        var r3 = dt1.First();
+                        var r3 = dt1.FirstOrDefault() ?? new StudentAcademicDetail();
 
                         RollNo.Text = "Roll No : " + r3.roll_no;
                         Last_Ay.Text = r3.academic;
@@ -352,7 +352,7 @@ namespace TelriLia
 
                                 var l = _sqLiteConnection.Table<StudentAcademicDetailsql>().Where(c => c.user_id == data.user_id).ToList();
                                 ListView1.ItemsSource = l;
-                                var r3 = l.First();
+                                var r3 = l.FirstOrDefault() ?? new StudentAcademicDetailsql();
                                 RollNo.Text = "Roll No : " + r3.roll_no;
                                 Last_Ay.Text = r3.academic;
                                 medium.Text = r3.medium_name;
