@@ -26,6 +26,14 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void ATapWhereANoticeWithoutAFileHasNoDownloadIconLeavesNoLoading()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Assert.DoesNotContain("-- popup LoadingPopupPage --", Do("tap \"Notice\"", "item ListView1 2 *"));
+            Assert.DoesNotContain("-- popup LoadingPopupPage --", Do("back", "tap \"News\"", "item ListView1 2 *"));
+        }
+
+        [Fact]
         public void NewsAreShownKeptForOfflineAndTheirFileOpens()
         {
             SignIn("TLA0001S003", "meera123");

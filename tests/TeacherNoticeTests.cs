@@ -59,6 +59,26 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void NoticesToMeAreKeptOnceForEachAccount()
+        {
+            SignIn("TLA0001T02", "teach456");
+            Notices();
+            Do("tap \"Notice\"");
+            AddAccount("TLA0001T01", "teach123");
+            Notices();
+            Do("tap \"Notice\"", "item listView 4", "tap \"Notice\"");
+            Assert.Contains("ListView1 list: 2 rows", Do("net off", "item listView 4", "tap \"Notice\""));
+        }
+
+        [Fact]
+        public void ATapWhereANoticeToMeWithoutAFileHasNoDownloadIconLeavesNoLoading()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Notices();
+            Assert.DoesNotContain("-- popup LoadingPopupPage --", Do("tap \"Notice\"", "item ListView1 1 *"));
+        }
+
+        [Fact]
         public void SentNoticesAreListedAndDeleted()
         {
             SignIn("TLA0001T01", "teach123");

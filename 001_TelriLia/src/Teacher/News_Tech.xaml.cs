@@ -79,7 +79,7 @@ namespace TelriLia.Teacher
 							notify.noticetovalue = x.noticetovalue;
 							notify.noticetype = x.noticetype;
 							notify.year = x.year;
-							if (x.noticefileurl == "")
+							if (string.IsNullOrEmpty(x.noticefileurl))
 							{
 								notify.imgsrcDownload = "";
 							}
@@ -315,6 +315,8 @@ namespace TelriLia.Teacher
 
 			catch
 			{
+				Act.IsRunning = false;
+				Act.IsVisible = false;
 				if (popupShown)
 				{
 					await Navigation.RemovePopupPageAsync(loadingPage, true);

@@ -150,8 +150,8 @@ namespace TelriLia.Teacher
 
 						var json = JsonConvert.SerializeObject(dObj);
 						var content = new StringContent(json, Encoding.UTF8, "text/json");
-						HttpClient client = new HttpClient();
-						HttpResponseMessage response = await client.PostAsync(uri, content);
+						using HttpClient client = new HttpClient();
+						using HttpResponseMessage response = await client.PostAsync(uri, content);
 
 							result = await response.Content.ReadAsStringAsync();
 					

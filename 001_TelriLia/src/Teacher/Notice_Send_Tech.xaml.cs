@@ -65,6 +65,7 @@ namespace TelriLia.Teacher
                 {
                     dt_class = JsonConvert.DeserializeObject<ObservableCollection<class_SubCourse>>(await client.GetStringAsync(url));
                     Class_Pick.Items.Clear();
+                    Div_Pick.Items.Clear();
                     foreach (class_SubCourse yrr in dt_class)
                     {
                         Class_Pick.Items.Add(yrr.name);
@@ -146,7 +147,7 @@ namespace TelriLia.Teacher
                 using (var client = new HttpClient())
                 {
                     var response = await client.PostAsync(new Uri(App.Server + "/Quasarex_API/api/notice/"), content);
-                    if (await response.Content.ReadAsStringAsync() == "\"error\"")
+                    if (!response.IsSuccessStatusCode || await response.Content.ReadAsStringAsync() == "\"error\"")
                     {
                         await DisplayAlert("Notification", "Error while Uploading Please Try Again", "OK");
                         return;

@@ -67,7 +67,7 @@ namespace TelriLia
                             u.noticetovalue = x.noticetovalue;
                             u.noticetype = x.noticetype;
                             u.year = x.year;
-                            if (x.noticefileurl == "")
+                            if (string.IsNullOrEmpty(x.noticefileurl))
                             {
                                 u.imgsrcDownload = "";
                             }
@@ -244,14 +244,13 @@ namespace TelriLia
                 string sb = ((FileImageSource)i.Source).File;
                 if (sb == "" || sb == null)
                 {
-
+                    await Navigation.RemovePopupPageAsync(loadingPage);
                 }
                 else
                 {
                     Notice_Data item = (Notice_Data)datacontext;
                     var ImgName = item.noticefileurl.Substring(item.noticefileurl.LastIndexOf('/') + 1);
                     var viewImg = DependencyService.Get<ISaveAndLoad>().View(ImgName);
-                    await Navigation.RemovePopupPageAsync(loadingPage);
                     if (viewImg == "Not exist")
                     {
                         string net = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
@@ -274,6 +273,10 @@ namespace TelriLia
                             await DisplayAlert("Notification", "No Internet", "OK");
                             await Navigation.RemovePopupPageAsync(loadingPage);
                         }
+                    }
+                    else
+                    {
+                        await Navigation.RemovePopupPageAsync(loadingPage);
                     }
                 }
 

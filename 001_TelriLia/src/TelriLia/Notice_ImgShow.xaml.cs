@@ -117,7 +117,9 @@ namespace TelriLia
 
             catch (Exception)
             {
-
+                ActMain.IsVisible = false;
+                Act.IsVisible = false;
+                ActLbl.IsVisible = false;
             }
 
         }

@@ -71,7 +71,7 @@ namespace TelriLia.Teacher
                             datData.noticetype = i.noticetype;
                             datData.year = i.year;
 
-                            if (i.noticefileurl == "")
+                            if (string.IsNullOrEmpty(i.noticefileurl))
                             {
                                 datData.imgsrcDownload = "";
                             }
@@ -112,7 +112,7 @@ namespace TelriLia.Teacher
 
                                 try
                                 {
-                                    var dt_ext = _sqLiteConnection.Get<Staff_Notice>(j);
+                                    var dt_ext = _sqLiteConnection.Table<Staff_Notice>().First(c => c.user_id == data.user_id && c.noticeid == dt_new.noticeid);
 
                                     if (dt_ext.noticeid != dt_new.noticeid)
                                     {
@@ -140,7 +140,7 @@ namespace TelriLia.Teacher
                                 }
                                 catch (Exception)
                                 {
-                                    // Get throws when no row has this id, so the notice is inserted
+                                    // First throws when this user has no row of this notice, so the notice is inserted
                                     _sqLiteConnection.Insert(new Staff_Notice
                                     {
                                         datetime = dt_new.datetime,
@@ -278,8 +278,6 @@ namespace TelriLia.Teacher
                     var name = t.noticefileurl.Substring(t.noticefileurl.LastIndexOf('/') + 1);
                     var checking = DependencyService.Get<ISaveAndLoad>().View(name);
 
-                    await Navigation.RemovePopupPageAsync(loadingPage);
-
                     if (checking == "Not exist")
                     {
                         var checkconnect = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
@@ -312,6 +310,14 @@ namespace TelriLia.Teacher
                             await Navigation.RemovePopupPageAsync(loadingPage);
                         }
                     }
+                    else
+                    {
+                        await Navigation.RemovePopupPageAsync(loadingPage);
+                    }
+                }
+                else
+                {
+                    await Navigation.RemovePopupPageAsync(loadingPage);
                 }
             }
             catch

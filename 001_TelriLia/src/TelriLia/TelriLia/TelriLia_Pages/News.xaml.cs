@@ -69,7 +69,7 @@ namespace TelriLia
                             notice.noticetovalue = x.noticetovalue;
                             notice.noticetype = x.noticetype;
                             notice.year = x.year;
-                            if (x.noticefileurl == "")
+                            if (string.IsNullOrEmpty(x.noticefileurl))
                                 notice.imgsrcDownload = "";
                             else
                                 notice.imgsrcDownload = "downloads.png";
@@ -239,7 +239,6 @@ namespace TelriLia
                     var sel = (Notice_Data)obj;
                     string file = sel.noticefileurl.Substring(sel.noticefileurl.LastIndexOf('/') + 1);
                     var res = DependencyService.Get<ISaveAndLoad>().View(file);
-                    await Navigation.RemovePopupPageAsync(loadingPage);
                     if (res == "Not exist")
                     {
                         var status = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
@@ -265,6 +264,14 @@ namespace TelriLia
                             await Navigation.RemovePopupPageAsync(loadingPage);
                         }
                     }
+                    else
+                    {
+                        await Navigation.RemovePopupPageAsync(loadingPage);
+                    }
+                }
+                else
+                {
+                    await Navigation.RemovePopupPageAsync(loadingPage);
                 }
             }
             catch
