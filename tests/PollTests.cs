@@ -50,6 +50,17 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void PullingThePollListToRefreshEndsTheRefresh()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Poll\"");
+            var list = (Xamarin.Forms.ListView)global::Phone.Screen.Find("ListView1");
+            Phone.Loop.Post(list.BeginRefresh);
+            Phone.Loop.RunUntilIdle();
+            Assert.False(list.IsRefreshing);
+        }
+
+        [Fact]
         public void TeacherSeesTheCountAndShareOfEachAnswer()
         {
             SignIn("TLA0001T01", "teach123");
@@ -74,6 +85,27 @@ namespace TelriLia.Tests
             SignIn("TLA0001T01", "teach123");
             Assert.Contains("No Internet", Do("tap \"Poll\"", "net off", "tap save_poll"));
             Assert.Contains("HOME (Home_Tech)", Do("answer OK"));
+        }
+
+        [Fact]
+        public void TeacherIsToldWhenTheServerFailsAfterTheMediumIsPicked()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Poll\"", "pick Pick Other");
+            ServerDown();
+            Assert.Contains("No Data", Do("pick Medium_Pick English"));
+        }
+
+        [Fact]
+        public void TeacherIsToldWhenTheServerFailsAfterTheClassIsPickedAndOnSave()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Poll\"", "pick Pick Other", "pick Medium_Pick English");
+            ServerDown();
+            Assert.Contains("No Data", Do("pick Class_Pick V"));
+            Assert.Contains("No Data", Do("answer OK"));
+            Do("answer OK", "type Poll_que Bring an umbrella?", "type op1 Yes", "type op2 No");
+            Assert.Contains("Error while Uploading Please Try Again", Do("tap save_poll"));
         }
 
         [Fact]

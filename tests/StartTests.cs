@@ -36,6 +36,18 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void APasswordWithAnAmpersandSignsInOnTheSignInPageAndInAddAccount()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("item listView 6", "type old_pwd teach123", "type new_pwd teach&123", "type cnf_pwd teach&123", "tap \"Sumit\"", "answer OK");
+            Assert.Contains("HOME (Home_Tech)", SignIn("TLA0001T01", "teach&123"));
+            Do("tap down", "tap \"Logout\"", "answer OK");
+            SignIn("TLA0001S001", "asha123");
+            Do("tap down", "tap \"Add Account\"", "type UserName TLA0001T01", "type Pwd teach&123");
+            Assert.Contains("Full_Name \"Sunita Ramesh Sharma\"", Do("tap Login_btn"));
+        }
+
+        [Fact]
         public void ForgotPasswordShowsThePasswordOnlyWhenAllDetailsMatch()
         {
             Do("tap \"Forget Password ?\"");
@@ -60,6 +72,15 @@ namespace TelriLia.Tests
             var accounts = Do("answer OK");
             Assert.Contains("-- popup manage_account --", accounts);
             Assert.Contains("Sunita Ramesh Sharma | TLA0001T01", accounts);
+        }
+
+        [Fact]
+        public void AnAccountSavedOnThePhoneStillNeedsItsPassword()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap down", "tap \"Add Account\"", "type UserName TLA0001T01", "type Pwd teach123", "tap Login_btn");
+            Do("tap down", "tap \"Logout\"", "answer OK", "tap \"Add Account\"");
+            Assert.Contains("Invalid USERNAME or PASSWORD", SignIn("TLA0001S001", "asha999"));
         }
 
         [Fact]

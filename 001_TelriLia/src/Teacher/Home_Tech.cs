@@ -67,7 +67,7 @@ namespace TelriLia.Teacher
         {
             base.OnSizeAllocated(width, height);
 
-            if (_dimensions == null || (_dimensions.Value.X != width && _dimensions.Value.Y != height))
+            if (_dimensions == null || (_dimensions.Value.X != width || _dimensions.Value.Y != height))
             {
                 _dimensions = new Point(width, height);
                 Content = GenerateLayout();

@@ -224,7 +224,6 @@ namespace TelriLia.Teacher
                         var nav = new NavigationPage(new Login());
                         NavigationPage.SetHasNavigationBar(nav.CurrentPage, false);
                         Application.Current.MainPage = nav;
-                        await (this.Navigation).RemovePopupPageAsync(loadingPage);
                     }
                     else
                     {

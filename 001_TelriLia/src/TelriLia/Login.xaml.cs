@@ -54,7 +54,7 @@ namespace TelriLia
                     id = UserName.Text.Trim();
                     pwd = Pwd.Text.Trim();
                     List<Sql_Accounts> d = _sqLiteConnection.Table<Sql_Accounts>().ToList();
-                    var query = d.Where(c => c.gov_Id  == id);
+                    var query = d.Where(c => c.gov_Id  == id && c.password == pwd);
                     if (query.Any())
                     {
                         await Navigation.RemovePopupPageAsync(loadingPage);
@@ -65,14 +65,14 @@ namespace TelriLia
                             {
                                 if (l.LoginType == "1")
                                 {
-                                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = l.LoginType, form_id = l.form_id, form_name = l.form_name, user_id = l.user_id, password = l.password, user_name = l.user_name, INS_ID = l.INS_ID, Full_Name = l.Full_Name, Email = l.Email, classes = l.classes, Div = l.Div, DOB = l.DOB, Gender = l.Gender, GR = l.GR, Roll = l.Roll, photo_path = l.photo_path, DBytes = l.DBytes , gov_Id = l.user_id });
+                                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = l.LoginType, form_id = l.form_id, form_name = l.form_name, user_id = l.user_id, password = l.password, user_name = l.user_name, INS_ID = l.INS_ID, Full_Name = l.Full_Name, Email = l.Email, classes = l.classes, Div = l.Div, DOB = l.DOB, Gender = l.Gender, GR = l.GR, Roll = l.Roll, photo_path = l.photo_path, DBytes = l.DBytes , gov_Id = l.gov_Id });
 
                                     Application.Current.MainPage = new MainPage();
                                     Navigation.PopAllPopupAsync();
                                 }
                                 else
                                 {
-                                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = l.LoginType, form_id = l.form_id, form_name = l.form_name, user_id = l.user_id, password = l.password, user_name = l.user_name, INS_ID = l.INS_ID, Full_Name = l.Full_Name, Email = l.Email, classes = l.classes, Div = l.Div, DOB = l.DOB, Gender = l.Gender, GR = l.GR, Roll = l.Roll, photo_path = l.photo_path, DBytes = l.DBytes, gov_Id = l.user_id });
+                                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = l.LoginType, form_id = l.form_id, form_name = l.form_name, user_id = l.user_id, password = l.password, user_name = l.user_name, INS_ID = l.INS_ID, Full_Name = l.Full_Name, Email = l.Email, classes = l.classes, Div = l.Div, DOB = l.DOB, Gender = l.Gender, GR = l.GR, Roll = l.Roll, photo_path = l.photo_path, DBytes = l.DBytes, gov_Id = l.gov_Id });
                                     Application.Current.MainPage = new MainPage_Tech();
                                     Navigation.PopAllPopupAsync();
                                 }
@@ -84,7 +84,7 @@ namespace TelriLia
                         string status = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
                         if (status == "Connected")
                         {
-                            var uri = new Uri(App.Server + "/School_API/api/getLogin?username=" + id + "&password=" + pwd);
+                            var uri = new Uri(App.Server + "/School_API/api/getLogin?username=" + Uri.EscapeDataString(id) + "&password=" + Uri.EscapeDataString(pwd));
                             using (var client = new HttpClient())
                             {
                                 var content = await client.GetStringAsync(uri);
@@ -192,7 +192,7 @@ namespace TelriLia
                     string department =null;
                     string Gender = null;
                     string Dob = null;
-                    var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + id);
+                    var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + Uri.EscapeDataString(id));
                     using (var client = new HttpClient())
                     {
                         var content = await client.GetStringAsync(uri);
@@ -214,9 +214,9 @@ namespace TelriLia
                         }
 
                     }
-                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = a, GR = obj.GR, photo_path = obj.photo_path , gov_Id = obj.user_id});
+                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = a, GR = obj.GR, photo_path = obj.photo_path , gov_Id = obj.gov_Id});
 
-                    _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = a, GR = obj.GR, photo_path = obj.photo_path , gov_Id = obj.user_id});
+                    _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = a, GR = obj.GR, photo_path = obj.photo_path , gov_Id = obj.gov_Id});
 
                     Application.Current.MainPage = new MainPage_Tech();
                 }
@@ -367,9 +367,9 @@ namespace TelriLia
                     }
 
 
-                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName,Email=Email,classes=Class,Div=Div,DOB=Dob,Gender=Gender,GR=Gr,Roll=Roll,photo_path=obj.photo_path,DBytes=Image, gov_Id = obj.user_id });
+                    _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName,Email=Email,classes=Class,Div=Div,DOB=Dob,Gender=Gender,GR=Gr,Roll=Roll,photo_path=obj.photo_path,DBytes=Image, gov_Id = obj.gov_Id });
 
-                    _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName, Email = Email, classes = Class, Div = Div, DOB = Dob, Gender = Gender, GR = Gr, Roll = Roll, photo_path = obj.photo_path, DBytes = Image, gov_Id = obj.user_id });
+                    _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = obj.LoginType, form_id = obj.form_id, form_name = obj.form_name, user_id = obj.user_id, password = obj.password, user_name = obj.user_name, INS_ID = obj.INS_ID, Full_Name = FullName, Email = Email, classes = Class, Div = Div, DOB = Dob, Gender = Gender, GR = Gr, Roll = Roll, photo_path = obj.photo_path, DBytes = Image, gov_Id = obj.gov_Id });
                     Application.Current.MainPage = new MainPage();
                 }
                 else

@@ -163,7 +163,6 @@ namespace TelriLia
                         var GoToLoginPage = new NavigationPage(new Login());
                         NavigationPage.SetHasNavigationBar(GoToLoginPage.CurrentPage, false);
                         App.Current.MainPage = GoToLoginPage;
-                        await Navigation.RemovePopupPageAsync(loadingPage);
                     }
                     else
                     {

@@ -162,12 +162,13 @@ namespace TelriLia
 
         async void ListView1_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            if (e == null) return;
+            if (e.SelectedItem == null) return;
+            LoadingPopupPage loadingPage = null;
             try
             {
                 if (NAV == "set_Main")
                 {
-                    LoadingPopupPage loadingPage = new LoadingPopupPage();
+                    loadingPage = new LoadingPopupPage();
                     await Navigation.PushPopupAsync(loadingPage, true);
 
                     var person = (Accounts)e.SelectedItem;
@@ -195,7 +196,7 @@ namespace TelriLia
                                 _sqLiteConnection.Update(new Student_login()
                                 {
                                     ID = 1,
-                                    gov_Id = item.user_id,
+                                    gov_Id = item.gov_Id,
                                     LoginType = item.LoginType,
                                     form_id = item.form_id,
                                     form_name = item.form_name,
@@ -221,7 +222,7 @@ namespace TelriLia
                                 _sqLiteConnection.Update(new Student_login()
                                 {
                                     ID = 1,
-                                    gov_Id = item.user_id,
+                                    gov_Id = item.gov_Id,
                                     LoginType = item.LoginType,
                                     form_id = item.form_id,
                                     form_name = item.form_name,
@@ -256,7 +257,7 @@ namespace TelriLia
                 }
                 else
                 {
-                    LoadingPopupPage loadingPage = new LoadingPopupPage();
+                    loadingPage = new LoadingPopupPage();
                     await Navigation.PushPopupAsync(loadingPage, true);
 
                     var person = (Accounts)e.SelectedItem;
@@ -279,7 +280,7 @@ namespace TelriLia
                                 _sqLiteConnection.Update(new Student_login()
                                 {
                                     ID = 1,
-                                    gov_Id = item.user_id,
+                                    gov_Id = item.gov_Id,
                                     LoginType = item.LoginType,
                                     form_id = item.form_id,
                                     form_name = item.form_name,
@@ -305,7 +306,7 @@ namespace TelriLia
                                 _sqLiteConnection.Update(new Student_login()
                                 {
                                     ID = 1,
-                                    gov_Id = item.user_id,
+                                    gov_Id = item.gov_Id,
                                     LoginType = item.LoginType,
                                     form_id = item.form_id,
                                     form_name = item.form_name,
@@ -342,8 +343,8 @@ namespace TelriLia
             }
             catch
             {
-               
-                    
+                await Navigation.RemovePopupPageAsync(loadingPage);
+                await DisplayAlert("Notification", "Please Try Again", "OK");
             }    
 
         }

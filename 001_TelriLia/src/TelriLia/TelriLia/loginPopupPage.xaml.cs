@@ -67,7 +67,7 @@ namespace TelriLia
                     }
                     else if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                     {
-                        var uri = new Uri(App.Server + "/School_API/api/getLogin?username=" + id + "&password=" + pwd);
+                        var uri = new Uri(App.Server + "/School_API/api/getLogin?username=" + Uri.EscapeDataString(id) + "&password=" + Uri.EscapeDataString(pwd));
                         using (HttpClient client = new HttpClient())
                         {
                             var result = await client.GetStringAsync(uri);
@@ -163,7 +163,7 @@ namespace TelriLia
                 string department = null;
                 string Gender = null;
                 string Dob = null;
-                var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + id);
+                var uri = new Uri(App.Server + "/School_API/api/Staff?staffid=" + Uri.EscapeDataString(id));
                 using (HttpClient client = new HttpClient())
                 {
                     var result = await client.GetStringAsync(uri);
@@ -182,8 +182,8 @@ namespace TelriLia
                         }
                     }
                 }
-                _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = bytes, GR = s.GR, photo_path = s.photo_path, gov_Id = s.user_id });
-                _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = bytes, GR = s.GR, photo_path = s.photo_path, gov_Id = s.user_id });
+                _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = bytes, GR = s.GR, photo_path = s.photo_path, gov_Id = s.gov_Id });
+                _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, DOB = Dob, Gender = Gender, Div = department, classes = qualification, Roll = designation, DBytes = bytes, GR = s.GR, photo_path = s.photo_path, gov_Id = s.gov_Id });
 
                 Application.Current.MainPage = new TelriLia.Teacher.MainPage_Tech();
                 CloseAllPopup();
@@ -310,8 +310,8 @@ namespace TelriLia
                         Gr = b.grno;
                     }
                 }
-                _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, classes = Class, Div = Div, DOB = Dob, Gender = Gender, GR = Gr, Roll = Roll, photo_path = s.photo_path, DBytes = bytes, gov_Id = s.user_id });
-                _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, classes = Class, Div = Div, DOB = Dob, Gender = Gender, GR = Gr, Roll = Roll, photo_path = s.photo_path, DBytes = bytes, gov_Id = s.user_id });
+                _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, classes = Class, Div = Div, DOB = Dob, Gender = Gender, GR = Gr, Roll = Roll, photo_path = s.photo_path, DBytes = bytes, gov_Id = s.gov_Id });
+                _sqLiteConnection.Insert(new Sql_Accounts() { LoginType = s.LoginType, form_id = s.form_id, form_name = s.form_name, user_id = s.user_id, password = s.password, user_name = s.user_name, INS_ID = s.INS_ID, Full_Name = FullName, Email = Email, classes = Class, Div = Div, DOB = Dob, Gender = Gender, GR = Gr, Roll = Roll, photo_path = s.photo_path, DBytes = bytes, gov_Id = s.gov_Id });
 
                 Application.Current.MainPage = new MainPage();
                 CloseAllPopup();

@@ -53,7 +53,7 @@ namespace TelriLia
         {
             base.OnSizeAllocated(width, height);
 
-            if (!_dimensions.HasValue || (_dimensions.Value.X != width && _dimensions.Value.Y != height))
+            if (!_dimensions.HasValue || (_dimensions.Value.X != width || _dimensions.Value.Y != height))
             {
                 _dimensions = new Point(width, height);
                 this.Content = GenerateLayout();

@@ -103,6 +103,7 @@ namespace TelriLia
                 ActLbl.IsVisible = false;
                 await DisplayAlert("Notification", "No Data !!!", "OK");
             }
+            ListView1.EndRefresh();
         }
 
         private async void submit_Clicked(object sender, EventArgs e)
@@ -192,6 +193,7 @@ namespace TelriLia
                 Act.IsVisible = false;
                 ActLbl.IsVisible = false;
                 await DisplayAlert("Notification", "No Data !!!", "OK");
+                ListView1.IsVisible = true;
             }
         }
             private async void Poll_Appearing(object sender, EventArgs e)

@@ -139,7 +139,7 @@ namespace TelriLia.Teacher
                     var uri = new Uri(App.Server + "/School_API/api/Poll/");
 
                     var json = JsonConvert.SerializeObject(poll);
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     HttpResponseMessage response = await httpClient.PostAsync(uri,
                         new StringContent(json, Encoding.UTF8, "text/json"));
                     result = await response.Content.ReadAsStringAsync();
@@ -180,7 +180,11 @@ namespace TelriLia.Teacher
             }
             catch (Exception E)
             {
-               
+                Act.IsRunning = false;
+                Act.IsVisible = false;
+                ActLbl.IsVisible = false;
+                await DisplayAlert("Notification", "Error while Uploading Please Try Again", "OK");
+                MainSt.IsVisible = true;
             }
 
         }
@@ -257,9 +261,9 @@ namespace TelriLia.Teacher
                 var uri = new Uri(App.Server + "/School_API/api/master/" + medium.id + "?ddID=class");
                 using (var client = new HttpClient())
                 {
-                    var response = await client.GetStringAsync(uri);
                     try
                     {
+                        var response = await client.GetStringAsync(uri);
                         dt_class = JsonConvert.DeserializeObject<ObservableCollection<class_SubCourse>>(response);
                         Class_Pick.Items.Clear();
                         foreach (var m in dt_class)
@@ -292,9 +296,9 @@ namespace TelriLia.Teacher
                     var uri = new Uri(App.Server + "/School_API/api/master/" + SIC.id + "?ddID=subject");
                     using (var client = new HttpClient())
                     {
-                        var response = await client.GetStringAsync(uri);
                         try
                         {
+                            var response = await client.GetStringAsync(uri);
                             dt_Subj = JsonConvert.DeserializeObject<ObservableCollection<subject>>(response);
                             Subjects_Pick.Items.Clear();
                             foreach (var m in dt_Subj)
@@ -310,9 +314,9 @@ namespace TelriLia.Teacher
                     uri = new Uri(App.Server + "/School_API/api/master/" + SIC.id + "?ddID=division");
                     using (var client = new HttpClient())
                     {
-                        var response = await client.GetStringAsync(uri);
                         try
                         {
+                            var response = await client.GetStringAsync(uri);
                             dt_div = JsonConvert.DeserializeObject<ObservableCollection<Div>>(response);
                             Div_Pick.Items.Clear();
                             foreach (var m in dt_div)
