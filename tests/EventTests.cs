@@ -50,11 +50,18 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void AnEventRunningIntoTheShownMonthMarksItsDaysThere()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Assert.Equal(Event, Colour(Do("item listView 5", "tap \"<\""), Month.AddMonths(-1)));
+        }
+
+        [Fact]
         public void GalleryListsTheEventsAndOpensAnEventsPicturesAndAPicture()
         {
             SignIn("TLA0001S001", "asha123");
             var gallery = Do("tap \"Gallery\"");
-            Assert.Contains("ListView1 list: 3 rows", gallery);
+            Assert.Contains("ListView1 list: 4 rows", gallery);
             Assert.Contains("No images for this event", Do("item ListView1 2"));
             var pictures = Do("answer OK", "item ListView1 1");
             Assert.Contains("== Annual Sports Meet (GallaryImg) ==", pictures);

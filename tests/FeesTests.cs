@@ -52,6 +52,14 @@ namespace TelriLia.Tests
             Assert.Contains("Computer Lab Fee | 1500/Yearly | 1500 | paid\n", pay);
         }
 
+        [Fact]
+        public void PaymentOfAStudentWhoseAddressHasAHashIsRecordedPaid()
+        {
+            Gateway.Pays = true;
+            Fees("TLA0001S004", "kiran123");
+            Assert.Contains("alert: Notification: Transaction Done Successfully", Do("tap \"Pay Now\"", "tap \"Pay Now\""));
+        }
+
         [Theory]
         [InlineData("TLA0001S001", "asha123", "3000", false)]
         [InlineData("TLA0001S002", "ravi123", "20000", true)]
@@ -62,6 +70,13 @@ namespace TelriLia.Tests
             Assert.Contains("Main_Amt \"" + total + "\"", pay);
             Assert.Equal(isNew, pay.Contains("Admission Fee | 5000/Once"));
             Assert.Contains("Tuition Fee | 12000/Yearly | 12000" + (isNew ? "\n" : " | paid\n"), pay);
+        }
+
+        [Fact]
+        public void AFeeWhoseIdIsPartOfAPaidFeesIdIsStillToPay()
+        {
+            Fees("TLA0001S003", "meera123");
+            Assert.Contains("Library Fee | 800/Yearly | 800 | *image: add_sign.png\n", Do("tap \"Pay Now\""));
         }
 
         [Fact]

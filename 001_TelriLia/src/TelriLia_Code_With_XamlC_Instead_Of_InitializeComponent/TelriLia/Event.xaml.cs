@@ -133,7 +133,7 @@ namespace TelriLia
                 }
 
 
-                List<int> lisdID = af.Where(c => Convert.ToDateTime(startDate).Month == Convert.ToDateTime(c.eventStrDateTime).Month && Convert.ToDateTime(startDate).Year == Convert.ToDateTime(c.eventStrDateTime).Year).Select(c => c.ID1).ToList();
+                List<int> lisdID = af.Where(c => Convert.ToDateTime(c.eventStrDateTime) < Convert.ToDateTime(startDate).AddMonths(1) && Convert.ToDateTime(c.eventEndDateTime) >= Convert.ToDateTime(startDate)).Select(c => c.ID1).ToList();
 
 
 

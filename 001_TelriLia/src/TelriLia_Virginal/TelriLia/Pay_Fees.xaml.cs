@@ -120,7 +120,7 @@ namespace TelriLia
                                     fee.feeid = d.feeid;
                                     fee.stud_type = d.stud_type;
 
-                                    List<StudTransChild> res = studTransChild.Where(x => x.feeid.ToLower().Contains(d.feeid.ToLower())).ToList();
+                                    List<StudTransChild> res = studTransChild.Where(x => x.feeid.ToLower() == d.feeid.ToLower()).ToList();
                                     ObservableCollection<StudTransChild> res_concat = new ObservableCollection<StudTransChild>();
                                     foreach (var item2 in res)
                                     {
@@ -200,7 +200,7 @@ namespace TelriLia
                                     feee.feeid = e.feeid;
                                     feee.stud_type = e.stud_type;
 
-                                    List<StudTransChild> res = studTransChild.Where(x => x.feeid.ToLower().Contains(e.feeid.ToLower())).ToList();
+                                    List<StudTransChild> res = studTransChild.Where(x => x.feeid.ToLower() == e.feeid.ToLower()).ToList();
                                     ObservableCollection<StudTransChild> res_concat = new ObservableCollection<StudTransChild>();
                                     foreach (var item3 in res)
                                     {
@@ -406,18 +406,18 @@ namespace TelriLia
                                 string log_id = responJsonText.Split('|')[1].Replace('"', ' ').Trim();
 
                                 string ev = App.Payments + "/online_payment/dataFromEdu.aspx?" +
-                                    "name=" + name + "&" +
-                                    "phone=" + parent_mob + "&" +
-                                    "email=" + parent_email + "&" +
-                                    "address=" + address + "&" +
-                                    "city=" + city + "&" +
-                                    "state=" + state + "&" +
-                                    "pincode=" + pincode + "&" +
-                                    "mid=" + Mid + "&" +
+                                    "name=" + Uri.EscapeDataString(name) + "&" +
+                                    "phone=" + Uri.EscapeDataString(parent_mob) + "&" +
+                                    "email=" + Uri.EscapeDataString(parent_email) + "&" +
+                                    "address=" + Uri.EscapeDataString(address) + "&" +
+                                    "city=" + Uri.EscapeDataString(city) + "&" +
+                                    "state=" + Uri.EscapeDataString(state) + "&" +
+                                    "pincode=" + Uri.EscapeDataString(pincode) + "&" +
+                                    "mid=" + Uri.EscapeDataString(Mid) + "&" +
                                     "amount=" + Main_Amt.Text + "&" +
                                     "tid=" + tt + "&" +
-                                    "orderid=" + log_id + "&" +
-                                    "studid=" + Data.user_id;
+                                    "orderid=" + Uri.EscapeDataString(log_id) + "&" +
+                                    "studid=" + Uri.EscapeDataString(Data.user_id);
 
                                 feeMasterNonComp_TOSend.Clear();
                                 feeMasterComp_TOSend.Clear();
@@ -473,15 +473,11 @@ namespace TelriLia
 
                                 await Navigation.RemovePopupPageAsync(loadingPage);
                             }
-
-                            await Navigation.RemovePopupPageAsync(loadingPage);
                         }
                     }
                     else
                     {
                         await DisplayAlert("Notification", "No Internet !!! Please Try Again !!!", "OK");
-
-                        await Navigation.RemovePopupPageAsync(loadingPage);
                     }
                 }
                 catch (System.Exception ex)
