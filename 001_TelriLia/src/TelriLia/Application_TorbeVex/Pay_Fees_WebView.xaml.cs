@@ -102,7 +102,7 @@ namespace TelriLia
 
 				string[] uriArrays = null;
                 bool success = false;
-                if (uriReq.Contains("%20"))
+                if (uriReq.Contains("%20") && uriReq.Contains("?"))
 				{
 					uriReq = uriReq.Replace("%20", "").Trim();
 					uriArrays = uriReq.Split('?')[1].Split('&');
@@ -468,7 +468,7 @@ namespace TelriLia
 			}
 			else
 			{
-				Navigation.PopAsync();
+				Navigation.PopPopupAsync();
 			}
 		}
 

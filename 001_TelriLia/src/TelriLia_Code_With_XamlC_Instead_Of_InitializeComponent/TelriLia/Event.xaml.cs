@@ -492,6 +492,7 @@ namespace TelriLia
                 {
                     await ((Xamarin.Forms.Page)this).DisplayAlert("Notification", "No Events", "OK");
 
+                    data();
                     Act.IsRunning = false;
                     Act.IsVisible = false;
                     ActLbl.IsVisible = false;

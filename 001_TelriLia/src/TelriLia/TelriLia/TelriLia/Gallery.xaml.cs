@@ -119,6 +119,7 @@ namespace TelriLia
                 if (person.imageString == "No Image")
                 {
                   await DisplayAlert("Notification", "No images for this event", "OK"); 
+                    ListView1.SelectedItem = null;
                     return;
                 }
                 await Navigation.PushAsync(new GallaryImg(person.imageString, person.id, person.eventName));
