@@ -37,14 +37,20 @@ namespace TelriLia.Droid
         DateTime startTime;
         bool isStarted;
         public ObservableCollection<LocalNotice> dt { get; set; }
+        SQLiteConnection conn;
 
         public SQLiteConnection sql_connection_method()
         {
+            // the service's one connection, opened again after a Dispose
+            if (conn != null && conn.Handle != null)
+            {
+                return conn;
+            }
             var sqliteFilename = "MySQLiteDB.db3";
 
             string id = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             string path = System.IO.Path.Combine(id, sqliteFilename);
-            var conn = new SQLiteConnection(path, true);
+            conn = new SQLiteConnection(path, true);
 
             return conn;
         }
@@ -257,7 +263,7 @@ namespace TelriLia.Droid
                                         PendingIntent resultPendingIntent = PendingIntent.GetActivity(this, 0, resultIntent, PendingIntentFlags.OneShot);
 
                                         Notification.Builder notificationBuilder = new Notification.Builder(this)
-                                      .SetSmallIcon(2130837767)
+                                      .SetSmallIcon(Resource.Drawable.Icon1)
                                       .SetContentTitle(stock.noticetitle)
                                       .SetContentText(stock.noticetext)
                                       .SetAutoCancel(true)
