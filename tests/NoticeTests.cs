@@ -16,7 +16,7 @@ namespace TelriLia.Tests
             Assert.Contains("1. Picnic Circular | --> The class picnic form is attached. Return it signed. | ", notices);
             Assert.Contains("| *image: downloads.png | *image:  | Notice by :- Sunita Ramesh Sharma", notices);
             Assert.Contains("4. Science Olympiad", notices);
-            Assert.Contains("opened: file://", Do("item ListView1 1 downloads.png"));
+            Assert.Contains("opened: content://", Do("item ListView1 1 downloads.png"));
             Assert.Contains("web: https://www.example.org/olympiad", Do("item ListView1 4 link.png"));
             var offline = Do("back", "net off", "back", "tap \"Notice\"");
             Assert.Contains("4. Picnic Circular", offline);

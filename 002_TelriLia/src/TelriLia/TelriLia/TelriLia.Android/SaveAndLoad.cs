@@ -7,6 +7,7 @@ namespace TelriLia.Droid
     using System.IO;
 
     using Android.Content;
+    using Android.Support.V4.Content;
 
     using TelriLia.interfaces;
     using Xamarin.Forms;
@@ -22,7 +23,9 @@ namespace TelriLia.Droid
                 return "Not exist";
             }
 
-            Forms.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.FromFile(file)));
+            Intent intent = new Intent(Intent.ActionView, FileProvider.GetUriForFile(Forms.Context, Forms.Context.PackageName + ".fileprovider", file));
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+            Forms.Context.StartActivity(intent);
             return file.AbsolutePath;
         }
 
@@ -37,7 +40,9 @@ namespace TelriLia.Droid
             Java.IO.File file = new Java.IO.File(filepath, filename);
             System.IO.File.WriteAllBytes(file.AbsolutePath, stream.ToArray());
 
-            Forms.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.FromFile(file)));
+            Intent intent = new Intent(Intent.ActionView, FileProvider.GetUriForFile(Forms.Context, Forms.Context.PackageName + ".fileprovider", file));
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+            Forms.Context.StartActivity(intent);
         }
     }
 }

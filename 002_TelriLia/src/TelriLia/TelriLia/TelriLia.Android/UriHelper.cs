@@ -15,10 +15,15 @@ namespace TelriLia.Droid
 
             string[] projection = { MediaStore.MediaColumns.Data };
             ICursor cursor = activity.ContentResolver.Query(uri, projection, null, null, null);
-            cursor.MoveToFirst();
-            string path = cursor.GetString(cursor.GetColumnIndex(projection[0]));
-            cursor.Close();
-            return path;
+            try
+            {
+                string path = cursor.MoveToFirst() ? cursor.GetString(cursor.GetColumnIndex(projection[0])) : null;
+                return path;
+            }
+            finally
+            {
+                cursor.Close();
+            }
         }
     }
 }
