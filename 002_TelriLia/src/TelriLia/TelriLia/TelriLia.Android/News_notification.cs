@@ -263,7 +263,7 @@ namespace TelriLia.Droid
                                         PendingIntent resultPendingIntent = PendingIntent.GetActivity(this, 0, resultIntent, PendingIntentFlags.OneShot);
 
                                         Notification.Builder notificationBuilder = new Notification.Builder(this)
-                                      .SetSmallIcon(Resource.Drawable.Icon1)
+                                      .SetSmallIcon(2130837767)
                                       .SetContentTitle(stock.noticetitle)
                                       .SetContentText(stock.noticetext)
                                       .SetAutoCancel(true)
