@@ -40,7 +40,7 @@ namespace TelriLia.Droid
                 {
                     Android.Net.Uri uri = intent.Data;
                     Stream stream = ContentResolver.OpenInputStream(uri);
-                    string filePath = UriHelper.GetPathFromUri(this, intent.Data);
+                    string filePath = UriHelper.GetPathFromUri(this, intent.Data) ?? "";
                     int nameStart = filePath.LastIndexOf('/') + 1;
                     imageName = filePath.Substring(nameStart);
 
