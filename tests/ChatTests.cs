@@ -1,5 +1,6 @@
 using System.Text;
 using System.Text.Json;
+using Xamarin.Forms;
 using Xunit;
 
 namespace TelriLia.Tests
@@ -17,6 +18,25 @@ namespace TelriLia.Tests
             Assert.Equal("\"success\"", answer.Content.ReadAsStringAsync().Result);
         }
 
+        /// <summary>The conversation as the server keeps it.</summary>
+        static string Talk(string from, string to)
+        {
+            using var client = new HttpClient();
+            return client.GetStringAsync(Environment.GetEnvironmentVariable("TELRILIA_SERVER") + "/Portal_API/api/chatRetrieval?from_id=" + from + "&to_id=" + to).Result;
+        }
+
+        static int Count(string text, string part) => text.Split(part).Length - 1;
+
+        /// <summary>Taps send, then types another message and taps send again before the first post is answered.</summary>
+        void SendTwiceQuickly(string second)
+        {
+            var field = (Entry)global::Phone.Screen.Find("SendMsg_Text");
+            var send = (View)global::Phone.Screen.Find("Send_Img");
+            var tap = send.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
+            Phone.Loop.Post(() => { tap.SendTapped(send); field.Text = second; tap.SendTapped(send); });
+            Phone.Loop.RunUntilIdle();
+        }
+
         [Fact]
         public void StudentSeesTheirTeachersOpensOneWithItsHistoryAndSends()
         {
@@ -31,6 +51,30 @@ namespace TelriLia.Tests
             Assert.Contains("3. Thank you ma'am.", Do("type SendMsg_Text Thank you ma'am.", "tap Send_Img"));
             Relaunch();
             Assert.Contains("3. Thank you ma'am.", Do("net off", "tap \"Contacts\"", "item ListView1 1"));
+        }
+
+        /// <summary>Signs in the first student, lists their teachers, adds the second student's account and lists theirs.</summary>
+        void ContactsOfTwoStudents(string first, string password, string second, string password2) =>
+            Do("type UserName " + first, "type Pwd " + password, "tap \"Sign In\"", "tap \"Contacts\"", "back", "tap down", "tap \"Add Account\"",
+                "type UserName " + second, "type Pwd " + password2, "tap Login_btn", "tap \"Contacts\"", "back");
+
+        [Fact]
+        public void OfflineContactsKeepEveryTeacherOfTheLastList()
+        {
+            ContactsOfTwoStudents("TLA0001S004", "kiran123", "TLA0001S001", "asha123");
+            var contacts = Do("net off", "tap \"Contacts\"");
+            Assert.Contains("ListView1 list: 2 rows", contacts);
+            Assert.Contains("1. Sunita Ramesh Sharma", contacts);
+            Assert.Contains("2. Prakash Venkat Iyer", contacts);
+        }
+
+        [Fact]
+        public void OfflineContactsKeepNoTeacherOfAnEarlierLongerList()
+        {
+            ContactsOfTwoStudents("TLA0001S001", "asha123", "TLA0001S004", "kiran123");
+            var contacts = Do("net off", "tap \"Contacts\"");
+            Assert.Contains("ListView1 list: 1 rows", contacts);
+            Assert.Contains("1. Prakash Venkat Iyer", contacts);
         }
 
         [Fact]
@@ -83,6 +127,52 @@ namespace TelriLia.Tests
             Do("tap \"Contacts\"", "item ListView1 1", "back", "wait 3", "item ListView1 1");
             Send("TLA0001T01", "TLA0001S001", "Also revise chapter 2.");
             Assert.Contains("3. Also revise chapter 2.", Do("wait 6"));
+        }
+
+        [Fact]
+        public void AConversationLeftByTheMenuAndOpenedAgainShowsTheNewMessage()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Contacts\"", "item ListView1 1", "item listView 1", "tap \"Contacts\"", "item ListView1 1");
+            Send("TLA0001T01", "TLA0001S001", "Also revise chapter 2.");
+            var talk = Do("wait 6");
+            Assert.Contains("ListView1 list: 3 rows", talk);
+            Assert.Contains("3. Also revise chapter 2.", talk);
+        }
+
+        [Fact]
+        public void TeachersConversationLeftByTheMenuAndOpenedAgainShowsTheNewMessage()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Contacts\"", "item ListView1 1", "item listView 1", "tap \"Contacts\"", "item ListView1 1");
+            Send("TLA0001S001", "TLA0001T01", "Okay ma'am.");
+            var talk = Do("wait 6");
+            Assert.Contains("ListView1 list: 3 rows", talk);
+            Assert.Contains("3. Okay ma'am.", talk);
+        }
+
+        [Fact]
+        public void AMessageSentWhileThePreviousIsPostingReachesTheTeacherOnce()
+        {
+            SignIn("TLA0001S001", "asha123");
+            Do("tap \"Contacts\"", "item ListView1 1", "type SendMsg_Text Thank you ma'am.");
+            SendTwiceQuickly("See you on Monday.");
+            Do("tap Send_Img");
+            var talk = Talk("TLA0001T01", "TLA0001S001");
+            Assert.Equal(1, Count(talk, "Thank you ma'am."));
+            Assert.Equal(1, Count(talk, "See you on Monday."));
+        }
+
+        [Fact]
+        public void AMessageSentWhileThePreviousIsPostingReachesTheStudentOnce()
+        {
+            SignIn("TLA0001T01", "teach123");
+            Do("tap \"Contacts\"", "item ListView1 1", "type SendMsg_Text Bring your geometry box.");
+            SendTwiceQuickly("And a ruler.");
+            Do("tap Send_Img");
+            var talk = Talk("TLA0001S001", "TLA0001T01");
+            Assert.Equal(1, Count(talk, "Bring your geometry box."));
+            Assert.Equal(1, Count(talk, "And a ruler."));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace TelriLia.Teacher
     public partial class Message_Tech : ContentPage
     {
         private readonly SQLiteConnection _sqLiteConnection;
-        public static CancellationTokenSource CancellationToken { get; set; }
+        public CancellationTokenSource CancellationToken { get; set; }
         public string To_ID_Global;
         public string From_ID_Global;
         public ObservableCollection<getContact_List_ChatHistory> dt { get; set; }
@@ -44,6 +44,8 @@ namespace TelriLia.Teacher
         private async void Message_Appearing(object sender, EventArgs e)
         {
           
+            CancellationToken = new CancellationTokenSource();
+            var token = CancellationToken.Token;
                 {
                     Message_To_ID sql_update_message_to_ID = new Message_To_ID
                     {
@@ -142,6 +144,7 @@ namespace TelriLia.Teacher
 
                             Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                             {
+                                if (token.IsCancellationRequested) return false;
                                 CN_Chat();
                                 return true;
                             });
@@ -222,6 +225,7 @@ namespace TelriLia.Teacher
 
                                 Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                                 {
+                                    if (token.IsCancellationRequested) return false;
                                     CN_Chat();
                                     return true;
                                 });
@@ -249,6 +253,7 @@ namespace TelriLia.Teacher
         public async void Get_fresh_Data()
         {
             Student_login sl = _sqLiteConnection.Get<Student_login>(1);
+            var token = CancellationToken.Token;
 
             var current = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (current == "Connected")
@@ -378,6 +383,7 @@ namespace TelriLia.Teacher
 
                     Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                     {
+                        if (token.IsCancellationRequested) return false;
                         CN_Chat();
                         return true;
                     });
@@ -403,6 +409,7 @@ namespace TelriLia.Teacher
 
                         Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                         {
+                            if (token.IsCancellationRequested) return false;
                             CN_Chat();
                             return true;
                         });
@@ -439,6 +446,11 @@ namespace TelriLia.Teacher
 
             }
 
+        }
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            CancellationToken.Cancel();
         }
         protected override bool OnBackButtonPressed()
         {
@@ -616,8 +628,9 @@ namespace TelriLia.Teacher
            
                 try
                 {
-                    if (SendMsg_Text.Text != null && SendMsg_Text.Text != "")
+                    if (SendMsg_Text.Text != null && SendMsg_Text.Text != "" && Send_Img.IsEnabled)
                     {
+                        Send_Img.IsEnabled = false;
 
 
                         ListView1.Header="";
@@ -725,6 +738,7 @@ namespace TelriLia.Teacher
                         var response = await httpClient2.PostAsync(uri, new StringContent(data, Encoding.UTF8, "text/json"));
 
                         var s11 = await response.Content.ReadAsStringAsync();
+                        Send_Img.IsEnabled = true;
 
                         if (s11 == "\"success\"")
                         {
@@ -841,7 +855,7 @@ namespace TelriLia.Teacher
                 }
                 catch (Exception ex2)
                 {
-
+                    Send_Img.IsEnabled = true;
                 }
            
           

@@ -24,7 +24,7 @@ namespace TelriLia
         private readonly SQLite.SQLiteConnection _sqLiteConnection;
         public string To_ID_Global;
         public string From_ID_Global;
-        public static System.Threading.CancellationTokenSource CancellationToken { get; set; }
+        public System.Threading.CancellationTokenSource CancellationToken { get; set; }
         public ObservableCollection<Chat_Histroy> dt { get; set; }
 
         [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
@@ -51,6 +51,8 @@ namespace TelriLia
 
         private async void Message_Appearing(object sender, EventArgs e)
         {
+            CancellationToken = new System.Threading.CancellationTokenSource();
+            var token = CancellationToken.Token;
             _sqLiteConnection.Update(new Message_To_ID()
             {
                 ID = 1,
@@ -126,6 +128,7 @@ namespace TelriLia
                     await Message_Send_Stack.ScaleTo(1, App.AnimationSpeed, Easing.SinIn);
                     Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                     {
+                        if (token.IsCancellationRequested) return false;
                         CN_Chat(); return true;
                     });
                 }
@@ -186,6 +189,7 @@ namespace TelriLia
                         await Message_Send_Stack.ScaleTo(1, App.AnimationSpeed, Easing.SinIn);
                         Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                         {
+                            if (token.IsCancellationRequested) return false;
                             CN_Chat(); return true;
                         });
                     }
@@ -204,6 +208,7 @@ namespace TelriLia
         public async void Get_fresh_Data()
         {
             var data = _sqLiteConnection.Get<Student_login>(1);
+            var token = CancellationToken.Token;
 
             String connection = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (connection == "Connected")
@@ -294,6 +299,7 @@ namespace TelriLia
                         await Message_Send_Stack.ScaleTo(1, App.AnimationSpeed, Easing.SinIn);
                         Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                         {
+                            if (token.IsCancellationRequested) return false;
                             CN_Chat(); return true;
                         });
                     }
@@ -304,6 +310,7 @@ namespace TelriLia
                     await Message_Send_Stack.ScaleTo(1, App.AnimationSpeed, Easing.SinIn);
                     Device.StartTimer(new TimeSpan(0, 0, 5), () =>
                     {
+                        if (token.IsCancellationRequested) return false;
                         CN_Chat(); return true;
                     });
                 }
@@ -326,6 +333,12 @@ namespace TelriLia
             catch (Exception)
             {
             }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            CancellationToken.Cancel();
         }
 
         protected override bool OnBackButtonPressed()
@@ -472,8 +485,9 @@ namespace TelriLia
         {
             try
             {
-                if (SendMsg_Text.Text != null && SendMsg_Text.Text != "")
+                if (SendMsg_Text.Text != null && SendMsg_Text.Text != "" && Send_Img.IsEnabled)
                 {
+                    Send_Img.IsEnabled = false;
                     ListView1.Header = "";
                     await UPDATEALL_SQL();
                     SendChat d = new SendChat();
@@ -555,6 +569,7 @@ namespace TelriLia
                     var httpResponse = await client.PostAsync(uri, new StringContent(obj, Encoding.UTF8,
                             "text/json"));
                     string cd = await httpResponse.Content.ReadAsStringAsync();
+                    Send_Img.IsEnabled = true;
                     if (cd == "\"success\"")
                     {
                         var sql_Delete =
@@ -646,6 +661,7 @@ namespace TelriLia
             }
             catch (Exception exception)
             {
+                Send_Img.IsEnabled = true;
             }
         }
 

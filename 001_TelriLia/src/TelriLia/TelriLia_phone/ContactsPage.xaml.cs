@@ -105,7 +105,7 @@ namespace TelriLia
                             {
 
                                 var GetData = dt2.ElementAt(i);
-                                _sqLiteConnection.Update(new Student_contact
+                                _sqLiteConnection.InsertOrReplace(new Student_contact
                                 {
                                     ID = i + 1,
                                     subject_name = GetData.subject_name,
@@ -118,6 +118,7 @@ namespace TelriLia
 
                                 });
                             }
+                            _sqLiteConnection.Table<Student_contact>().Delete(x => x.ID > count);
                         }
                         catch (Exception)
                         {
