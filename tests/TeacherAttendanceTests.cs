@@ -31,6 +31,15 @@ namespace TelriLia.Tests
         }
 
         [Fact]
+        public void SavingAttendanceWithTheServerDownAsksToTryAgain()
+        {
+            Attendance();
+            Do("item ListView1 1");
+            ServerDown();
+            Assert.Contains("Error while Uploading Please Try Again", Do("tap \"Save\""));
+        }
+
+        [Fact]
         public void UpdatingALecturesAttendanceKeepsItsActivityHomeworkAndNewMarks()
         {
             Attendance();
@@ -57,6 +66,27 @@ namespace TelriLia.Tests
             Assert.Contains("Uploaded Successfully", Do("tap \"Save\""));
             Do("answer OK", "tap \"Attendance/Log\"", "pick Date_Pick " + Day(-2));
             Assert.Contains("1. Log | " + Shown(-2) + " 10:15:00 | " + Shown(-2) + " 11:05:00 | Met the parents", Do("tap \"Get Data\""));
+        }
+
+        [Fact]
+        public void UpdatingAttendanceWithTheServerDownAsksToTryAgainAndClosesTheForm()
+        {
+            Attendance();
+            Do("item ListView1 1", "tap \"Save\"", "answer OK", "tap \"Attendance/Log\"", "tap \"Get Data\"", "item ListView1 1");
+            ServerDown();
+            Assert.Contains("Error while Updating Please Try Again", Do("tap \"Update\""));
+            Assert.DoesNotContain("Attendance_Update_Tech", Do("answer OK"));
+        }
+
+        [Fact]
+        public void SavingAStaffLogWithTheServerDownAsksToTryAgainAndKeepsTheForm()
+        {
+            Attendance();
+            Do("tap \"Log Entry\"", "pick startTime_Pick_HH 10", "pick startTime_Pick_MM 15", "pick endTime_Pick_HH 11", "pick endTime_Pick_MM 05",
+                "type Log_Text Met the parents");
+            ServerDown();
+            Assert.Contains("Error while Uploading Please Try Again", Do("tap \"Save\""));
+            Assert.Contains("Log_Text editor: Met the parents", Do("answer OK"));
         }
 
         [Fact]

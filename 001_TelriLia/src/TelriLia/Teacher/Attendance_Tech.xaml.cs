@@ -242,19 +242,30 @@ namespace TelriLia.Teacher
                 var json = JsonConvert.SerializeObject(la);
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "text/json");
 
-                HttpClient httpClient = new HttpClient();
-                var response = await httpClient.PostAsync(uri, content);
-                var results = await response.Content.ReadAsStringAsync();
-                if (results == "\"success\"")
+                try
                 {
-                    Act.IsRunning = false;
-                    Act.IsVisible = false;
-                    ActLbl.IsVisible = false;
+                    using HttpClient httpClient = new HttpClient();
+                    var response = await httpClient.PostAsync(uri, content);
+                    var results = await response.Content.ReadAsStringAsync();
+                    if (results == "\"success\"")
+                    {
+                        Act.IsRunning = false;
+                        Act.IsVisible = false;
+                        ActLbl.IsVisible = false;
 
-                    await DisplayAlert("Notification", "Uploaded Successfully", "OK");
-                    Navigation.RemovePage(this);
+                        await DisplayAlert("Notification", "Uploaded Successfully", "OK");
+                        Navigation.RemovePage(this);
+                    }
+                    else
+                    {
+                        Act.IsRunning = false;
+                        Act.IsVisible = false;
+                        ActLbl.IsVisible = false;
+                        await DisplayAlert("Notification", "Error while Uploading Please Try Again", "OK");
+                        Navigation.RemovePage(this);
+                    }
                 }
-                else
+                catch (Exception)
                 {
                     Act.IsRunning = false;
                     Act.IsVisible = false;

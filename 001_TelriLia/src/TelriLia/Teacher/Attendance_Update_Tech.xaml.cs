@@ -140,14 +140,21 @@ namespace TelriLia.Teacher
                 var uri = new Uri(App.Server + "/School_API/api/attendance/");
                 var json = JsonConvert.SerializeObject(la);
 
-                HttpClient httpClient = new HttpClient();
-                var response = await httpClient.PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
-                var results = await response.Content.ReadAsStringAsync();
-                if (results == "\"success\"")
+                try
                 {
-                    await DisplayAlert("Notification", "Updated Successfully", "OK");
+                    using HttpClient httpClient = new HttpClient();
+                    var response = await httpClient.PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
+                    var results = await response.Content.ReadAsStringAsync();
+                    if (results == "\"success\"")
+                    {
+                        await DisplayAlert("Notification", "Updated Successfully", "OK");
+                    }
+                    else
+                    {
+                        await DisplayAlert("Notification", "Error while Updating Please Try Again", "OK");
+                    }
                 }
-                else
+                catch (Exception)
                 {
                     await DisplayAlert("Notification", "Error while Updating Please Try Again", "OK");
                 }

@@ -30,7 +30,7 @@ namespace TelriLia.Teacher
 
         private async void ListView1_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            if (e == null)
+            if (e.SelectedItem == null)
                 return;
             try
             {
@@ -149,6 +149,8 @@ namespace TelriLia.Teacher
                 }
                 catch (Exception)
                 {
+                    Logind_Stack.IsVisible = false;
+                    ListView1.IsRefreshing = false;
                     await DisplayAlert("Notification", "No Data !!!.", "OK");
                 }
             }
