@@ -183,36 +183,33 @@ namespace TelriLia.Teacher
 					var logUri = new Uri(App.Server + "/School_API/api/staffLog/");
 					var jsonData = JsonConvert.SerializeObject(request);
 
+					var reply = "";
 					try
 					{
 						using var client = new HttpClient();
 						var message = await client.PostAsync(logUri, new StringContent(jsonData, Encoding.UTF8, "text/json"));
-						var reply = await message.Content.ReadAsStringAsync();
-						if (reply == "\"success\"")
-						{
-							Act_Stack.IsVisible = false;
-							Act.IsRunning = false;
-							Act.IsVisible = false;
-							ActLbl.IsVisible = false;
-							await DisplayAlert("Notification", "Uploaded Successfully", "OK");
-							Log_Text.Text = "Enter Log Text";
-							Log_Text.TextColor = Color.Gray;
-							startTime_Pick_HH.SelectedIndex = -1;
-							endTime_Pick_HH.SelectedIndex = -1;
-							startTime_Pick_MM.SelectedIndex = -1;
-							endTime_Pick_MM.SelectedIndex = -1;
-							scr.IsVisible = true;
-						}
-						else
-						{
-							Act.IsRunning = false;
-							Act.IsVisible = false;
-							ActLbl.IsVisible = false;
-							scr.IsVisible = true;
-							await DisplayAlert("Notification", "Error while Uploading Please Try Again", "OK");
-						}
+						reply = await message.Content.ReadAsStringAsync();
 					}
 					catch (Exception)
+					{
+						// a request that fails is answered as a failed save below
+					}
+					if (reply == "\"success\"")
+					{
+						Act_Stack.IsVisible = false;
+						Act.IsRunning = false;
+						Act.IsVisible = false;
+						ActLbl.IsVisible = false;
+						await DisplayAlert("Notification", "Uploaded Successfully", "OK");
+						Log_Text.Text = "Enter Log Text";
+						Log_Text.TextColor = Color.Gray;
+						startTime_Pick_HH.SelectedIndex = -1;
+						endTime_Pick_HH.SelectedIndex = -1;
+						startTime_Pick_MM.SelectedIndex = -1;
+						endTime_Pick_MM.SelectedIndex = -1;
+						scr.IsVisible = true;
+					}
+					else
 					{
 						Act.IsRunning = false;
 						Act.IsVisible = false;

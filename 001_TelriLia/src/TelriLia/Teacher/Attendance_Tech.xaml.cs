@@ -242,30 +242,27 @@ namespace TelriLia.Teacher
                 var json = JsonConvert.SerializeObject(la);
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "text/json");
 
+                var results = "";
                 try
                 {
                     using HttpClient httpClient = new HttpClient();
                     var response = await httpClient.PostAsync(uri, content);
-                    var results = await response.Content.ReadAsStringAsync();
-                    if (results == "\"success\"")
-                    {
-                        Act.IsRunning = false;
-                        Act.IsVisible = false;
-                        ActLbl.IsVisible = false;
-
-                        await DisplayAlert("Notification", "Uploaded Successfully", "OK");
-                        Navigation.RemovePage(this);
-                    }
-                    else
-                    {
-                        Act.IsRunning = false;
-                        Act.IsVisible = false;
-                        ActLbl.IsVisible = false;
-                        await DisplayAlert("Notification", "Error while Uploading Please Try Again", "OK");
-                        Navigation.RemovePage(this);
-                    }
+                    results = await response.Content.ReadAsStringAsync();
                 }
                 catch (Exception)
+                {
+                    // a request that fails is answered as a failed save below
+                }
+                if (results == "\"success\"")
+                {
+                    Act.IsRunning = false;
+                    Act.IsVisible = false;
+                    ActLbl.IsVisible = false;
+
+                    await DisplayAlert("Notification", "Uploaded Successfully", "OK");
+                    Navigation.RemovePage(this);
+                }
+                else
                 {
                     Act.IsRunning = false;
                     Act.IsVisible = false;

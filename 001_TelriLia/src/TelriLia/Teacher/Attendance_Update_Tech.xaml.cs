@@ -140,21 +140,22 @@ namespace TelriLia.Teacher
                 var uri = new Uri(App.Server + "/School_API/api/attendance/");
                 var json = JsonConvert.SerializeObject(la);
 
+                var results = "";
                 try
                 {
                     using HttpClient httpClient = new HttpClient();
                     var response = await httpClient.PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
-                    var results = await response.Content.ReadAsStringAsync();
-                    if (results == "\"success\"")
-                    {
-                        await DisplayAlert("Notification", "Updated Successfully", "OK");
-                    }
-                    else
-                    {
-                        await DisplayAlert("Notification", "Error while Updating Please Try Again", "OK");
-                    }
+                    results = await response.Content.ReadAsStringAsync();
                 }
                 catch (Exception)
+                {
+                    // a request that fails is answered as a failed update below
+                }
+                if (results == "\"success\"")
+                {
+                    await DisplayAlert("Notification", "Updated Successfully", "OK");
+                }
+                else
                 {
                     await DisplayAlert("Notification", "Error while Updating Please Try Again", "OK");
                 }
