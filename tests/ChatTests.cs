@@ -54,9 +54,11 @@ namespace TelriLia.Tests
         }
 
         /// <summary>Signs in the first student, lists their teachers, adds the second student's account and lists theirs.</summary>
-        void ContactsOfTwoStudents(string first, string password, string second, string password2) =>
-            Do("type UserName " + first, "type Pwd " + password, "tap \"Sign In\"", "tap \"Contacts\"", "back", "tap down", "tap \"Add Account\"",
-                "type UserName " + second, "type Pwd " + password2, "tap Login_btn", "tap \"Contacts\"", "back");
+        void ContactsOfTwoStudents(string first, string password, string second, string password2)
+        {
+            SignIn(first, password);
+            Do("tap \"Contacts\"", "back", "tap down", "tap \"Add Account\"", "type UserName " + second, "type Pwd " + password2, "tap Login_btn", "tap \"Contacts\"", "back");
+        }
 
         [Fact]
         public void OfflineContactsKeepEveryTeacherOfTheLastList()
@@ -129,50 +131,31 @@ namespace TelriLia.Tests
             Assert.Contains("3. Also revise chapter 2.", Do("wait 6"));
         }
 
-        [Fact]
-        public void AConversationLeftByTheMenuAndOpenedAgainShowsTheNewMessage()
+        [Theory]
+        [InlineData("TLA0001S001", "asha123", "TLA0001T01", "Also revise chapter 2.")]
+        [InlineData("TLA0001T01", "teach123", "TLA0001S001", "Okay ma'am.")]
+        public void AConversationLeftByTheMenuAndOpenedAgainShowsTheNewMessage(string user, string password, string other, string message)
         {
-            SignIn("TLA0001S001", "asha123");
+            SignIn(user, password);
             Do("tap \"Contacts\"", "item ListView1 1", "item listView 1", "tap \"Contacts\"", "item ListView1 1");
-            Send("TLA0001T01", "TLA0001S001", "Also revise chapter 2.");
+            Send(other, user, message);
             var talk = Do("wait 6");
             Assert.Contains("ListView1 list: 3 rows", talk);
-            Assert.Contains("3. Also revise chapter 2.", talk);
+            Assert.Contains("3. " + message, talk);
         }
 
-        [Fact]
-        public void TeachersConversationLeftByTheMenuAndOpenedAgainShowsTheNewMessage()
+        [Theory]
+        [InlineData("TLA0001S001", "asha123", "TLA0001T01", "Thank you ma'am.", "See you on Monday.")]
+        [InlineData("TLA0001T01", "teach123", "TLA0001S001", "Bring your geometry box.", "And a ruler.")]
+        public void AMessageSentWhileThePreviousIsPostingReachesTheOtherSideOnce(string user, string password, string other, string first, string second)
         {
-            SignIn("TLA0001T01", "teach123");
-            Do("tap \"Contacts\"", "item ListView1 1", "item listView 1", "tap \"Contacts\"", "item ListView1 1");
-            Send("TLA0001S001", "TLA0001T01", "Okay ma'am.");
-            var talk = Do("wait 6");
-            Assert.Contains("ListView1 list: 3 rows", talk);
-            Assert.Contains("3. Okay ma'am.", talk);
-        }
-
-        [Fact]
-        public void AMessageSentWhileThePreviousIsPostingReachesTheTeacherOnce()
-        {
-            SignIn("TLA0001S001", "asha123");
-            Do("tap \"Contacts\"", "item ListView1 1", "type SendMsg_Text Thank you ma'am.");
-            SendTwiceQuickly("See you on Monday.");
+            SignIn(user, password);
+            Do("tap \"Contacts\"", "item ListView1 1", "type SendMsg_Text " + first);
+            SendTwiceQuickly(second);
             Do("tap Send_Img");
-            var talk = Talk("TLA0001T01", "TLA0001S001");
-            Assert.Equal(1, Count(talk, "Thank you ma'am."));
-            Assert.Equal(1, Count(talk, "See you on Monday."));
-        }
-
-        [Fact]
-        public void AMessageSentWhileThePreviousIsPostingReachesTheStudentOnce()
-        {
-            SignIn("TLA0001T01", "teach123");
-            Do("tap \"Contacts\"", "item ListView1 1", "type SendMsg_Text Bring your geometry box.");
-            SendTwiceQuickly("And a ruler.");
-            Do("tap Send_Img");
-            var talk = Talk("TLA0001S001", "TLA0001T01");
-            Assert.Equal(1, Count(talk, "Bring your geometry box."));
-            Assert.Equal(1, Count(talk, "And a ruler."));
+            var talk = Talk(other, user);
+            Assert.Equal(1, Count(talk, first));
+            Assert.Equal(1, Count(talk, second));
         }
 
         [Fact]
