@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.App: Activity, Service, Application.Context, notifications,
-// PendingIntent and the [Activity]/[Service]/[IntentFilter] attributes, as 002_TelriLia calls them.
+// PendingIntent and the [Activity]/[Service]/[IntentFilter] attributes, as TelriLia.Android calls them.
 using System;
 using Android.Content;
 using Android.Content.PM;

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Content and Android.Content.PM: Context, Intent, BroadcastReceiver,
-// ContentResolver, the package manager (it reads the app's AndroidManifest.xml), as 002_TelriLia calls them.
+// ContentResolver, the package manager (it reads the app's AndroidManifest.xml), as TelriLia.Android calls them.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android: Forms.Init/Forms.Context and FormsAppCompatActivity,
-// as 002_TelriLia calls them.
+// as TelriLia.Android calls them.
 using Android.Content;
 using Android.OS;
 

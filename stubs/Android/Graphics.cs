@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Graphics: Bitmap and BitmapFactory, as 002_TelriLia calls them.
+// Stand-in for Mono.Android's Android.Graphics: Bitmap and BitmapFactory, as TelriLia.Android calls them.
 // Nothing is drawn here: a decoded bitmap only says that the file is a picture.
 using System.IO;
 using System.Linq;

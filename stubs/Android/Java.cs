@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Java.Lang.Object and Java.IO.File, as 002_TelriLia calls them.
+// Stand-in for Mono.Android's Java.Lang.Object and Java.IO.File, as TelriLia.Android calls them.
 namespace Java.Lang
 {
     public class Object { }

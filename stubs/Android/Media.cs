@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Media: the default ringtone's Uri, as 002_TelriLia calls it.
+// Stand-in for Mono.Android's Android.Media: the default ringtone's Uri, as TelriLia.Android calls it.
 namespace Android.Media
 {
     public enum RingtoneType { Ringtone = 1 }

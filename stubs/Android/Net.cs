@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Net: Uri and ConnectivityManager (the phone's network switch), as 002_TelriLia calls them.
+// Stand-in for Mono.Android's Android.Net: Uri and ConnectivityManager (the phone's network switch), as TelriLia.Android calls them.
 using Plugin.Connectivity;
 
 namespace Android.Net

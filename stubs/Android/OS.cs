@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.OS: Bundle, IBinder and Environment (the shared storage), as 002_TelriLia calls them.
+// Stand-in for Mono.Android's Android.OS: Bundle, IBinder and Environment (the shared storage), as TelriLia.Android calls them.
 using System.IO;
 
 namespace Android.OS

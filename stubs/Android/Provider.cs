@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Provider and Android.Database: the media store's file path column
-// and the cursor a query answers, as 002_TelriLia calls them.
+// and the cursor a query answers, as TelriLia.Android calls them.
 namespace Android.Provider
 {
     public static class MediaStore

@@ -1,4 +1,4 @@
-// Stand-in for the Android support library's FileProvider (Android.Support.V4.Content), as 002_TelriLia calls it:
+// Stand-in for the Android support library's FileProvider (Android.Support.V4.Content), as TelriLia.Android calls it:
 // the content: Uri of a file in the shared storage, which another app may read when the intent grants it, under
 // a provider that the app's AndroidManifest.xml declares with that authority; its paths (Resources/xml/file_paths.xml)
 // name the shared storage "sdcard". Android throws when the authority or the file's root is not declared.

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Util.Log (logcat: here the debug output), as 002_TelriLia calls it.
+// Stand-in for Mono.Android's Android.Util.Log (logcat: here the debug output), as TelriLia.Android calls it.
 namespace Android.Util
 {
     public static class Log
