@@ -15,7 +15,7 @@ namespace TelriLia.Droid
     using Java.IO;
     using System.Threading.Tasks;
     using SQLite;
-    using XamarinFormsm.SQLite;
+    using XamarinForms.SQLite;
     using XamarinForms.SQLite.Droid.SQLite;
     using XamarinForms.SQLite.SQLite;
 

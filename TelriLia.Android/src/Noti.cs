@@ -22,7 +22,7 @@ namespace TelriLia.Droid
 
 
     using SQLite;
-    using XamarinFormsm.SQLite;
+    using XamarinForms.SQLite;
 
     using System.IO;
     using System.Linq;

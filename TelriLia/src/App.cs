@@ -4,7 +4,7 @@ using TelriLia.Teacher;
 using SQLite;
 using Xamarin.Forms;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia
 {

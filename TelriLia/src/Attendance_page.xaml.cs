@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using SQLite;
-using XamarinFormsm.SQLite;
 using XamForms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -11,7 +11,6 @@ using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
-using XamarinFormsm.SQLite;
 
 namespace TelriLia
 {

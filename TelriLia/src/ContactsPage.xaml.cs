@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
 
 namespace TelriLia
 {
@@ -62,7 +61,7 @@ namespace TelriLia
 
         async void LoadList_Contact()
         {
-            _sqLiteConnection.Update(new XamarinFormsm.SQLite.Message_To_ID
+            _sqLiteConnection.Update(new XamarinForms.SQLite.Message_To_ID
             {
                 ID = 1,
                 TO_ID_SQL = "",

@@ -53,7 +53,7 @@ namespace TelriLia
                 {
                     dt.Clear();
                     dt1.Clear();
-                    var data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                    var data = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
                     var uri = new Uri(App.Server + "/School_API/api/dailyActivity?stud_id=" + data.user_id);
                     using (var client = new HttpClient())
                     {
@@ -62,22 +62,22 @@ namespace TelriLia
                         var tableInfoAssignment = "DailActivity_Sql";
                         if (_sqLiteConnection.GetTableInfo(tableInfoAssignment).Any())
                         {
-                            _sqLiteConnection.DropTable<XamarinFormsm.SQLite.DailActivity_Sql>();
+                            _sqLiteConnection.DropTable<XamarinForms.SQLite.DailActivity_Sql>();
                         }
                         var tableInfoAssignment1 = "Daily_Act_date_Sql";
                         if (_sqLiteConnection.GetTableInfo(tableInfoAssignment1).Any())
                         {
-                            _sqLiteConnection.DropTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
+                            _sqLiteConnection.DropTable<XamarinForms.SQLite.Daily_Act_date_Sql>();
                         }
                         var tableInfoAssignment2 = "DailActivity_Sql";
                         if (!_sqLiteConnection.GetTableInfo(tableInfoAssignment2).Any())
                         {
-                            _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.DailActivity_Sql>();
+                            _sqLiteConnection.CreateTable<XamarinForms.SQLite.DailActivity_Sql>();
                         }
                         var tableInfoAssignment3 = "Daily_Act_date_Sql";
                         if (!_sqLiteConnection.GetTableInfo(tableInfoAssignment3).Any())
                         {
-                            _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.Daily_Act_date_Sql>();
+                            _sqLiteConnection.CreateTable<XamarinForms.SQLite.Daily_Act_date_Sql>();
                         }
                         if (newobject.date.Count == 0)
                         {
@@ -95,14 +95,14 @@ namespace TelriLia
                             var date = new DailyActivitydata();
                             date.dt = z;
                             dt.Add(date);
-                            _sqLiteConnection.Insert(new XamarinFormsm.SQLite.Daily_Act_date_Sql
+                            _sqLiteConnection.Insert(new XamarinForms.SQLite.Daily_Act_date_Sql
                             {
                                 dates = z,
                             });
                         }
                         foreach (var ac in newobject.activity)
                         {
-                            _sqLiteConnection.Insert(new XamarinFormsm.SQLite.DailActivity_Sql
+                            _sqLiteConnection.Insert(new XamarinForms.SQLite.DailActivity_Sql
                             {
                                 user_id = data.user_id,
                                 activity = ac.activity,
@@ -136,7 +136,7 @@ namespace TelriLia
                     Act.IsRunning = false;
                     Act.IsVisible = false;
                     ActLbl.IsVisible = false;
-                    var allItems = _sqLiteConnection.Table<XamarinFormsm.SQLite.Daily_Act_date_Sql>().ToList();
+                    var allItems = _sqLiteConnection.Table<XamarinForms.SQLite.Daily_Act_date_Sql>().ToList();
                     if (allItems.Count == 0)
                     {
                         await DisplayAlert("Notification", "No Data Please Check Your Internet !! Try Again", "OK");

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
 using Rg.Plugins.Popup.Services;
 using TelriLia.Classes.DATA;
 

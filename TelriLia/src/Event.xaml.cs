@@ -14,7 +14,6 @@ using Image = Xamarin.Forms.Image;
 using ListView = Xamarin.Forms.ListView;
 using XamarinForms.SQLite;
 using Xamarin.Forms.Internals;
-using XamarinFormsm.SQLite;
 using SQLite;
 using XamForms.Controls;
 using Plugin.Connectivity;
@@ -28,7 +27,7 @@ namespace TelriLia
     {
 
         private readonly SQLiteConnection _sqLiteConnection;
-        public ObservableCollection<XamarinFormsm.SQLite.Sql_Event> GetData { get; set; }
+        public ObservableCollection<XamarinForms.SQLite.Sql_Event> GetData { get; set; }
 
         
         public Event()
@@ -36,7 +35,7 @@ namespace TelriLia
             InitializeComponent();
 
             _sqLiteConnection = DependencyService.Get<XamarinForms.SQLite.SQLite.ISQLite>().GetConnection();
-            GetData = new ObservableCollection<XamarinFormsm.SQLite.Sql_Event>();
+            GetData = new ObservableCollection<XamarinForms.SQLite.Sql_Event>();
 
             Ins_Data();
         }
@@ -122,7 +121,7 @@ namespace TelriLia
                 Cal.SpecialDates = Sd;
                 Cal.SpecialDates = null;
 
-                List<XamarinFormsm.SQLite.Sql_Event> af = _sqLiteConnection.Table<XamarinFormsm.SQLite.Sql_Event>().ToList();
+                List<XamarinForms.SQLite.Sql_Event> af = _sqLiteConnection.Table<XamarinForms.SQLite.Sql_Event>().ToList();
 
 
 
@@ -446,7 +445,7 @@ namespace TelriLia
             {
                 try
                 {
-                    XamarinFormsm.SQLite.Student_login ar_1 = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                    XamarinForms.SQLite.Student_login ar_1 = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
 
                     Uri address = new Uri(App.Server + "/School_API/api/Event/all?id=" + ar_1.INS_ID);
 
@@ -470,11 +469,11 @@ namespace TelriLia
 
                         else
                         {
-                            GetData = JsonConvert.DeserializeObject<ObservableCollection<XamarinFormsm.SQLite.Sql_Event>>(result);
+                            GetData = JsonConvert.DeserializeObject<ObservableCollection<XamarinForms.SQLite.Sql_Event>>(result);
 
 
-                            _sqLiteConnection.DropTable<XamarinFormsm.SQLite.Sql_Event>();
-                            _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.Sql_Event>();
+                            _sqLiteConnection.DropTable<XamarinForms.SQLite.Sql_Event>();
+                            _sqLiteConnection.CreateTable<XamarinForms.SQLite.Sql_Event>();
 
                             _sqLiteConnection.InsertAll(GetData, true);
 

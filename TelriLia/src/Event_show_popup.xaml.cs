@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SQLite;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia
 {

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using SQLite;
 using XamarinForms.SQLite;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
 
 namespace TelriLia
 {

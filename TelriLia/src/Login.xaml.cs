@@ -12,8 +12,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinFormsm.SQLite;
-using XamarinFormsm;
+using XamarinForms;
 using XamarinForms.SQLite;
 
 namespace TelriLia
@@ -505,7 +504,7 @@ namespace TelriLia
                 String StudentAcademicDetail = "StudentAcademicDetailsql";
                 if (!_sqLiteConnection.GetTableInfo(StudentAcademicDetail).Any())
                 {
-                    _sqLiteConnection.CreateTable<XamarinFormsm.SQLite.StudentAcademicDetailsql>();
+                    _sqLiteConnection.CreateTable<XamarinForms.SQLite.StudentAcademicDetailsql>();
 
                 }
 

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using SQLite;
 using XamarinForms.SQLite;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
 using Rg.Plugins.Popup.Extensions;
 using Plugin.Connectivity;
 using TelriLia.Classes;

@@ -13,7 +13,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using StringContent = System.Net.Http.StringContent;
 using XamarinForms.SQLite;
-using XamarinFormsm.SQLite;
 using Exception = System.Exception;
 
 namespace TelriLia

@@ -9,10 +9,10 @@ using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using SQLite;
 using Xamarin.Forms;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 
-using Student_News = XamarinFormsm.SQLite.Student_News;
+using Student_News = XamarinForms.SQLite.Student_News;
 
 namespace TelriLia
 {

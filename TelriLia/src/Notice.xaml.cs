@@ -11,7 +11,7 @@ using Rg.Plugins.Popup.Extensions;
 using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia
 {

@@ -8,7 +8,7 @@ using Rg.Plugins.Popup.Extensions;
 using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Button = Xamarin.Forms.Button;
 using Image = Xamarin.Forms.Image;
 using Device = Xamarin.Forms.Device;

@@ -10,7 +10,6 @@ using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
-using XamarinFormsm.SQLite;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Plugin.Connectivity;
@@ -336,7 +335,7 @@ namespace TelriLia
                     {
                         await Navigation.PushPopupAsync(loadingPage);
 
-                        XamarinFormsm.SQLite.Student_login Data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                        XamarinForms.SQLite.Student_login Data = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
 
                         Uri mcode_uri = new Uri(App.Server + "/School_API/api/onlinepay?studid=" + Data.user_id);
                         using (var client = new HttpClient())

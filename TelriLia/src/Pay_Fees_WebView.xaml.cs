@@ -167,7 +167,7 @@ namespace TelriLia
 
 						web_view.IsVisible = false;
 
-						var ud0 = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+						var ud0 = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
 
 						var upClass = new studOnlinePayDetailClass();
                         upClass.amount = "";

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Xamarin.Forms;
 using System.Net.Http;
 using Xamarin.Forms.Xaml;

@@ -10,7 +10,7 @@ using Plugin.Connectivity;
 using SQLite;
 using Xamarin.Forms;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 // ReSharper disable once CheckNamespace
 namespace TelriLia

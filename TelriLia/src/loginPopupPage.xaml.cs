@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using XamForms.Controls;
 using Plugin.Connectivity;
-using XamarinFormsm.SQLite;
 using SQLite;
 using XamarinForms.SQLite;
 

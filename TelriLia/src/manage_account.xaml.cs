@@ -4,7 +4,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using TelriLia.Classes.DATA;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;

@@ -30,7 +30,7 @@ namespace TelriLia.Teacher
 			{
 				try
 				{
-					var xxx = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+					var xxx = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
 					var uri = new Uri(App.Server + "/School_API/api/master/" + xxx.INS_ID + "?ddID=year");
 					using (var client = new HttpClient())
 					{
@@ -163,7 +163,7 @@ namespace TelriLia.Teacher
 				if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
 				{
 
-					var xxx = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+					var xxx = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
 
 					var request = new Classes.DATA.TeacherData.Attendance.Log
 					{

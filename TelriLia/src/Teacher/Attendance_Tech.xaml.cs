@@ -11,7 +11,7 @@ using Xamarin.Forms.Internals;
 using System.Net.Http;
 using XamarinForms.SQLite.SQLite;
 using SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Plugin.Connectivity;
 namespace TelriLia.Teacher
 {

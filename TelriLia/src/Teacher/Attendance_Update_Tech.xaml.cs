@@ -9,7 +9,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia.Teacher
 {

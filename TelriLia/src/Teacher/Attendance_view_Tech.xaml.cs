@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia.Teacher
 {
@@ -77,7 +77,7 @@ namespace TelriLia.Teacher
             if (internet == "Connected")
             {
                 Logind_Stack.IsVisible = true;
-                XamarinFormsm.SQLite.Student_login list = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                XamarinForms.SQLite.Student_login list = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
                 string date_push = Date_Pick.Date.Year + "-" + Date_Pick.Date.Month + "-" + Date_Pick.Date.Day;
                 try
                 {

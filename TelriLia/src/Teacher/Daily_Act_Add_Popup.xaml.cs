@@ -68,7 +68,7 @@ namespace TelriLia.Teacher
                     Act.IsRunning = true;
                     Act.IsVisible = true;
                     Main.IsVisible = false;
-                    var userDetails = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                    var userDetails = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
                     string data = null;
                     Post_Activity post = new Post_Activity();
                     List<studHomeworkdetails> stud = new List<studHomeworkdetails>();
@@ -165,7 +165,7 @@ namespace TelriLia.Teacher
                 {
                     dt.Clear();
                     lv.ItemsSource = null;
-                    var userDetails = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                    var userDetails = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
                     Uri uri = new Uri(App.Server + "/School_API/api/homework?divid=" + DIV_ID + "&ayid=" + AYID + "&subid=" + SUB_ID + "&date=" + DATE + "");
 
                     using (HttpClient client = new HttpClient())

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using TelriLia.Classes.DATA.TeacherData.Attendance;
 using TelriLia.interfaces;
 using Newtonsoft.Json;
-using XamarinFormsm.SQLite;
 using Plugin.Connectivity;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;

@@ -8,7 +8,7 @@ using Plugin.Connectivity;
 using Plugin.FilePicker;
 using Rg.Plugins.Popup.Services;
 using SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using XamarinForms.SQLite.SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

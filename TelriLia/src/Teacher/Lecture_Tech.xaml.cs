@@ -29,7 +29,7 @@ namespace TelriLia.Teacher
         {
             try
             {
-                var data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                var data = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
                 var uri = new Uri(App.Server + "/School_API/api/master/" + data.INS_ID + "?ddID=year");
                 using (var client = new HttpClient())
                 {
@@ -54,7 +54,7 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                    var data = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+                    var data = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
                     string date_push = Date_Pick.Date.Year + "-" + Date_Pick.Date.Month + "-" + Date_Pick.Date.Day;
                     var uri = new Uri(App.Server + "/School_API/api/attendance/getLecture?staffid=" + data.user_id + "&date=" + date_push);
                     using (var client = new HttpClient())

@@ -10,7 +10,7 @@ using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia.Teacher
 {

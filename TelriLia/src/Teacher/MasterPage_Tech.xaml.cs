@@ -10,7 +10,7 @@ using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia.Teacher
 {
@@ -232,7 +232,7 @@ namespace TelriLia.Teacher
                         var result1 = _sqLiteConnection.GetTableInfo(tableName1);
                         if (result1.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Student_Notice>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Student_Notice>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -251,7 +251,7 @@ namespace TelriLia.Teacher
                         var result2 = _sqLiteConnection.GetTableInfo(tableName2);
                         if (result2.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Message_To_ID>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Message_To_ID>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -271,7 +271,7 @@ namespace TelriLia.Teacher
                         var result3 = _sqLiteConnection.GetTableInfo(tableName3);
                         if (result3.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.CHAT_HISTORY_SQL>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.CHAT_HISTORY_SQL>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -304,7 +304,7 @@ namespace TelriLia.Teacher
                         var result6 = _sqLiteConnection.GetTableInfo(tableName6);
                         if (result6.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Student_Profile>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Student_Profile>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -321,7 +321,7 @@ namespace TelriLia.Teacher
                         var result7 = _sqLiteConnection.GetTableInfo(tableName7);
                         if (result7.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.StudentAcademicDetailsql>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.StudentAcademicDetailsql>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -338,7 +338,7 @@ namespace TelriLia.Teacher
                         var result8 = _sqLiteConnection.GetTableInfo(tableName8);
                         if (result8.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Student_contact>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Student_contact>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -356,7 +356,7 @@ namespace TelriLia.Teacher
                         var result9 = _sqLiteConnection.GetTableInfo(tableName9);
                         if (result9.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.DailActivity_Sql>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.DailActivity_Sql>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -375,7 +375,7 @@ namespace TelriLia.Teacher
                         var result10 = _sqLiteConnection.GetTableInfo(tableName10);
                         if (result10.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Daily_Act_date_Sql>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Daily_Act_date_Sql>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -392,7 +392,7 @@ namespace TelriLia.Teacher
                         var result11 = _sqLiteConnection.GetTableInfo(tableName11);
                         if (result11.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Student_News>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Student_News>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -411,7 +411,7 @@ namespace TelriLia.Teacher
                         var result12 = _sqLiteConnection.GetTableInfo(tableName12);
                         if (result12.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Teacher_Daily_Ayid>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Teacher_Daily_Ayid>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -429,7 +429,7 @@ namespace TelriLia.Teacher
                         var result13 = _sqLiteConnection.GetTableInfo(tableName13);
                         if (result13.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Sql_Event>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Sql_Event>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID1);
@@ -447,7 +447,7 @@ namespace TelriLia.Teacher
                         var result14 = _sqLiteConnection.GetTableInfo(tableName14);
                         if (result14.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Sql_Accounts>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Sql_Accounts>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);
@@ -473,7 +473,7 @@ namespace TelriLia.Teacher
                         var result16 = _sqLiteConnection.GetTableInfo(tableName16);
                         if (result16.Any())
                         {
-                            var list = _sqLiteConnection.Table<XamarinFormsm.SQLite.Staff_Notice>().ToList();
+                            var list = _sqLiteConnection.Table<XamarinForms.SQLite.Staff_Notice>().ToList();
                             if (list.Any())
                             {
                                 var ids = list.Where(c => c.user_id == data.user_id).Select(c => c.ID);

@@ -7,7 +7,7 @@ using Plugin.Connectivity;
 using SQLite;
 using XamarinForms.SQLite.SQLite;
 using Xamarin.Forms;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Xamarin.Forms.Xaml;
 
 

@@ -9,7 +9,7 @@ using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using SQLite;
 using Xamarin.Forms;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia.Teacher
 {

@@ -11,7 +11,7 @@ using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Plugin.FilePicker;
 
 namespace TelriLia.Teacher

@@ -12,7 +12,6 @@ using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
-using XamarinFormsm.SQLite;
 
 namespace TelriLia.Teacher
 {

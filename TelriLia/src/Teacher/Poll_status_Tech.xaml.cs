@@ -14,7 +14,7 @@ using Rg.Plugins.Popup.Extensions;
 using Plugin.FilePicker.Abstractions;
 using XamarinForms.SQLite.SQLite;
 using SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using TelriLia.Classes.DATA.TeacherData;
 namespace TelriLia.Teacher
 {
@@ -42,7 +42,7 @@ namespace TelriLia.Teacher
         private async void ContentPage_Appearing(object sender, EventArgs e)
         {
 
-            XamarinFormsm.SQLite.Student_login s_user1 = _sqLiteConnection.Get<XamarinFormsm.SQLite.Student_login>(1);
+            XamarinForms.SQLite.Student_login s_user1 = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
             string _checkConnection = (CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection");
             if (_checkConnection == "Connected")
             {

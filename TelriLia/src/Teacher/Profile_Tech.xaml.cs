@@ -8,7 +8,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 using Xamarin.Forms.Xaml;
 namespace TelriLia.Teacher
 {

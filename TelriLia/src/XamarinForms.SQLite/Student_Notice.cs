@@ -2,7 +2,7 @@ using SQLite;
 
 
 
-namespace XamarinFormsm.SQLite
+namespace XamarinForms.SQLite
 {
     public class Student_Notice
     {

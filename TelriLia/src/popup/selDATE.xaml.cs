@@ -16,7 +16,10 @@ using Rg.Plugins.Popup.Pages;
 using SQLite;
 using XamarinForms.SQLite;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite; namespace TelriLia {[XamlCompilation(XamlCompilationOptions.Compile)]
+
+namespace TelriLia
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class selDATE : PopupPage { 
         private readonly SQLiteConnection _sqLiteConnection;
         public ObservableCollection<lectureAttendance> GetData { get; set; }
@@ -69,4 +72,5 @@ using XamarinFormsm.SQLite; namespace TelriLia {[XamlCompilation(XamlCompilation
             await Navigation.PopPopupAsync(true);
 
         }
-}};
+}
+}

@@ -2,7 +2,7 @@ using SQLite;
 using System;
 using Xamarin.Forms;
 using XamarinForms.SQLite.SQLite;
-using XamarinFormsm.SQLite;
+using XamarinForms.SQLite;
 
 namespace TelriLia.Classes.DATA.TeacherData
 {
