@@ -95,7 +95,7 @@ namespace TelriLia
             {
                 HasUnevenRows = true,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(new db { root = this }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(new NonCompulsoryFeeTemplate { root = this }.LoadDataTemplate)
             };
 
             Non_Com_Total_lbl = new Label

@@ -10,7 +10,7 @@ namespace TelriLia
 {
     public partial class Pay_Fees : ContentPage
     {
-        private sealed partial class db
+        private sealed partial class NonCompulsoryFeeTemplate
         {
             internal Pay_Fees root;
 

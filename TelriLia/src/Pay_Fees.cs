@@ -13,9 +13,15 @@ using XamarinForms.SQLite;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Plugin.Connectivity;
+using Plugin.FilePicker;
+using Plugin.FilePicker.Abstractions;
+using System.Net.Http.Headers;
+using Newtonsoft.Json.Linq;
+using System.Xml.Serialization;
 
 namespace TelriLia
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Pay_Fees : ContentPage
     {
         private readonly SQLiteConnection _sqLiteConnection;
