@@ -47,8 +47,8 @@ namespace TelriLia.Droid
             }
             var sqliteFilename = "MySQLiteDB.db3";
 
-            string id = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            string path = System.IO.Path.Combine(id, sqliteFilename);
+            string documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = System.IO.Path.Combine(documentsPath, sqliteFilename);
             conn = new SQLiteConnection(path, true);
 
             return conn;
@@ -229,7 +229,7 @@ namespace TelriLia.Droid
                     int inc = 0;
                     foreach (var stock in stocks)
                     {
-                        string ntype=null;
+                        string fileUrl=null;
                         try
                         {
                             DateTime dat = DateTime.Now;
@@ -276,20 +276,19 @@ namespace TelriLia.Droid
                                 | Android.App.NotificationDefaults.Vibrate);
                                         notificationBuilder.SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Ringtone));
 
-                                        ntype = stock.noticefileurl;
+                                        fileUrl = stock.noticefileurl;
                                         byte[] bArray = null;
-                                        if (!string.IsNullOrEmpty(ntype))
+                                        if (!string.IsNullOrEmpty(fileUrl))
                                         {
                                              Notification.BigPictureStyle picStyle = new Notification.BigPictureStyle();
                                         Android.Graphics.BitmapFactory.Options options = new Android.Graphics.BitmapFactory.Options();
                                         options.InSampleSize = 2;
 
-                                                var ss = ntype.Substring(2);
+                                                var ss = fileUrl.Substring(2);
                                                 var name = ss.Substring(ss.LastIndexOf('/') + 1);
-                                                string imgUrl = ntype;
                                                 using (var client = new HttpClient())
                                                 {
-                                                    bArray = await client.GetByteArrayAsync(imgUrl);
+                                                    bArray = await client.GetByteArrayAsync(fileUrl);
                                                 }
 
                                                 //save to local file and show as notification
@@ -298,16 +297,16 @@ namespace TelriLia.Droid
                                                 {
                                                     filepath.Mkdirs();
                                                 }
-                                                String str2;
-                                                str2 = System.IO.Path.Combine(Convert.ToString(filepath), name);
-                                                System.IO.File.WriteAllBytes(str2, bArray);
+                                                String imagePath;
+                                                imagePath = System.IO.Path.Combine(Convert.ToString(filepath), name);
+                                                System.IO.File.WriteAllBytes(imagePath, bArray);
                                             
-                                            picStyle.BigPicture(Android.Graphics.BitmapFactory.DecodeFile(str2, options));
+                                            picStyle.BigPicture(Android.Graphics.BitmapFactory.DecodeFile(imagePath, options));
                                         
                                       
                                         picStyle.SetSummaryText(stock.noticetext);
                                         notificationBuilder.SetStyle(picStyle);
-                                        ntype = null;
+                                        fileUrl = null;
                                     }
                                         
                                     sql_connection_method().Update(new Student_Notice
@@ -330,7 +329,7 @@ namespace TelriLia.Droid
                                             imgbyte=bArray
                                     });
 
-                                        NotificationManager notificationManager = (NotificationManager)NotificationManager.FromContext(this);
+                                        NotificationManager notificationManager = NotificationManager.FromContext(this);
                                          notificationManager.Notify(inc, notificationBuilder.Build());
                                 }
                             } }
@@ -338,7 +337,7 @@ namespace TelriLia.Droid
                         }
                         catch (Exception e)
                         {
-                            ntype = null;
+                            fileUrl = null;
                         }
                         inc++;
                     }

@@ -17,8 +17,7 @@ namespace TelriLia.Droid
             ICursor cursor = activity.ContentResolver.Query(uri, projection, null, null, null);
             try
             {
-                string path = cursor.MoveToFirst() ? cursor.GetString(cursor.GetColumnIndex(projection[0])) : null;
-                return path;
+                return cursor.MoveToFirst() ? cursor.GetString(cursor.GetColumnIndex(projection[0])) : null;
             }
             finally
             {

@@ -22,13 +22,12 @@ namespace XamarinForms.SQLite.Droid.SQLite
         public SQLiteConnection GetConnection()
         {
             var sqliteFilename = "MySQLiteDB.db3";
-            string id = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            string path = System.IO.Path.Combine(id, sqliteFilename);
+            string documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = System.IO.Path.Combine(documentsPath, sqliteFilename);
             
-            var conn = new SQLiteConnection(path, true);
 
             // Return the database connection 
-            return conn;
+            return new SQLiteConnection(path, true);
         }
 
         #endregion
