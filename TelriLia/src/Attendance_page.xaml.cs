@@ -66,9 +66,9 @@ namespace TelriLia
             int cur_year = DateTime.Now.Year;
             string day1 = cur_year + "-" + cur_month + "-" + cur_day;
             string day2 = cur_day + "-" + cur_month + "-" + cur_year;
-            string titileTxt = Cal.TitleLabel.Text;
-            string word = titileTxt.Substring(0, 3);
-            int whichYear = Convert.ToInt32(titileTxt.Substring(4));
+            string titleTxt = Cal.TitleLabel.Text;
+            string word = titleTxt.Substring(0, 3);
+            int whichYear = Convert.ToInt32(titleTxt.Substring(4));
             int whichMonth = 0;
 
                 if (word == "Jan") { whichMonth = 1; }

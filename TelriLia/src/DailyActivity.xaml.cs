@@ -146,9 +146,9 @@ namespace TelriLia
                     {
                         foreach (var item in allItems.OrderByDescending(item => item.ID))
                         {
-                            var datda = new DailyActivitydata();
-                            datda.dt = item.dates;
-                            dt.Add(datda);
+                            var date = new DailyActivitydata();
+                            date.dt = item.dates;
+                            dt.Add(date);
                         }
                         ListView1.ItemsSource = dt;
                         ListView1.IsVisible = true;
@@ -156,9 +156,9 @@ namespace TelriLia
 
                 }
             }
-            catch (Exception evvv)
+            catch (Exception ex)
             {
-                evvv.ToString();
+                ex.ToString();
                 Act.IsRunning = false;
                 Act.IsVisible = false;
                 ActLbl.IsVisible = false;

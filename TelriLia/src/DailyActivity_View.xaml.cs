@@ -29,8 +29,7 @@ namespace TelriLia
         {
             try
             {
-                var name = _sqLiteConnection.Table<DailActivity_Sql>().ToList().Where(x => x.homework_date.ToLower().Equals(DATE.ToLower())).ToList();
-                ListView1.ItemsSource = name;
+                ListView1.ItemsSource = _sqLiteConnection.Table<DailActivity_Sql>().ToList().Where(x => x.homework_date.ToLower().Equals(DATE.ToLower())).ToList();
             }
             catch (Exception)
             {

@@ -132,11 +132,11 @@ namespace TelriLia
                 }
 
 
-                List<int> lisdID = af.Where(c => Convert.ToDateTime(c.eventStrDateTime) < Convert.ToDateTime(startDate).AddMonths(1) && Convert.ToDateTime(c.eventEndDateTime) >= Convert.ToDateTime(startDate)).Select(c => c.ID1).ToList();
+                List<int> eventIds = af.Where(c => Convert.ToDateTime(c.eventStrDateTime) < Convert.ToDateTime(startDate).AddMonths(1) && Convert.ToDateTime(c.eventEndDateTime) >= Convert.ToDateTime(startDate)).Select(c => c.ID1).ToList();
 
 
 
-                foreach (int l1 in lisdID)
+                foreach (int l1 in eventIds)
                 {
                     Sql_Event v2 = _sqLiteConnection.Get<Sql_Event>(l1);
 
@@ -150,11 +150,11 @@ namespace TelriLia
                                 foreach (SpecialDate v5 in Sd)
                                 {
 
-                                    var eettt = Convert.ToDateTime(Convert.ToDateTime(v2.eventStrDateTime)).Date;
+                                    var eventDay = Convert.ToDateTime(Convert.ToDateTime(v2.eventStrDateTime)).Date;
 
-                                    var asda = Convert.ToDateTime(v5.Date).Date;
+                                    var specialDay = Convert.ToDateTime(v5.Date).Date;
 
-                                    if (eettt == asda)
+                                    if (eventDay == specialDay)
                                     {
                                         Sd.Remove(v5);
                                         eventDate = true;
@@ -204,11 +204,11 @@ namespace TelriLia
                                 foreach (SpecialDate v5 in Sd)
                                 {
 
-                                    var eettt = Convert.ToDateTime(Convert.ToDateTime(v2.eventStrDateTime)).Date;
+                                    var eventDay = Convert.ToDateTime(Convert.ToDateTime(v2.eventStrDateTime)).Date;
 
-                                    var asda = Convert.ToDateTime(v5.Date).Date;
+                                    var specialDay = Convert.ToDateTime(v5.Date).Date;
 
-                                    if (eettt == asda)
+                                    if (eventDay == specialDay)
                                     {
                                         Sd.Remove(v5);
                                         eventDate = true;
@@ -267,11 +267,11 @@ namespace TelriLia
                                     foreach (SpecialDate v5 in Sd)
                                     {
 
-                                        var eettt = Convert.ToDateTime(i).Date;
+                                        var eventDay = Convert.ToDateTime(i).Date;
 
-                                        var asda = Convert.ToDateTime(v5.Date).Date;
+                                        var specialDay = Convert.ToDateTime(v5.Date).Date;
 
-                                        if (eettt == asda)
+                                        if (eventDay == specialDay)
                                         {
                                             Sd.Remove(v5);
                                             eventDate = true;
@@ -321,11 +321,11 @@ namespace TelriLia
                                     foreach (SpecialDate v5 in Sd)
                                     {
 
-                                        var eettt = Convert.ToDateTime(i).Date;
+                                        var eventDay = Convert.ToDateTime(i).Date;
 
-                                        var asda = Convert.ToDateTime(v5.Date).Date;
+                                        var specialDay = Convert.ToDateTime(v5.Date).Date;
 
-                                        if (eettt == asda)
+                                        if (eventDay == specialDay)
                                         {
                                             Sd.Remove(v5);
                                             eventDate = true;
@@ -445,9 +445,9 @@ namespace TelriLia
             {
                 try
                 {
-                    XamarinForms.SQLite.Student_login ar_1 = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
+                    XamarinForms.SQLite.Student_login login = _sqLiteConnection.Get<XamarinForms.SQLite.Student_login>(1);
 
-                    Uri address = new Uri(App.Server + "/School_API/api/Event/all?id=" + ar_1.INS_ID);
+                    Uri address = new Uri(App.Server + "/School_API/api/Event/all?id=" + login.INS_ID);
 
 
                     using (HttpClient client = new HttpClient())
@@ -456,7 +456,7 @@ namespace TelriLia
 
                         if (result == "\"No Data\"")
                         {
-                            await ((Xamarin.Forms.Page)this).DisplayAlert("Notification", "No Events", "OK");
+                            await DisplayAlert("Notification", "No Events", "OK");
 
                             Act.IsRunning = false;
                             Act.IsVisible = false;
@@ -489,7 +489,7 @@ namespace TelriLia
                 }
                 catch (Exception ex)
                 {
-                    await ((Xamarin.Forms.Page)this).DisplayAlert("Notification", "No Events", "OK");
+                    await DisplayAlert("Notification", "No Events", "OK");
 
                     data();
                     Act.IsRunning = false;
@@ -505,7 +505,7 @@ namespace TelriLia
                 try
                 {
 
-                    await ((Xamarin.Forms.Page)this).DisplayAlert("No Internet Connection", "To Update Events Please Connect To Internet", "OK");
+                    await DisplayAlert("No Internet Connection", "To Update Events Please Connect To Internet", "OK");
 
                     data();
                     Act.IsRunning = false;
@@ -517,7 +517,7 @@ namespace TelriLia
 
                 catch (Exception ex)
                 {
-                    await ((Xamarin.Forms.Page)this).DisplayAlert("Notification", "No Internet", "OK");
+                    await DisplayAlert("Notification", "No Internet", "OK");
                 }
 
 

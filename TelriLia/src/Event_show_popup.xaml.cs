@@ -22,10 +22,10 @@ namespace TelriLia
 			try
 			{
 				foreach (var e in _sqLiteConnection.Table<Sql_Event>().ToList()) {
-					String adDt = Convert.ToDateTime (dt).Day + "-" + Convert.ToDateTime (dt).Month + "-" + Convert.ToDateTime (dt).Year;
+					String selected = Convert.ToDateTime (dt).Day + "-" + Convert.ToDateTime (dt).Month + "-" + Convert.ToDateTime (dt).Year;
 					String end = Convert.ToDateTime (e.eventEndDateTime).Day + "-" + Convert.ToDateTime (e.eventEndDateTime).Month + "-" + Convert.ToDateTime (e.eventEndDateTime).Year;
 					String str = Convert.ToDateTime (e.eventStrDateTime).Day + "-" + Convert.ToDateTime (e.eventStrDateTime).Month + "-" + Convert.ToDateTime (e.eventStrDateTime).Year;
-					if((adDt == str)&& (adDt == end))
+					if((selected == str)&& (selected == end))
 					{
 						ev.Add (e);
 					}

@@ -34,8 +34,8 @@ namespace TelriLia
         {
             try
             {
-                string CrossConnectivity = Plugin.Connectivity.CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
-                if (CrossConnectivity.Equals("Connected"))
+                string checkConnection = Plugin.Connectivity.CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
+                if (checkConnection.Equals("Connected"))
                 {
                     var data = _sqLiteConnection.Get<Student_login>(1);
 

@@ -102,7 +102,7 @@ namespace TelriLia
                                 }
                                 else
                                 {
-                                    string Full_name = null;
+                                    string formNames = null;
                                     int k = 0;
                                     Login_teacher jsonObject = JsonConvert.DeserializeObject<Login_teacher>(content);
                                     if (jsonObject.form_data != null)
@@ -111,24 +111,24 @@ namespace TelriLia
                                         {
                                             if (k == 0)
                                             {
-                                                Full_name = j.form_name.ToLower();
+                                                formNames = j.form_name.ToLower();
                                                 k = 1;
                                             }
                                             else
                                             {
-                                                Full_name = Full_name + "," + j.form_name.ToLower();
+                                                formNames = formNames + "," + j.form_name.ToLower();
                                             }
                                         }
                                     }
                                     if (jsonObject.photo_path == null || jsonObject.photo_path == "")
                                     {
                                         var INS_id_with_empty_photo = jsonObject.user_id.Substring(0, 7);
-                                        _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = jsonObject.loginType, user_id = jsonObject.user_id, password = pwd, user_name = jsonObject.name, form_name = Full_name, gov_Id = jsonObject.user_name, photo_path = "", INS_ID = INS_id_with_empty_photo });
+                                        _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = jsonObject.loginType, user_id = jsonObject.user_id, password = pwd, user_name = jsonObject.name, form_name = formNames, gov_Id = jsonObject.user_name, photo_path = "", INS_ID = INS_id_with_empty_photo });
                                     }
                                     else
                                     {
                                         var INS_id_with_photo = jsonObject.user_id.Substring(0, 7);
-                                        _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = jsonObject.loginType, gov_Id = jsonObject.user_name, user_id = jsonObject.user_id, password = pwd, user_name = jsonObject.name, form_name = Full_name, photo_path = App.Server + "/School_portal" + jsonObject.photo_path.Substring(2), INS_ID = INS_id_with_photo });
+                                        _sqLiteConnection.Update(new Student_login() { ID = 1, LoginType = jsonObject.loginType, gov_Id = jsonObject.user_name, user_id = jsonObject.user_id, password = pwd, user_name = jsonObject.name, form_name = formNames, photo_path = App.Server + "/School_portal" + jsonObject.photo_path.Substring(2), INS_ID = INS_id_with_photo });
                                     }
                                     if (_sqLiteConnection.Get<Student_login>(1).LoginType == "1")
                                     {
@@ -204,11 +204,11 @@ namespace TelriLia
                             Email = jsonChild.email;
                             Gender = jsonChild.gender;
                             Dob = jsonChild.dob;
-                            foreach(var stdAcdmex in jsonChild.staffAcademicArray)
+                            foreach(var staffAcademic in jsonChild.staffAcademicArray)
                             {
-                                qualification = stdAcdmex.qualification;
-                                designation = stdAcdmex.designation;
-                                department = stdAcdmex.department;
+                                qualification = staffAcademic.qualification;
+                                designation = staffAcademic.designation;
+                                department = staffAcademic.department;
                             }
                         }
 
@@ -453,9 +453,9 @@ namespace TelriLia
         {
             try
             {
-                String after = "Student_login";
+                String LoginTable = "Student_login";
 
-                if (!_sqLiteConnection.GetTableInfo(after).Any())
+                if (!_sqLiteConnection.GetTableInfo(LoginTable).Any())
                 {
                     _sqLiteConnection.CreateTable<Student_login>();
                     _sqLiteConnection.Insert(new Student_login() { user_id = "hello" });

@@ -473,9 +473,7 @@ namespace TelriLia
             rn_tx.Text = GetDataUser.Roll;
             try
             {
-                ImageSource imageSource = null;
-                imageSource = ImageSource.FromStream(() => new System.IO.MemoryStream(GetDataUser.DBytes));
-                Image1.Source = imageSource;
+                Image1.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(GetDataUser.DBytes));
             }
             catch (Exception)
             {

@@ -218,8 +218,8 @@ namespace TelriLia
                     System.Uri uri = new System.Uri(App.Server + "/Quasarex_API/api/chatRetrieval?from_id=" + data.user_id + "&to_id=" + To_ID_Global + "");
                     using (var client = new System.Net.Http.HttpClient())
                     {
-                        var data_Send = await client.GetStringAsync(uri);
-                        var dz = JsonConvert.DeserializeObject<Chat_Histroy[]>(data_Send);
+                        var response = await client.GetStringAsync(uri);
+                        var dz = JsonConvert.DeserializeObject<Chat_Histroy[]>(response);
                         foreach (var item in dz)
                         {
                             Chat_Histroy c = new Chat_Histroy();
@@ -677,9 +677,9 @@ namespace TelriLia
                     System.Uri uri = new System.Uri(App.Server + "/Quasarex_API/api/chatRetrievalForNewMsg?from_id=" + data_New.user_id + "&to_id=" + data.TO_ID_SQL + "");
                     using (var client = new System.Net.Http.HttpClient())
                     {
-                        var data_Send = await client.GetStringAsync(uri);
+                        var response = await client.GetStringAsync(uri);
                         var items_in_Order =
-                            JsonConvert.DeserializeObject<Chat_Histroy[]>(data_Send)
+                            JsonConvert.DeserializeObject<Chat_Histroy[]>(response)
                                 .OrderBy(item => Convert.ToDateTime(item.send_date, System.Globalization.CultureInfo.InvariantCulture));
                         foreach (var item in items_in_Order)
                         {

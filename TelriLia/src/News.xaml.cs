@@ -115,24 +115,24 @@ namespace TelriLia
                     }
                     else
                     {
-                        foreach (var itoms in dt)
+                        foreach (var notice in dt)
                         {
                             {
                                 var item = new Student_News
                                 {
-                                    datetime = itoms.datetime,
-                                    noticeby = itoms.noticeby,
-                                    noticedate = itoms.noticedate,
-                                    noticefileurl = itoms.noticefileurl,
-                                    noticeid = itoms.noticeid,
-                                    noticelink = itoms.noticelink,
-                                    noticetext = itoms.noticetext,
-                                    noticetitle = itoms.noticetitle,
-                                    noticetoid = itoms.noticetoid,
-                                    noticetovalue = itoms.noticetovalue,
-                                    noticetype = itoms.noticetype,
-                                    year = itoms.year,
-                                    noticeSubtyp = itoms.noticeSubtyp,
+                                    datetime = notice.datetime,
+                                    noticeby = notice.noticeby,
+                                    noticedate = notice.noticedate,
+                                    noticefileurl = notice.noticefileurl,
+                                    noticeid = notice.noticeid,
+                                    noticelink = notice.noticelink,
+                                    noticetext = notice.noticetext,
+                                    noticetitle = notice.noticetitle,
+                                    noticetoid = notice.noticetoid,
+                                    noticetovalue = notice.noticetovalue,
+                                    noticetype = notice.noticetype,
+                                    year = notice.year,
+                                    noticeSubtyp = notice.noticeSubtyp,
                                     user_id = data.user_id,
                                     IsRead = true
                                 };
@@ -160,12 +160,12 @@ namespace TelriLia
                     }
                     else
                     {
-                        var itemste = allItems.OrderByDescending(item => item.ID)
+                        var savedIds = allItems.OrderByDescending(item => item.ID)
                             .Where(c => c.user_id == data.user_id).Select(c => c.ID);
 
-                        if (itemste.Any())
+                        if (savedIds.Any())
                         {
-                            foreach (var item in itemste)
+                            foreach (var item in savedIds)
                             {
                                 var savedData = _sqLiteConnection.Get<Student_News>(item);
                                 var itos = new Notice_Data();

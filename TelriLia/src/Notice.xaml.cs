@@ -26,8 +26,8 @@ namespace TelriLia
 
             dt = new ObservableCollection<Notice_Data>();
 
-            string query = "Student_Notice";
-            var tableInfo = _sqLiteConnection.GetTableInfo(query);
+            string tableName = "Student_Notice";
+            var tableInfo = _sqLiteConnection.GetTableInfo(tableName);
             if (!tableInfo.Any())
             {
                 _sqLiteConnection.CreateTable<Student_Notice>();

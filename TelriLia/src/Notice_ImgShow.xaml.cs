@@ -45,10 +45,9 @@ namespace TelriLia
                         Student_Notice dt1 = dt.ElementAt(0);
                         string Path1 = dt1.noticefileurl.Substring(2);
                         string ImgName1 = Path1.Substring(Path1.LastIndexOf('/') + 1);
-                        var uri1 = dt1.noticefileurl;
                         using (var client = new HttpClient())
                         {
-                            var byt = await client.GetByteArrayAsync(uri1);
+                            var byt = await client.GetByteArrayAsync(dt1.noticefileurl);
                             var retSource = ImageSource.FromStream(() => new MemoryStream(byt));
 
                             await Task.Delay(100);

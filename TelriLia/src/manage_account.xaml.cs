@@ -44,21 +44,18 @@ namespace TelriLia
 
             try
             {
-                var abc1 = (from c in _sqLiteConnection.Table<Sql_Accounts>() select c).ToList();
-                if (abc1.Any())
+                var accounts = (from c in _sqLiteConnection.Table<Sql_Accounts>() select c).ToList();
+                if (accounts.Any())
                 {
-                    foreach (var item in abc1)
+                    foreach (var item in accounts)
                     {
-                        Accounts abc = new Accounts();
-                        abc.Full_Name = item.Full_Name;
-                        abc.gov_Id = item.gov_Id;
-                        ImageSource imgsrc = null;
-                        imgsrc = ImageSource.FromStream(() => {
-                            var s = new System.IO.MemoryStream(item.DBytes);
-                            return s;
+                        Accounts account = new Accounts();
+                        account.Full_Name = item.Full_Name;
+                        account.gov_Id = item.gov_Id;
+                        account.img_src = ImageSource.FromStream(() => {
+                            return new System.IO.MemoryStream(item.DBytes);
                         });
-                        abc.img_src = imgsrc;
-                        dt.Add(abc);
+                        dt.Add(account);
                     }
 
                    
@@ -101,15 +98,15 @@ namespace TelriLia
         }
 
 
-        async void  CloseAllPopup(string arr)
+        async void  CloseAllPopup(string mode)
         {
             Student_login model = _sqLiteConnection.Get<Student_login>(1);
-            if(arr== "yes")
+            if(mode== "yes")
             {
               
                 Navigation.PopAllPopupAsync(true);
             }
-            else if (arr == "force")
+            else if (mode == "force")
             {
          
                 if (model.LoginType =="1") 

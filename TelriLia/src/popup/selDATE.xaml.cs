@@ -40,11 +40,11 @@ namespace TelriLia
             try
             {
                 var s = _sqLiteConnection.Table<Student_Holidays243>().ToList();
-                var id = _sqLiteConnection.Get<Student_login>(1);
-                var date = s.Where(c => c.year + "-" + c.month + "-" + c.day == dt && c.user_id == id.user_id).Select(c => c.holiday_name);
-                if (date.Any())
+                var login = _sqLiteConnection.Get<Student_login>(1);
+                var holidays = s.Where(c => c.year + "-" + c.month + "-" + c.day == dt && c.user_id == login.user_id).Select(c => c.holiday_name);
+                if (holidays.Any())
                 {
-                    foreach (var h in date)
+                    foreach (var h in holidays)
                     {
                         var M = new monthAttendance()
                         {
