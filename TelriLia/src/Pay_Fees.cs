@@ -278,8 +278,8 @@ namespace TelriLia
 
         private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
         {
-            var labelSender = (Image)sender;
-            var item = labelSender.BindingContext;
+            var imageSender = (Image)sender;
+            var item = imageSender.BindingContext;
 
             int nc_amt = Convert.ToInt32(Non_Com_Total_lbl.Text);
             int ma_amt = Convert.ToInt32(Main_Amt.Text); ;
@@ -288,12 +288,12 @@ namespace TelriLia
 
             int aame, main;
 
-            string p1 = (labelSender.Source as FileImageSource).File;
+            string p1 = (imageSender.Source as FileImageSource).File;
             int nc_feent;
 
             if (p1 == "add_sign.png")
             {
-                labelSender.Source = ImageSource.FromFile("cancel_sign.png");
+                imageSender.Source = ImageSource.FromFile("cancel_sign.png");
 
                 nc_feent = Convert.ToInt32(fee.amount);
 
@@ -309,7 +309,7 @@ namespace TelriLia
             }
             else
             {
-                labelSender.Source = ImageSource.FromFile("add_sign.png");
+                imageSender.Source = ImageSource.FromFile("add_sign.png");
 
                 nc_feent = Convert.ToInt32(fee.amount);
 

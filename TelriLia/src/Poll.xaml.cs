@@ -115,8 +115,8 @@ namespace TelriLia
                 if (netwk == "Connected")
                 {
                     var button = (Button)sender;
-                    var yields = button.BindingContext;
-                    var n = (Poll_Stud)yields;
+                    var bindingContext = button.BindingContext;
+                    var n = (Poll_Stud)bindingContext;
                     StackLayout p = (StackLayout)button.Parent;
                     View v = p.Children[1];
                     var xyz = (Picker)v;

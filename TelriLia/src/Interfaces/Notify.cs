@@ -2,7 +2,7 @@ namespace TelriLia.interfaces
 {
     public interface INotify
     {
-        void MyLocalNotification55(string title, string text);
+        void MyLocalNotification(string title, string text);
         string Return();
     }
 }
