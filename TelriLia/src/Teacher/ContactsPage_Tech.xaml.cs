@@ -27,8 +27,8 @@ namespace TelriLia.Teacher
             dt = new ObservableCollection<getContact_List_ChatHistory>();
             dt2 = new ObservableCollection<getContact_List_ChatHistory>();
             string tablename4 = "Message_To_ID";
-            bool todDoExists4 = _sqLiteConnection.GetTableInfo(tablename4).Any();
-            if (!todDoExists4)
+            bool tableExists4 = _sqLiteConnection.GetTableInfo(tablename4).Any();
+            if (!tableExists4)
             {
                 _sqLiteConnection.CreateTable<Message_To_ID>();
             }

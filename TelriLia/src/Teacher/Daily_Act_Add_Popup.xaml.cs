@@ -48,7 +48,7 @@ namespace TelriLia.Teacher
             DIV_NAME = div_name;
             FILENAME = fileName;
 
-            Appearing += Attendance_Update_Tech_Appearing;
+            Appearing += Daily_Act_Add_Popup_Appearing;
 
             lv.ItemSelected += (sender, e) => {
                 var item = (ListView)sender;
@@ -156,7 +156,7 @@ namespace TelriLia.Teacher
         }
 
 
-        private async void Attendance_Update_Tech_Appearing(object sender, EventArgs e)
+        private async void Daily_Act_Add_Popup_Appearing(object sender, EventArgs e)
         {
             try
             {

@@ -160,11 +160,11 @@ namespace TelriLia.Teacher
         {
             var ind = Medium_Pick.SelectedIndex;
             var data = _sqLiteConnection.Get<Student_login>(1);
-            var mediumm = dt_medium.ElementAt(ind);
+            var medium = dt_medium.ElementAt(ind);
             var state = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (state == "Connected")
             {
-                var url = new Uri(App.Server + "/School_API/api/notice/" + mediumm.id + "?ddID=classStaff&staffid=" + data.user_id);
+                var url = new Uri(App.Server + "/School_API/api/notice/" + medium.id + "?ddID=classStaff&staffid=" + data.user_id);
                 using (var client = new HttpClient())
                 {
                     try

@@ -51,8 +51,7 @@ namespace TelriLia.Teacher
         {
             try
             {
-                var tableQuery = _sqLiteConnection.Get<Student_login>(1);
-                var data = tableQuery;
+                var data = _sqLiteConnection.Get<Student_login>(1);
 
                 if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                 {
@@ -61,26 +60,26 @@ namespace TelriLia.Teacher
                     using (HttpClient client = new HttpClient())
                     {
                         
-                        var detsils = JsonConvert.DeserializeObject<Update_students_Activity>(await client.GetStringAsync(Uri));
+                        var homeworkDetails = JsonConvert.DeserializeObject<Update_students_Activity>(await client.GetStringAsync(Uri));
                         var Details = new Update_students_Activity()
                         {
-                            ayid = detsils.ayid,
-                            class_name = detsils.class_name,
-                            dailyActivity = detsils.dailyActivity,
-                            databyte = detsils.databyte,
-                            div_id = detsils.div_id,
-                            div_name = detsils.div_name,
-                            homework = detsils.homework,
-                            homework_date = detsils.homework_date,
-                            id = detsils.id,
-                            imagePath = detsils.imagePath,
-                            medium_name = detsils.medium_name,
-                            staffid = detsils.staffid,
-                            subjid = detsils.subjid,
-                            subj_name = detsils.subj_name,
-                            type = detsils.type,
+                            ayid = homeworkDetails.ayid,
+                            class_name = homeworkDetails.class_name,
+                            dailyActivity = homeworkDetails.dailyActivity,
+                            databyte = homeworkDetails.databyte,
+                            div_id = homeworkDetails.div_id,
+                            div_name = homeworkDetails.div_name,
+                            homework = homeworkDetails.homework,
+                            homework_date = homeworkDetails.homework_date,
+                            id = homeworkDetails.id,
+                            imagePath = homeworkDetails.imagePath,
+                            medium_name = homeworkDetails.medium_name,
+                            staffid = homeworkDetails.staffid,
+                            subjid = homeworkDetails.subjid,
+                            subj_name = homeworkDetails.subj_name,
+                            type = homeworkDetails.type,
                         };
-                        foreach(var item in detsils.studHomeworkArrayedit)
+                        foreach(var item in homeworkDetails.studHomeworkArrayedit)
                         {
                             var item_list = new StudHomeworkArrayedit()
                             {
@@ -93,23 +92,23 @@ namespace TelriLia.Teacher
                             };
                             List_dt.Add(item_list);
                         }
-                        if (detsils.imagePath == null || detsils.imagePath == "")
+                        if (homeworkDetails.imagePath == null || homeworkDetails.imagePath == "")
                         {
                             Img_Stack.IsVisible = false;
                         }
                         else
                         {
-                            Img_To_disp.Source = App.Server + "/School_portal/staff/homework/" + data.user_id + "_" + detsils.imagePath;
+                            Img_To_disp.Source = App.Server + "/School_portal/staff/homework/" + data.user_id + "_" + homeworkDetails.imagePath;
                         }
                         dt.Add(Details);
 
-                        Medium_txt.Text = detsils.medium_name;
-                        Class_txt.Text = detsils.class_name;
-                        Division_txt.Text = detsils.div_name;
-                        Subject_txt.Text = detsils.subj_name;
-                        HomeWork_txt.Text = detsils.homework;
-                        Daily_Activity_txt.Text = detsils.dailyActivity;
-                        AYID = detsils.ayid;
+                        Medium_txt.Text = homeworkDetails.medium_name;
+                        Class_txt.Text = homeworkDetails.class_name;
+                        Division_txt.Text = homeworkDetails.div_name;
+                        Subject_txt.Text = homeworkDetails.subj_name;
+                        HomeWork_txt.Text = homeworkDetails.homework;
+                        Daily_Activity_txt.Text = homeworkDetails.dailyActivity;
+                        AYID = homeworkDetails.ayid;
                     }
 
                     lv.HeightRequest = List_dt.Count * 95;
@@ -182,8 +181,7 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                    var tableQuery = _sqLiteConnection.Get<Student_login>(1);
-                    var data = tableQuery;
+                    var data = _sqLiteConnection.Get<Student_login>(1);
 
                     if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                     {
@@ -230,8 +228,7 @@ namespace TelriLia.Teacher
          
             try
             {
-                var tableQuery = _sqLiteConnection.Get<Student_login>(1);
-                var data = tableQuery;
+                var data = _sqLiteConnection.Get<Student_login>(1);
 
                 if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                 {
@@ -241,7 +238,7 @@ namespace TelriLia.Teacher
                     string result_post = null;
 
                     var post = new Classes.DATA.TeacherData.Post_Activity();
-                    List<Classes.DATA.TeacherData.studHomeworkdetails> post_10 = new List<studHomeworkdetails>();
+                    List<Classes.DATA.TeacherData.studHomeworkdetails> studHomeworkList = new List<studHomeworkdetails>();
                     ObservableCollection<Classes.DATA.TeacherData.StudHomeworkArrayedit> d = new ObservableCollection<StudHomeworkArrayedit>();
                     foreach (var item in this.List_dt)
                     {
@@ -251,19 +248,19 @@ namespace TelriLia.Teacher
                     for (int i = 0; i < count1; i++)
                     {
                         var val = d.ElementAt(i);
-                        var List = new Classes.DATA.TeacherData.studHomeworkdetails();
+                        var studHomework = new Classes.DATA.TeacherData.studHomeworkdetails();
 
-                        List.studid = val.studid;
+                        studHomework.studid = val.studid;
                         if (val.personal_hw == null || val.personal_hw == "")
                         {
-                            List.personal_hw = "";
+                            studHomework.personal_hw = "";
                         }
                         else
                         {
-                            List.personal_hw = val.personal_hw;
+                            studHomework.personal_hw = val.personal_hw;
 
                         }
-                        post_10.Add(List);
+                        studHomeworkList.Add(studHomework);
 
 
                     }
@@ -287,12 +284,12 @@ namespace TelriLia.Teacher
                     post.homework_date = DATE;
                     post.id = HW_ID;
                     post.staffid = data.user_id;
-                    post.studHomeworkArray = post_10.ToArray();
+                    post.studHomeworkArray = studHomeworkList.ToArray();
                     post.subjid = SUB_ID;
                     post.subj_name = "";
                     post.type = "update";
                     post.medium_name = "";
-                    dynamic detsils = new System.Dynamic.ExpandoObject();
+                    dynamic details = new System.Dynamic.ExpandoObject();
 
                     var Uri = new Uri(App.Server + "/School_API/api/homeworkEdit/");
                     var post_details = JsonConvert.SerializeObject(post);

@@ -101,11 +101,11 @@ namespace TelriLia.Teacher
 		{
 			Frame frame = (Frame)sender;
 			var value1 = (StudTransMaster)frame.BindingContext;
-			var filteredCountry = studTransChild.Where(x => x.trans_id.ToLower().Equals(value1.trans_id.ToLower())).ToList();
+			var filteredChildren = studTransChild.Where(x => x.trans_id.ToLower().Equals(value1.trans_id.ToLower())).ToList();
 
 			studTransChild1.Clear();
 			ObservableCollection<StudTransChild> dt = new ObservableCollection<StudTransChild>();
-			foreach (var entry in filteredCountry)
+			foreach (var entry in filteredChildren)
 			{
 				dt.Add(entry);
 			}

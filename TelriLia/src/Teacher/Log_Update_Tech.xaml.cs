@@ -120,9 +120,9 @@ namespace TelriLia.Teacher
                             var json = JsonConvert.SerializeObject(ToUpload);
 
                             var response = await client.PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
-                            var NPonsertext = await response.Content.ReadAsStringAsync();
+                            var responseText = await response.Content.ReadAsStringAsync();
 
-                            if (NPonsertext == "\"success\"")
+                            if (responseText == "\"success\"")
                             {
                                 await DisplayAlert("Notification", "Deleted Successfully", "OK");
                                 await Navigation.RemovePopupPageAsync(this, true);
@@ -190,9 +190,9 @@ namespace TelriLia.Teacher
                         var json = JsonConvert.SerializeObject(ToUpload);
 
                         var response = await client.PostAsync(uri, new StringContent(json, Encoding.UTF8, "text/json"));
-                        var NPonsertext = await response.Content.ReadAsStringAsync();
+                        var responseText = await response.Content.ReadAsStringAsync();
 
-                        if (NPonsertext == "\"success\"")
+                        if (responseText == "\"success\"")
                         {
                             await DisplayAlert("Notification", "Updated Successfully", "OK");
                             await Navigation.RemovePopupPageAsync(this, true);

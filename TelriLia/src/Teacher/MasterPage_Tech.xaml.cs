@@ -36,9 +36,7 @@ namespace TelriLia.Teacher
 
             try
             {
-                ImageSource imageSource = null;
-                imageSource = ImageSource.FromStream(() => new System.IO.MemoryStream(data.DBytes));
-                Image1.Source = imageSource;
+                Image1.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(data.DBytes));
             }
             catch (Exception e)
             {

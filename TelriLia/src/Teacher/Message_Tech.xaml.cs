@@ -520,7 +520,7 @@ namespace TelriLia.Teacher
 
                         if (s11 == "\"success\"")
                         {
-                            CHAT_HISTORY_SQL sql_delete_CHAT_HISTORY = new CHAT_HISTORY_SQL
+                            CHAT_HISTORY_SQL sql_update_CHAT_HISTORY = new CHAT_HISTORY_SQL
                             {
                                 ID = id,
                                 chat_id = old.chat_id,
@@ -547,7 +547,7 @@ namespace TelriLia.Teacher
                                 user_id = old.user_id
                             };
 
-                            _sqLiteConnection.Update(sql_delete_CHAT_HISTORY);
+                            _sqLiteConnection.Update(sql_update_CHAT_HISTORY);
                         }
 
 
@@ -750,7 +750,7 @@ namespace TelriLia.Teacher
                             {
                                 var old = _sqLiteConnection.Get<CHAT_HISTORY_SQL>(id);
 
-                                CHAT_HISTORY_SQL sql_delete_CHAT_HISTORY = new CHAT_HISTORY_SQL
+                                CHAT_HISTORY_SQL sql_update_CHAT_HISTORY = new CHAT_HISTORY_SQL
                                 {
                                     ID = id,
                                     chat_id = old.chat_id,
@@ -777,7 +777,7 @@ namespace TelriLia.Teacher
                                     user_id = old.user_id
                                 };
 
-                                _sqLiteConnection.Update(sql_delete_CHAT_HISTORY);
+                                _sqLiteConnection.Update(sql_update_CHAT_HISTORY);
                             }
 
 

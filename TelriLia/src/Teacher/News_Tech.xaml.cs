@@ -275,15 +275,15 @@ namespace TelriLia.Teacher
 				{
 					var data = (Notice_Data)abc;
 
-					string resultt = data.noticefileurl.Substring(data.noticefileurl.LastIndexOf('/') + 1);
+					string fileName = data.noticefileurl.Substring(data.noticefileurl.LastIndexOf('/') + 1);
 
-					var path = DependencyService.Get<ISaveAndLoad>().View(resultt);
+					var path = DependencyService.Get<ISaveAndLoad>().View(fileName);
 					await Navigation.RemovePopupPageAsync(loadingPage, true);
 					popupShown = false;
 					if (path == "Not exist")
 					{
-						string eResultt = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
-						if (eResultt == "Connected")
+						string connection = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
+						if (connection == "Connected")
 						{
 
 							Act.IsRunning = true;
@@ -293,7 +293,7 @@ namespace TelriLia.Teacher
 							using (var client = new HttpClient())
 							{
 								var stream = new MemoryStream(await client.GetByteArrayAsync(data.noticefileurl));
-								DependencyService.Get<ISaveAndLoad>().SaveAndView(resultt, stream);
+								DependencyService.Get<ISaveAndLoad>().SaveAndView(fileName, stream);
 
 							}
 							Act.IsRunning = false;

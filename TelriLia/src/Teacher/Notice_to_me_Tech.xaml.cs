@@ -39,7 +39,7 @@ namespace TelriLia.Teacher
 
             var checkconnect = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
 
-            var svr = 0;
+            var errorFlag = 0;
             try
             {
                 if (checkconnect == "Connected")
@@ -191,44 +191,44 @@ namespace TelriLia.Teacher
 
                     dt.Clear();
 
-                    var selctall = allItems.OrderByDescending(item => item.ID).Where(x => x.user_id == data.user_id);
+                    var userNotices = allItems.OrderByDescending(item => item.ID).Where(x => x.user_id == data.user_id);
 
-                    if (selctall.Any())
+                    if (userNotices.Any())
                     {
-                        foreach (var dt11 in selctall)
+                        foreach (var dt11 in userNotices)
                         {
-                            var task = new Notice_Data();
+                            var notice = new Notice_Data();
 
-                            task.datetime = dt11.datetime;
-                            task.noticeby = dt11.noticeby;
-                            task.noticedate = dt11.noticedate;
-                            task.noticefileurl = dt11.noticefileurl;
-                            task.noticeid = dt11.noticeid;
-                            task.noticelink = dt11.noticelink;
-                            task.noticetext = dt11.noticetext;
-                            task.noticetitle = dt11.noticetitle;
-                            task.noticetoid = dt11.noticetoid;
-                            task.noticetovalue = dt11.noticetovalue;
-                            task.noticetype = dt11.noticetype;
-                            task.year = dt11.year;
+                            notice.datetime = dt11.datetime;
+                            notice.noticeby = dt11.noticeby;
+                            notice.noticedate = dt11.noticedate;
+                            notice.noticefileurl = dt11.noticefileurl;
+                            notice.noticeid = dt11.noticeid;
+                            notice.noticelink = dt11.noticelink;
+                            notice.noticetext = dt11.noticetext;
+                            notice.noticetitle = dt11.noticetitle;
+                            notice.noticetoid = dt11.noticetoid;
+                            notice.noticetovalue = dt11.noticetovalue;
+                            notice.noticetype = dt11.noticetype;
+                            notice.year = dt11.year;
 
                             if (string.IsNullOrEmpty(dt11.noticefileurl))
                             {
-                                task.imgsrcDownload = "";
+                                notice.imgsrcDownload = "";
                             }
                             else
                             {
-                                task.imgsrcDownload = "downloads.png";
+                                notice.imgsrcDownload = "downloads.png";
                             }
                             if (dt11.noticelink == "")
                             {
-                                task.imgsrcLink = "";
+                                notice.imgsrcLink = "";
                             }
                             else
                             {
-                                task.imgsrcLink = "link.png";
+                                notice.imgsrcLink = "link.png";
                             }
-                            dt.Add(task);
+                            dt.Add(notice);
                         }
 
                         ListView1.ItemsSource = dt;
@@ -242,10 +242,10 @@ namespace TelriLia.Teacher
             }
             catch (Exception)
             {
-                svr = 1;
+                errorFlag = 1;
             }
 
-            switch (svr)
+            switch (errorFlag)
             {
                 case 1: // catch
                 {
@@ -268,9 +268,9 @@ namespace TelriLia.Teacher
                 var btn = (Image) sender;
                 var con = btn.BindingContext;
 
-                var bthSource = (FileImageSource) btn.Source;
+                var imageSource = (FileImageSource) btn.Source;
 
-                var check = bthSource.File;
+                var check = imageSource.File;
 
                 if (check != "" && check != null)
                 {
@@ -336,9 +336,9 @@ namespace TelriLia.Teacher
 
                 var con = btn1.BindingContext;
 
-                var bthSource = (FileImageSource) btn1.Source;
+                var imageSource = (FileImageSource) btn1.Source;
 
-                var check = bthSource.File;
+                var check = imageSource.File;
 
                 if (check != "" && check != null)
                 {

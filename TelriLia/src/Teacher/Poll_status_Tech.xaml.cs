@@ -35,8 +35,8 @@ namespace TelriLia.Teacher
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var var = ((sender as Image).BindingContext as Poll_Tech_Status);
-           await Navigation.PushPopupAsync(new Poll_status_View_Popup(var.poll_id, var.poll_question), true);
+            var poll = ((sender as Image).BindingContext as Poll_Tech_Status);
+           await Navigation.PushPopupAsync(new Poll_status_View_Popup(poll.poll_id, poll.poll_question), true);
         }
 
         private async void ContentPage_Appearing(object sender, EventArgs e)

@@ -28,8 +28,7 @@ namespace TelriLia.Teacher
         }
         private async void ContentPage_Appearing(object sender, EventArgs e)
         {
-            var s = CrossConnectivity.Current.IsConnected;
-            var status = s ? "Connected" : "No Connection";
+            var status = CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
             if (status == "Connected")
             {
                 try

@@ -33,9 +33,9 @@ namespace TelriLia.Teacher
             {
                 try
                 {
-                    var datae = _sqLiteConnection.Get<Student_login>(1);
+                    var data = _sqLiteConnection.Get<Student_login>(1);
 
-                    var retSource = ImageSource.FromStream(() => new System.IO.MemoryStream(datae.DBytes));
+                    var retSource = ImageSource.FromStream(() => new System.IO.MemoryStream(data.DBytes));
                     await Task.Delay(100);
                     UserPic.Source = retSource;
 
@@ -84,10 +84,10 @@ namespace TelriLia.Teacher
                             ListView1.ItemsSource = dt1;
                         }
 
-                        staffAcademicDetail lastConcat = dt1.LastOrDefault() ?? new staffAcademicDetail();
-                        designation.Text = lastConcat.designation;
-                        dept.Text = lastConcat.department;
-                        desig.Text = lastConcat.designation;
+                        staffAcademicDetail lastDetail = dt1.LastOrDefault() ?? new staffAcademicDetail();
+                        designation.Text = lastDetail.designation;
+                        dept.Text = lastDetail.department;
+                        desig.Text = lastDetail.designation;
 
                         Act.IsRunning = false;
                         Act.IsVisible = false;
