@@ -161,12 +161,12 @@ namespace TelriLia.Droid
                     }
                 }
 
-                var stocks = sql_connection_method().Table<Student_Notice>().ToList();
-                if (stocks.Any())
+                var notices = sql_connection_method().Table<Student_Notice>().ToList();
+                if (notices.Any())
                 {
                     foreach (var data1 in this.dt)
                     {
-                        if (!stocks.Where(c => c.user_id == user_id() && c.noticeid == data1.noticeid).Select(c => c.ID).Any())
+                        if (!notices.Where(c => c.user_id == user_id() && c.noticeid == data1.noticeid).Select(c => c.ID).Any())
                         {
                             sql_connection_method().Insert(new Student_Notice
                             {
@@ -223,11 +223,11 @@ namespace TelriLia.Droid
         {
             try
             {
-                var stocks = sql_connection_method().Table<Student_Notice>().ToList();
-                if (stocks.Any())
+                var notices = sql_connection_method().Table<Student_Notice>().ToList();
+                if (notices.Any())
                 {
                     int inc = 0;
-                    foreach (var stock in stocks)
+                    foreach (var notice in notices)
                     {
                         string fileUrl=null;
                         try
@@ -237,13 +237,13 @@ namespace TelriLia.Droid
                             string dt2 = "";
                             try
                             {
-                                DateTime d = Convert.ToDateTime(stock.datetime);
+                                DateTime d = Convert.ToDateTime(notice.datetime);
                                 d = d.Date;
                                 dt2 = d.ToString();
                             }
                             catch (Exception ef)
                             {
-                                string[] data1 = stock.datetime.Split(' ');
+                                string[] data1 = notice.datetime.Split(' ');
                                 string[] date = null;
                                 if (data1[0].Contains("/"))
                                 { date = data1[0].Split('/'); }
@@ -254,11 +254,11 @@ namespace TelriLia.Droid
                             }
                             DateTime dat1 = Convert.ToDateTime(dt2);
                             var d2 = (dat1.Month + "/" + dat1.Day + "/" + dat1.Year).ToString();
-                            if (!stock.IsRead)
+                            if (!notice.IsRead)
                             {
                                 if (dt1 == d2)
                                 {
-                                    if (stock.user_id == user_id())
+                                    if (notice.user_id == user_id())
                                     {
                                         Intent resultIntent = new Intent(this, typeof(MainActivity));
                                         resultIntent.AddFlags(ActivityFlags.ClearTop);
@@ -266,8 +266,8 @@ namespace TelriLia.Droid
 
                                         Notification.Builder notificationBuilder = new Notification.Builder(this)
                                       .SetSmallIcon(2130837767)
-                                      .SetContentTitle(stock.noticetitle)
-                                      .SetContentText(stock.noticetext)
+                                      .SetContentTitle(notice.noticetitle)
+                                      .SetContentText(notice.noticetext)
                                       .SetAutoCancel(true)
                                       .SetDefaults(NotificationDefaults.Sound)
                                       .SetContentIntent(resultPendingIntent);
@@ -276,7 +276,7 @@ namespace TelriLia.Droid
                                 | Android.App.NotificationDefaults.Vibrate);
                                         notificationBuilder.SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Ringtone));
 
-                                        fileUrl = stock.noticefileurl;
+                                        fileUrl = notice.noticefileurl;
                                         byte[] bArray = null;
                                         if (!string.IsNullOrEmpty(fileUrl))
                                         {
@@ -304,28 +304,28 @@ namespace TelriLia.Droid
                                             picStyle.BigPicture(Android.Graphics.BitmapFactory.DecodeFile(imagePath, options));
                                         
                                       
-                                        picStyle.SetSummaryText(stock.noticetext);
+                                        picStyle.SetSummaryText(notice.noticetext);
                                         notificationBuilder.SetStyle(picStyle);
                                         fileUrl = null;
                                     }
                                         
                                     sql_connection_method().Update(new Student_Notice
                                     {
-                                        ID = stock.ID,
+                                        ID = notice.ID,
                                             IsRead=true,
-                                            datetime = stock.datetime,
-                                        noticeby = stock.noticeby,
-                                        noticedate = stock.noticedate,
-                                        noticefileurl = stock.noticefileurl,
-                                        noticeid = stock.noticeid,
-                                        noticelink = stock.noticelink,
-                                        noticetext = stock.noticetext,
-                                        noticetitle = stock.noticetitle,
-                                        noticetoid = stock.noticetoid,
-                                        noticetovalue = stock.noticetovalue,
-                                        noticetype = stock.noticetype,
-                                        year = stock.year,
-                                        user_id = stock.user_id,
+                                            datetime = notice.datetime,
+                                        noticeby = notice.noticeby,
+                                        noticedate = notice.noticedate,
+                                        noticefileurl = notice.noticefileurl,
+                                        noticeid = notice.noticeid,
+                                        noticelink = notice.noticelink,
+                                        noticetext = notice.noticetext,
+                                        noticetitle = notice.noticetitle,
+                                        noticetoid = notice.noticetoid,
+                                        noticetovalue = notice.noticetovalue,
+                                        noticetype = notice.noticetype,
+                                        year = notice.year,
+                                        user_id = notice.user_id,
                                             imgbyte=bArray
                                     });
 
