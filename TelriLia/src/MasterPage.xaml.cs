@@ -177,10 +177,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Student_Notice>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Student_Notice>(id);
                                     }
@@ -194,10 +194,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Message_To_ID>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Message_To_ID>(id);
                                     }
@@ -211,10 +211,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<CHAT_HISTORY_SQL>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<CHAT_HISTORY_SQL>(id);
                                     }
@@ -239,10 +239,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Student_Profile>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Student_Profile>(id);
                                     }
@@ -255,10 +255,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<StudentAcademicDetailsql>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<StudentAcademicDetailsql>(id);
                                     }
@@ -271,10 +271,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Student_contact>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Student_contact>(id);
                                     }
@@ -287,10 +287,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<DailActivity_Sql>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<DailActivity_Sql>(id);
                                     }
@@ -303,10 +303,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Daily_Act_date_Sql>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Daily_Act_date_Sql>(id);
                                     }
@@ -319,10 +319,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Student_News>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Student_News>(id);
                                     }
@@ -336,10 +336,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Teacher_Daily_Ayid>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Teacher_Daily_Ayid>(id);
                                     }
@@ -352,10 +352,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Sql_Event>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID1).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID1).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Sql_Event>(id);
                                     }
@@ -368,10 +368,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Sql_Accounts>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Sql_Accounts>(id);
                                     }
@@ -389,10 +389,10 @@ namespace TelriLia
                             var qp = _sqLiteConnection.Table<Staff_Notice>().ToList();
                             if (qp.Any())
                             {
-                                var gettt = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
-                                if (gettt.Any())
+                                var ids = (from c in qp where c.user_id == data.user_id select c.ID).ToList();
+                                if (ids.Any())
                                 {
-                                    foreach (var id in gettt)
+                                    foreach (var id in ids)
                                     {
                                         _sqLiteConnection.Delete<Staff_Notice>(id);
                                     }
